@@ -1,0 +1,82 @@
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.IO;
+using System;
+using QUARAREN.IO;
+
+namespace ProjectFluid_PCClient {
+    public partial class LevelpackDialog : Form {
+
+        /// <summary>
+        /// This is set only inside the folder loop. A LevelPackItem exists only when the loop ran,
+        /// and that is the only case where btSelect uses it.
+        /// </summary>
+        FileStreamProvider fsp;
+
+        public LevelpackDialog(FileStreamProvider fsp, FluidGame game) {
+            InitializeComponent();
+
+            // Entry 0 is a plain string, not a LevelPackItem, so btSelect turns it down.
+            listBox1.Items.Add("Default Levelpack");
+            foreach (string path in SteamWorkshopAccess.InstalledUgcFolders) {
+                DirectoryInfo di = new DirectoryInfo(path);
+                // A folder is listed only if all three levelpack files are there.
+                if (File.Exists(path + "\\LP_Info.bin") && File.Exists(path + "\\LP_Levels.bin") && File.Exists(path + "\\LP_InfoBlockTexts.txt")) {
+                    var fs = FileStreamOperator.GetLoadStream(path + "\\LP_Info.bin", Program.Logger);
+                    try {
+                        // The leading int is skipped, and the pack name comes next.
+                        fs.ReadInt32();
+                        string lpname = fs.ReadString();
+                        listBox1.Items.Add(new LevelPackItem(lpname, path));
+                    }
+                    finally {
+                        // The stream is closed even if reading fails. The error still escapes the
+                        // constructor.
+                        fs.Close();
+                    }
+                }
+
+                this.fsp = fsp;
+            }
+
+        }
+
+        private void btMore_Click(object sender, EventArgs e) {
+            Process.Start("http://steamcommunity.com/workshop/browse/?appid=YOUR_STEAM_APP_ID&browsesort=trend&section=readytouseitems");
+        }
+
+        private void btSelect_Click(object sender, EventArgs e) {
+            if (listBox1.SelectedItem == null || !(listBox1.SelectedItem is LevelPackItem)) {
+                MessageBox.Show("No levelpack selected", "Entropy Rising");
+                return;
+            }
+
+            // load levelpack
+            LevelPackItem lpi = (LevelPackItem)listBox1.SelectedItem;
+            fsp.ChangeLevelPack(lpi.Path, lpi.Name);
+
+            Close();
+        }
+
+        private void btCancel_Click(object sender, EventArgs e) {
+            Close();
+        }
+
+        private class LevelPackItem {
+            public readonly string Name;
+            public readonly string Path;
+
+            public LevelPackItem(string name, string path) {
+                Name = name;
+                Path = path;
+            }
+
+            /// <summary>
+            /// The list box shows this text.
+            /// </summary>
+            public override string ToString() {
+                return Name;
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using ProjectFluid;
+using System.Windows.Forms;
+using ABWEGui;
+
+namespace ProjectFluidEditor
+{
+    /// <summary>
+    /// Brush sizes by name, plus a two-dimensional fill.
+    /// </summary>
+    public enum EditorBrushType
+    {
+        Brush1,
+        Brush3,
+        Brush5,
+        Brush9,
+        Brush15,
+        Fill2D,
+    }
+
+    /// <summary>
+    /// The three editor modes.
+    /// </summary>
+    public enum EditorMode
+    {
+        TileType,
+        TileTexture,
+        ZoneDisplay,
+    }
+}

@@ -1,0 +1,18 @@
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using QUARARENCore;
+
+namespace ProjectFluid
+{
+    /// <summary>
+    /// Two HalfVector4 fields of 8 bytes each fill 16 bytes; the declared Size pads the stride to
+    /// 32.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Size = 32, Pack = 4)]
+    public struct BlockInstanceData
+    {
+        public Microsoft.Xna.Framework.Graphics.PackedVector.HalfVector4 WorldPosition;
+        public Microsoft.Xna.Framework.Graphics.PackedVector.HalfVector4 Scale;
+    }
+}

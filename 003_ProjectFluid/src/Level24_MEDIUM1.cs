@@ -1,0 +1,35 @@
+using Microsoft.Xna.Framework;
+
+using GarageGames.Torque.Core;
+using GarageGames.Torque.SceneGraph;
+using GarageGames.Torque.Sim;
+
+using JitterXnaConverter;
+
+namespace ProjectFluid
+{
+    /// <summary>
+    /// Level "The Gap"; after it comes level index 76.
+    /// </summary>
+    public class Level24_MEDIUM1 : LevelLogicBase
+    {
+		public static Level24_MEDIUM1 Create()
+		{
+			return new Level24_MEDIUM1();
+		}
+
+		public override string Name
+		{
+			get
+			{
+				return "The Gap";
+			}
+		}
+
+		public override int NextLevelIndex()
+		{
+			return 76;
+		}
+
+	}
+}

@@ -1,0 +1,24 @@
+using Microsoft.Xna.Framework;
+using Jitter.LinearMath;
+
+
+namespace ProjectFluid
+{
+    /// <summary>
+    /// The menu level has no start logic.
+    /// </summary>
+    public class Level32_MENU : LevelLogicBase
+    {
+        public static Level32_MENU Create()
+        {
+            Level32_MENU lc = new Level32_MENU();
+            return lc;
+            
+        }
+
+        public override void OnStartLevel()
+        {
+           
+        }
+    }
+}

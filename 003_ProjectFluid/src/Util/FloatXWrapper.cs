@@ -1,0 +1,6 @@
+using Microsoft.Xna.Framework;
+
+namespace ProjectFluid.Util
+{
+	public delegate void FloatXWrapperChanged();
+}

@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+using System.Drawing.Printing;
+using QUARAREN.Events;
+using System.Drawing;
+namespace QUARAREN
+{
+    /// <summary>
+    /// Called for each page with the area that can be printed and the graphics to draw on.
+    /// </summary>
+    public delegate void GraphicsPrintJobPagePrintingHandler(RectangleF printArea, Graphics printTarget);
+}
