@@ -1,0 +1,8 @@
+// Stand-in for XNA 4.0 (Microsoft.Xna.Framework.PlayerIndex); own code, written from the callers in this repository.
+namespace Microsoft.Xna.Framework
+{
+    public enum PlayerIndex
+    {
+        One
+    }
+}

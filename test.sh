@@ -1,0 +1,8 @@
+#!/usr/bin/env bash
+# Builds the solution and runs all tests under Mono and Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build ProjectFluid.sln -nologo -v q
+export MONO_IOMAP=all
+xvfb-run -a mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+  tests/ProjectFluid.Tests/bin/Debug/net48/ProjectFluid.Tests.dll -parallel none
