@@ -11,6 +11,7 @@ namespace QUARAREN
             : base(detailedness, stackLogging, logToConsole)
         {
             this.loggingFile = loggingFile;
+            StartLogFile();
         }
 
         /// <summary>

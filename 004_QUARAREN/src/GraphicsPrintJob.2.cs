@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Drawing.Printing;
-using QUARAREN.Events;
 using System.Drawing;
 namespace QUARAREN
 {

@@ -1,5 +1,3 @@
-using QUARAREN.Base.Utility;
-
 namespace QUARAREN
 {
     /// <summary>

@@ -123,6 +123,7 @@ namespace QUARAREN
 		/// <returns>Read bytes.</returns>
 		protected virtual byte[] ReadFromStream(int length, bool endianSensetive)
 		{
+			if (encoder != null) return encoder.ReadFromStream(stream, length);
 			byte[] result = new byte[length];
 
 			stream.Read(result, 0, length);
@@ -152,6 +153,7 @@ namespace QUARAREN
 		/// <returns>Read byte.</returns>
 		protected virtual byte ReadByteFromStream()
 		{
+			if (encoder != null) return encoder.Encode((byte)stream.ReadByte());
 			return (byte)stream.ReadByte();
 		}
 
@@ -656,7 +658,8 @@ namespace QUARAREN
 		/// <param name="endianSensetive">Whether the content is endian sensetive.</param>
 		protected virtual void WriteToStream(byte[] buffer, bool endianSensetive)
 		{
-			stream.Write(buffer, 0, buffer.Length);
+			if (encoder != null) encoder.WriteToStream(stream, buffer);
+			else stream.Write(buffer, 0, buffer.Length);
 		}
 
 		/// <summary>
@@ -676,7 +679,8 @@ namespace QUARAREN
 		/// <param name="value">Value to write.</param>
 		protected virtual void WriteToStream(byte value)
 		{
-			stream.WriteByte(value);
+			if (encoder != null) stream.WriteByte(encoder.Encode(value));
+			else stream.WriteByte(value);
 		}
 
 		private void AddBytesToList(byte[] bytes, ref List<byte> list, bool endianSensetive)

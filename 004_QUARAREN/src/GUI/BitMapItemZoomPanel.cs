@@ -1389,6 +1389,8 @@ namespace QUARAREN.GUI
 
         private void BitMapItemZoomPanel_SizeChanged(object sender, EventArgs e)
         {
+            // Mono scales the control inside InitializeComponent, before the values are set.
+            if (privateValues == null) return;
             UpdateZoomPanel();
         }
 

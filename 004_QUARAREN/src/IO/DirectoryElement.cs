@@ -25,7 +25,7 @@ namespace QUARAREN.IO
             if (logger != null)
                 this.logger = logger;
             else
-                this.logger = new Logger(Logger.LogType.Console, false, false);
+                this.logger = new Logger(5, false, true);
 
             LoadFromDir(directoryPath);
         }
@@ -36,7 +36,7 @@ namespace QUARAREN.IO
             if (logger != null)
                 this.logger = logger;
             else
-                this.logger = new Logger(Logger.LogType.Console, false, false);
+                this.logger = new Logger(5, false, true);
 
             LoadFromDir(directory.FullName);
         }
@@ -72,7 +72,7 @@ namespace QUARAREN.IO
             if (logger != null)
                 this.logger = logger;
             else
-                this.logger = new Logger(Logger.LogType.Console, false, false);
+                this.logger = new Logger(5, false, true);
 
             SetFromBytes(data);
         }

@@ -20,7 +20,11 @@ namespace QUARAREN.IO
         /// <summary>
         /// Default folder for masks saved by SaveMask() without a path.
         /// </summary>
-        public readonly string ContainerMaskDir = @"C:\GES\GFileContainers";
+        public string ContainerMaskDir = @"C:\GES\GFileContainers";
+        /// <summary>
+        /// Decoded working copy of a loaded container.
+        /// </summary>
+        private readonly string tempContainerPath = Path.Combine(Path.GetTempPath(), "GFCTMP");
         public List<string> Folders=new List<string>();
         public List<string> FoldersAndContent=new List<string>();
         public List<string> FoldersAndFiles=new List<string>();
@@ -202,8 +206,8 @@ namespace QUARAREN.IO
                     if (sourcePath.Substring(sourcePath.Length - 4) == ".gfc")
                     {
                         //Copy Container and decode or decompress it
-                        File.Copy(sourcePath, @"C:\tmp\Temp\GFCTMP", true);
-                        FileStream fs = new FileStream(@"C:\tmp\Temp\GFCTMP", FileMode.Open, FileAccess.Read);
+                        File.Copy(sourcePath, tempContainerPath, true);
+                        FileStream fs = new FileStream(tempContainerPath, FileMode.Open, FileAccess.Read);
                         // Inspects the first bytes of the temporary copy to choose a decoding. A
                         // leading 1 followed by a fixed byte selects decoding without a password.
                         // A leading 2 followed by a fixed seven-byte sequence selects password
@@ -215,7 +219,7 @@ namespace QUARAREN.IO
                             // The stream is closed before DecodeFile rewrites the same file,
                             // because an open read handle would block that rewrite.
                             fs.Close();
-                            FileHelper.DecodeFile(@"C:\tmp\Temp\GFCTMP", false);
+                            FileHelper.DecodeFile(tempContainerPath, false);
                         }
                         else if (temp0001 == 2 && fs.ReadByte() == 0x86
                               && fs.ReadByte() == 0x96 && fs.ReadByte() == 0x2A
@@ -231,7 +235,7 @@ namespace QUARAREN.IO
                                 PasswordDialog passwordDialog = new PasswordDialog(
                                     "Verschlüsselung", "Passwort:", "");
                                 if (passwordDialog.ShowDialog() == DialogResult.OK)
-                                    FileHelper.DecodeFile(@"C:\tmp\Temp\GFCTMP", passwordDialog.PasswordKey, false);
+                                    FileHelper.DecodeFile(tempContainerPath, passwordDialog.PasswordKey, false);
                             }
                             else
                                 throw new Exception("Datei verschlüsselt, Schlüssel angeben");
@@ -239,12 +243,12 @@ namespace QUARAREN.IO
                         else
                             fs.Close();
                         // Decompression runs on every load, after any decoding.
-                        FileHelper.DecompressFile(@"C:\tmp\Temp\GFCTMP", false);
+                        FileHelper.DecompressFile(tempContainerPath, false);
                         loadedFromContainer = true;
                         // From here on containerDir points at the decoded temporary copy, not at
                         // the user's file. RestoreContainer and the Save methods read payloads
                         // from this copy.
-                        containerDir = @"C:\tmp\Temp\GFCTMP";
+                        containerDir = tempContainerPath;
                         fsIO = new FileStreamOperator(
                             new FileStream(containerDir, FileMode.Open, FileAccess.Read),
                             false, null, null);
@@ -536,7 +540,7 @@ namespace QUARAREN.IO
                         if (temp0002.Substring(0, rootDir.Length) == rootDir)
                         {
                             FileElement fElement = new FileElement(temp0002, null, false);
-                            fElement.WriteToDirectory(GetRestorePath(targetDirectory, temp0002));
+                            fElement.WriteToPath(GetRestorePath(targetDirectory, temp0002));
                         }
                         else
                         {
@@ -573,19 +577,19 @@ namespace QUARAREN.IO
         /// </summary>
         private string GetRestorePath(string targetDirectory, string itemPath)
         {
-            // Normalises the target to an absolute path with exactly one trailing backslash, so
+            // Normalises the target to an absolute path with exactly one trailing separator, so
             // "C:\out" and "C:\out\" compare the same and "C:\outer" cannot pass as a child of
             // "C:\out".
-            string basePath = Path.GetFullPath(targetDirectory + @"\").TrimEnd('\\') + @"\";
+            string basePath = Path.GetFullPath(targetDirectory + @"\").TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             // Strips the stored root prefix and re-roots the remainder under the target. For
             // example, root "C:\data\", item "C:\data\a\b.txt" and target "D:\r" give
             // "D:\r\a\b.txt". The item must start with the root, or Substring cuts the wrong part
             // or throws when the item is shorter.
             string fullPath = Path.GetFullPath(targetDirectory + @"\" + itemPath.Substring(this.rootDir.Length));
             // Rejects any result that leaves the target after GetFullPath resolves ".." segments.
-            // The trailing backslash is appended before comparing so the target directory itself
+            // The trailing separator is appended before comparing so the target directory itself
             // also passes. The comparison ignores case, as Windows paths do.
-            if (!(fullPath.TrimEnd('\\') + @"\").StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+            if (!(fullPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
                 throw new IOException("Pfad liegt außerhalb des Zielverzeichnisses: " + itemPath);
             return fullPath;
         }

@@ -97,6 +97,7 @@ namespace QUARAREN.Net {
         }
         public NetworkStreamOperator(Socket socket, bool throwException, Logger logger) : base(new NetworkStream(socket), throwException, logger, false) { baseSocket = socket; }
         public NetworkStreamOperator(Socket socket, bool throwException, Logger logger, SecurityEncoder encoder) : base(new NetworkStream(socket), throwException, logger, false, encoder) { baseSocket = socket; }
+        private void Out(string text) { logger.LogInformation(text); }
         public void SynchroniseDirectoryAsMaster(String directoryPath,
                                                  bool synchroniseSubDirs,
                                                  SynchroniseFileOptions syncOptions,

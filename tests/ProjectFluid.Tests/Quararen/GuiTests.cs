@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using QUARAREN;
+using QUARAREN.GUI;
+using Xunit;
+
+namespace ProjectFluid.Tests.Quararen
+{
+    /// <summary>
+    /// Controls nothing in the repository drives, created and driven once (under Xvfb here).
+    /// </summary>
+    public class GuiTests
+    {
+        private static void Raise(Control control, string onEvent, EventArgs e)
+        {
+            typeof(Control).GetMethod(onEvent, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+        }
+
+        /// <summary>
+        /// Lets the modal dialog of type T open, hands it to edit, then closes it.
+        /// </summary>
+        private static void WhenDialogOpens<T>(Action<T> edit) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+                if (form == null) return;
+                timer.Stop();
+                edit(form);
+                form.Close();
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void ColorPaletteSelectsFixedColourAndStoresUserColour()
+        {
+            using (var palette = new ColorPalette())
+            {
+                Color selected = Color.Empty;
+                palette.OnColorSelected += c => selected = c;
+                Panel fixedColour = palette.Controls.OfType<Panel>().First(p => (string)p.Tag == "1");
+                Panel userSlot = palette.Controls.OfType<Panel>().First(p => (string)p.Tag == "17");
+
+                Raise(fixedColour, "OnClick", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                Assert.Equal(fixedColour.BackColor, selected);
+
+                palette.SetCurrentColor(Color.Red);
+                Raise(userSlot, "OnClick", new MouseEventArgs(MouseButtons.Middle, 1, 0, 0, 0));
+                Assert.Equal(Color.Red.ToArgb(), palette.GetUserColors()[0].ToArgb());
+            }
+        }
+
+        [Fact]
+        public void ListTextBoxEditsItsListInListForm()
+        {
+            using (var box = new ListTextBox { Int32Filter = true })
+            {
+                box.SetTextFromList(new List<int> { 1, 2, 3 });
+                Assert.Equal(new List<int> { 1, 2, 3 }, box.GetInt32List());
+
+                WhenDialogOpens<ListForm>(f => f.Controls.OfType<TextBox>().Single().Lines = new[] { "4", "", "5" });
+                Raise(box, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal(new List<int> { 4, 5 }, box.GetInt32List());
+            }
+        }
+
+        [Fact]
+        public void PopUpTextBoxEditsItsTextInPopUpForm()
+        {
+            using (var box = new PopUpTextBox { Text = "short" })
+            {
+                WhenDialogOpens<PopUpTextBoxForm>(f =>
+                {
+                    TextBox text = f.Controls.OfType<TextBox>().Single();
+                    Assert.Equal("short", text.Text);
+                    text.Text = "a longer text";
+                });
+                Raise(box, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal("a longer text", box.Text);
+            }
+        }
+
+        [Fact]
+        public void ProgressForm2BarsShowsProgress()
+        {
+            using (var form = new ProgressForm_2Bars("Copy", "All files", "One file"))
+            {
+                form.ShowCancelKey = true;
+                form.Show();
+                Thread.Sleep(150);
+                form.UpdateProgress(1, 2, 0, 2);
+                Assert.Equal("Copy - 50%", form.Text);
+                Assert.False(form.Canceled);
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// Renders the job's pages on bitmaps, as a print preview does: Mono's
+        /// PreviewPrintController refuses to start without an installed printer, and ExecuteJob
+        /// always prints to the default printer, so the job's page handler is called here.
+        /// </summary>
+        private static List<Bitmap> RenderPages(object job)
+        {
+            MethodInfo printPage = job.GetType().GetMethod("PrintPage", BindingFlags.Instance | BindingFlags.NonPublic);
+            var pages = new List<Bitmap>();
+            PrintPageEventArgs e;
+            do
+            {
+                var page = new Bitmap(827, 1169);
+                page.SetResolution(100, 100);
+                Graphics g = Graphics.FromImage(page);
+                g.Clear(Color.White);
+                e = new PrintPageEventArgs(g, new Rectangle(100, 100, 627, 969), new Rectangle(0, 0, 827, 1169), new PageSettings());
+                printPage.Invoke(job, new object[] { null, e });
+                g.Dispose();
+                pages.Add(page);
+            } while (e.HasMorePages && pages.Count < 10);
+            return pages;
+        }
+
+        private static bool HasInk(Bitmap page)
+        {
+            for (int x = 0; x < page.Width; x += 3)
+                for (int y = 0; y < page.Height; y += 3)
+                    if (page.GetPixel(x, y).ToArgb() != Color.White.ToArgb()) return true;
+            return false;
+        }
+
+        [Fact]
+        public void GraphicsPrintJobRendersEachPage()
+        {
+            var job = new GraphicsPrintJob(20, 20, 20, 20);
+            var areas = new List<RectangleF>();
+            job.PagePrinting += (area, g) => { areas.Add(area); g.FillRectangle(Brushes.Black, area); };
+            typeof(GraphicsPrintJob).GetField("pageCount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(job, 2);
+
+            List<Bitmap> pages = RenderPages(job);
+            Assert.Equal(2, pages.Count);
+            Assert.All(pages, p => Assert.True(HasInk(p)));
+            Assert.Equal(new RectangleF(20, 20, 0.254f * 827 - 40, 0.254f * 1169 - 40), areas[0]);
+        }
+
+        [Fact]
+        public void ImagePrintJobRendersOneImagePerPage()
+        {
+            var images = new List<Image> { new Bitmap(40, 40), new Bitmap(40, 40) };
+            foreach (Bitmap b in images) using (Graphics g = Graphics.FromImage(b)) g.Clear(Color.Blue);
+            var job = new ImagePrintJob(images, true);
+
+            List<Bitmap> pages = RenderPages(job);
+            Assert.Equal(2, pages.Count);
+            Assert.Equal(Color.Blue.ToArgb(), pages[1].GetPixel(413, 584).ToArgb());
+        }
+    }
+}

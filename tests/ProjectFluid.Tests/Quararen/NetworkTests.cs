@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using QUARAREN;
+using QUARAREN.Net;
+using Xunit;
+
+namespace ProjectFluid.Tests.Quararen
+{
+    public class NetworkTests
+    {
+        /// <summary>
+        /// Two connected sockets on the loopback interface.
+        /// </summary>
+        private static void SocketPair(out Socket a, out Socket b)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            a = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            a.Connect((IPEndPoint)listener.LocalEndpoint);
+            b = listener.AcceptSocket();
+            listener.Stop();
+        }
+
+        private static void RunBothSides(Action side1, Action side2)
+        {
+            Task t1 = Task.Run(side1), t2 = Task.Run(side2);
+            Assert.True(Task.WaitAll(new[] { t1, t2 }, 60000), "network job timed out");
+        }
+
+        [Fact]
+        public void SendsAFileOverSocketPair()
+        {
+            using (var dir = new TempDir())
+            {
+                byte[] data = new byte[5000];
+                new Random(1).NextBytes(data);
+                File.WriteAllBytes(dir.Sub("big.bin"), data);
+                File.SetLastWriteTime(dir.Sub("big.bin"), new DateTime(2014, 5, 6, 7, 8, 9));
+                Socket a, b;
+                SocketPair(out a, out b);
+                var sender = new NetworkStreamOperator(a, true, new Logger());
+                var receiver = new NetworkStreamOperator(b, true, new Logger());
+                bool sent = false, received = false;
+                RunBothSides(() => sent = sender.SendFile(dir.Sub("big.bin")),
+                             () => received = receiver.RecieveFile(dir.Sub("copy.bin")));
+                Assert.True(sent && received);
+                Assert.Equal(data, File.ReadAllBytes(dir.Sub("copy.bin")));
+                Assert.Equal(new DateTime(2014, 5, 6, 7, 8, 9), File.GetLastWriteTime(dir.Sub("copy.bin")));
+                a.Close(); b.Close();
+            }
+        }
+
+        [Fact]
+        public void SynchronisesDirectoryAsMasterAndSlave()
+        {
+            using (var dir = new TempDir())
+            {
+                dir.File("master/one.txt", "1");
+                dir.File("master/sub/two.txt", "2");
+                dir.File("slave/old.txt", "old");
+                Socket a, b;
+                SocketPair(out a, out b);
+                var master = new NetworkStreamOperator(a, true, new Logger());
+                var slave = new NetworkStreamOperator(b, true, new Logger());
+                RunBothSides(() => master.SynchroniseDirectoryAsMaster(dir.Sub("master"), true,
+                                       NetworkStreamOperator.SynchroniseFileOptions.CopyThisSide, NetworkStreamOperator.FileSelectOptions.All),
+                             () => slave.SynchroniseDirectoryAsSlave(dir.Sub("slave")));
+                Assert.Equal("1", File.ReadAllText(dir.Sub("slave/one.txt")));
+                Assert.Equal("2", File.ReadAllText(dir.Sub("slave/sub/two.txt")));
+                Assert.False(File.Exists(dir.Sub("slave/old.txt")));
+                a.Close(); b.Close();
+            }
+        }
+    }
+}
