@@ -1,11 +1,9 @@
 using System;
 using QUARAREN;
-using QUARAREN.Compression;
 using Jitter.LinearMath;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ProjectFluid.GameOptions;
 using ProjectFluid.Util;
 
 namespace ProjectFluid

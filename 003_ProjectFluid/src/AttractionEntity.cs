@@ -268,10 +268,10 @@ namespace ProjectFluid
                 new TimedPostEffectLayer(1.2f, THUNDERBOLT_TIME, true, true, true));
             
             // play spark sound
-            magicE.QuickplaySparkSound(sndPitch: 1.5f);
+            magicE.QuickplaySparkSound(pitch: 1.5f);
 
             // set thunderbolt to player
-            magicE.ThunderboltToPlayer(start: true);
+            magicE.ThunderboltToPlayer(doit: true);
 
             // reverse thunterbolt
             if (!undo)
@@ -313,7 +313,7 @@ namespace ProjectFluid
                 return;
 
             // unset thunderbolt to player
-            magicE.ThunderboltToPlayer(start: false);
+            magicE.ThunderboltToPlayer(doit: false);
 
             // update pitch
             magicE.ExtraSoundPitch = 0;

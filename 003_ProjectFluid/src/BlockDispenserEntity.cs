@@ -1,8 +1,5 @@
 using System;
 using QUARAREN;
-using QUARAREN.Datapool;
-using QUARARENClient;
-using QUARARENClient.Utilities.Comm;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

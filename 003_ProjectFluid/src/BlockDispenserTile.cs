@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using QUARAREN;
-using Rectangle = QUARAREN.Rectangle;
 using Vector3 = Microsoft.Xna.Framework.Vector3;
 using System.Collections.Generic;
 using ProjectFluid.Util;

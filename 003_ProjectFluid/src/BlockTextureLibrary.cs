@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
-using QUARARENCore;
 
 namespace ProjectFluid
 {

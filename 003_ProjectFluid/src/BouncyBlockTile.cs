@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using QUARAREN;
 using ProjectFluid.Util;
-using Rectangle = QUARAREN.Rectangle;
 using Vector3 = Microsoft.Xna.Framework.Vector3;
 
 namespace ProjectFluid

@@ -1,10 +1,8 @@
-using QUARARENCore;
 using Jitter;
 using Jitter.Collision;
 using Jitter.Collision.Shapes;
 using Jitter.Dynamics;
 using Jitter.Dynamics.Constraints;
-using Jitter.Dynamics.Constraints.SingleBody;
 using Jitter.LinearMath;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,7 +1,6 @@
 #region usings
 
 using QUARAREN;
-using QUARAREN.InGame;
 
 using Jitter.Dynamics;
 using Jitter.LinearMath;
@@ -9,13 +8,8 @@ using Jitter.LinearMath;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
-using ProjectFluid.Api;
-using ProjectFluid.Api.Multiplayer;
 using ProjectFluid.Util;
-using ProjectFluid.InGame;
-using ProjectFluid.InGame.Level;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectFluid.InGame.Entities;
 #endregion
 
 namespace ProjectFluid

@@ -1,12 +1,10 @@
 #region usings
 
-using ProjectFluid.InGame.Level.Portals;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 using QUARAREN;
-using QUARAREN.InGame;
 
 using Jitter.Dynamics;
 using Jitter.LinearMath;
@@ -16,16 +14,12 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using ProjectFluid;
-using ProjectFluid.Api;
-using ProjectFluid.InGame;
 
 using System.Windows.Forms;
 
-using QUARAREN.Threading;
 using System.Diagnostics;
 using System.IO;
 using QUARAREN.IO;
-using QUARAREN.Debugging.Exceptions;
 
 #endregion
 

@@ -1,11 +1,7 @@
 #region usings
 
-using ProjectFluid.Api;
-using ProjectFluid.Api.Multiplayer;
-using ProjectFluid.InGame.Level;
 
 using QUARAREN;
-using QUARAREN.InGame;
 
 using Jitter.Dynamics;
 using Jitter.LinearMath;

@@ -3,7 +3,6 @@
 using System;
 
 using QUARAREN;
-using QUARAREN.InGame;
 
 using Jitter.Dynamics;
 using Jitter.LinearMath;
@@ -11,10 +10,7 @@ using Jitter.LinearMath;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
-using ProjectFluid.Api;
 using ProjectFluid.Util;
-using ProjectFluid.InGame;
-using ProjectFluid.InGame.Level;
 using Microsoft.Xna.Framework.Graphics;
 
 #endregion

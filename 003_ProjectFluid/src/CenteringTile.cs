@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QUARAREN;
 using Microsoft.Xna.Framework;
 using System.ComponentModel;
-using ProjectFluid.Properties;
 using ProjectFluid.Util;
 
 namespace ProjectFluid

@@ -11,7 +11,6 @@ using System.Drawing;
 using ProjectFluid.Util;
 using System.Media;
 using Microsoft.Xna.Framework.Content;
-using QUARAREN.Engine.Profiling;
 
 namespace ProjectFluid
 {

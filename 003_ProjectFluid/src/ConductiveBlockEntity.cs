@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using QUARARENCore;
 using ProjectFluid.Util;
 using Jitter.Collision.Shapes;
 using Jitter.Dynamics;

@@ -260,11 +260,11 @@ namespace ProjectFluid
         {
             for (int i = 0, count = children.Count; i != count; ++i)
             {
-                CurrentDrawMgr.MarkVisible(children[i].Owner, Owner, true);
+                CurrentDrawMgr.MarkVisible(Owner, children[i].Owner, true);
             }
             if (charger_Parent != null)
             {
-                CurrentDrawMgr.MarkVisible(Owner, charger_Parent.Owner, true);
+                CurrentDrawMgr.MarkVisible(charger_Parent.Owner, Owner, true);
             }
 
             soundEmitter.SetOrientation(deltaSecs, WorldPosition.Convert(), Vector3.Forward, Vector3.Up);

@@ -490,7 +490,7 @@ namespace ProjectFluid
                     GameManager.CurrentDrawManager.DrawSingle(Position + c1, Position + c2, 1.0f, thickness: PIPE_CURRENT_THICKNESS);
                     GameManager.CurrentDrawManager.DrawSingle(
                         Position + bubbleL_c1, Position + bubbleL_c0, 1.0f, thickness: PIPE_BUBBLE_THICKNESS,
-                        color: PIPE_BUBBLE_COLOR, ZEnable: true);
+                        color: PIPE_BUBBLE_COLOR, bubble: true);
                 }
                 // Returning null means the caller draws no mesh for this stage; the current is
                 // queued on the draw manager instead.

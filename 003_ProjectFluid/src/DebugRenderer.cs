@@ -1,15 +1,10 @@
 using System;
 using System.Diagnostics;
-using GDE.Math3DHelper;
-using GDE.ContentLoader;
-using QUARARENCore.Game;
-using QUARARENCore.Project;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Design;
 using Microsoft.Xna.Framework.Audio;
 
 namespace ProjectFluid

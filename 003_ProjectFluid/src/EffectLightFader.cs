@@ -321,7 +321,7 @@ namespace ProjectFluid
                     info.Attenuation, info.Color,
                     info.Range,
                     intensity,
-                    info.DoPhong ? ShadingMode.Phong : ShadingMode.Blinn,
+                    info.DoPhong ? ShadingMode.Phong : ShadingMode.Gouraud,
                     1.0f,
                     true);
             }

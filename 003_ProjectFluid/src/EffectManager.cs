@@ -49,7 +49,7 @@ namespace ProjectFluid
         {
             // A load failure throws before anything is cached, so the next call retries the load.
             Cache[name] = Content.Load<Effect>("shaders/"+name);
-            Logger.LogInformation("Created effect: " + name, ProjFluidLogCategory.Graphical);
+            Logger.LogInformation("Created effect: " + name, (int)ProjFluidLogCategory.Graphical);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ProjectFluid.Render;
 using Microsoft.Xna.Framework;
 using System.ComponentModel;
 using System.Drawing.Design;
@@ -126,7 +125,7 @@ namespace ProjectFluid
         {
             // X and Z become 1 minus the cut, and Z is negated. For a cut of 0.01 this gives
             // (0.99, 0.01, -0.99).
-            return new List<Entity>() { new EndGiantBlockEntity(this.Position, scene, new Vector3(1f - this.CubeCut_X, this.CubeCut_Y, -(1f - this.CubeCut_Z)), _drawTranslation)};
+            return new List<Entity>() { new IntroGiantBlockEntity(this.Position, scene, new Vector3(1f - this.CubeCut_X, this.CubeCut_Y, -(1f - this.CubeCut_Z)), _drawTranslation)};
         }
 
         #endregion

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using QUARAREN;
 using Microsoft.Xna.Framework;
 using ProjectFluid.Util;
-using QUARAREN.BlockPhysics.BlockTypes;
 
 namespace ProjectFluid
 {

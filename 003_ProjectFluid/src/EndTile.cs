@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QUARAREN;
-using QUARAREN.BlockPhysics.BlockTypes;
 
 namespace ProjectFluid
 {

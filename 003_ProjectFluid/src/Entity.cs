@@ -8,7 +8,7 @@ using QUARAREN;
 using ProjectFluid.Util;
 
 using Jitter.LinearMath;
-using ProjectFluid.TimeMachine;
+using static ProjectFluid.TimeMachine;
 
 namespace ProjectFluid
 {

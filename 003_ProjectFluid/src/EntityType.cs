@@ -1,8 +1,9 @@
 namespace ProjectFluid
 {
 	/// <summary>
-	/// Bit flags stored in a ulong. Each member is a single bit so types can be combined and
-	/// masked, and a new member needs an unused power of two. 2048 is unused.
+	/// Bit flags stored in a ulong. Each type is a single bit so types can be combined and
+	/// masked, and a new type needs an unused power of two. The members after AchievementTrigger
+	/// are other names and masks made of these bits.
 	/// </summary>
 	public enum EntityType : ulong
 	{
@@ -42,6 +43,36 @@ namespace ProjectFluid
 		/// Bit 32 needs the 64-bit underlying type.
 		/// </summary>
 		AchievementTrigger = 4294967296,
+		/// <summary>
+		/// Full-size lava; mini lava clears it.
+		/// </summary>
+		Collidable = 2048,
+
+		Player = PlayerEntity,
+		NPC = MagicFluidEntity,
+		SolidBlock = SolidBlockEntity,
+		ConductiveBlock = Conductive,
+		ConductiveEntity = Conductive,
+		ConnectionEnd = Conductive,
+		WeightSensor = WeightTrigger,
+		LightningFluidEntity = MagicFluidEntity,
+		Fluid = AcidFluidEntity | LavaFluidEntity,
+		AnyFluid = Fluid,
+		FluidEntityMini = Fluid,
+		FluidEntityNonMini = Fluid,
+		FluidEntity_DynamicMass = Fluid,
+		Balls = Fluid,
+		PhysBalls = Fluid,
+		Blocks = FreeBlockEntity | MagicBuildBlock,
+		PhysBlocks = Blocks,
+		/// <summary>
+		/// Base flags of an acid blob; mini acid clears ConductiveEntity.
+		/// </summary>
+		FluidResusables = ConductiveEntity,
+		/// <summary>
+		/// What acid reacts with nearby: other acid, fire and burning grass.
+		/// </summary>
+		WaterResiduables = AcidFluidEntity | FireEntity | Grass,
 		/// <summary>
 		/// All bits set, so it matches every type.
 		/// </summary>

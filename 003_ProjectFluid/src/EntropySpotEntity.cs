@@ -6,11 +6,6 @@ using Jitter.Collision;
 using Jitter.Collision.Shapes;
 using Jitter.Dynamics;
 using QUARAREN;
-using QUARAREN.Serialization;
-using QUARAREN.Entities;
-using ProjectFluid.Util.DebugDrawer;
-using ProjectFluid.Entities;
-using ProjectFluid.GameOptions;
 using ProjectFluid.Util;
 
 namespace ProjectFluid

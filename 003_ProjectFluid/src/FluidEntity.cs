@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QUARARENCore.EditorSupport.Nodes;
-using QUARARENCore.EditorSupport.Serialization.States.Entity;
 
 using Jitter;
 using Jitter.Collision.Shapes;

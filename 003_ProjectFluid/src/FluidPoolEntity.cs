@@ -85,7 +85,7 @@ namespace ProjectFluid
                 FLUIDPOOL_SNAPIN_RANGE * _Scale,
                 1f * _ForceMultiplier,
                 EntType,
-                damp: _DampingFactor
+                _Damping: _DampingFactor
                 ));
 
             fakeDepthList = new List<FluidEntity>(8);

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using QUARAREN;
-using QUARAREN.Graphics.Shadows;
-using QUARAREN.Util;
 using Jitter;
 using Jitter.Collision.Shapes;
 using Jitter.Dynamics;
@@ -11,8 +9,6 @@ using Jitter.LinearMath;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectFluid.BasicEntities;
-using ProjectFluid.Joints;
 using MathHelper = System.Math;
 using System.Diagnostics;
 using ProjectFluid.Statistics;
@@ -20,13 +16,9 @@ using ProjectFluid.Sounds;
 using QUARAREN.IO;
 using System.Threading;
 using ProjectFluid.Util;
-using ProjectFluid.Graphics.Effects;
-using ProjectFluid.Input;
 using Microsoft.Xna.Framework.Input;
 using Jitter.Collision;
-using QUARAREN.Graphics;
 using ProjectFluid.Particles;
-using ProjectFluid.Editor;
 
 namespace ProjectFluid {
 	public class FluidScene : SceneOctree {
@@ -1552,7 +1544,7 @@ namespace ProjectFluid {
 
 			GC.Collect();
 			SceneRunningTime = 0;
-			GameManager.MusicManager.ShuffleSongQueue(musicList);
+			GameManager.MusicManager.PlayMusicFromInstruction(musicList);
 			StartPhysicsThread();
 			GameManager.Logger.LogInformation("New scene started", (int) LogOptions.IgnoreOnDisplayRestrictions);
 

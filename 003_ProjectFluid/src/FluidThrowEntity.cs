@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectFluid.Drawing;
-using ProjectFluid.GUI;
-using ProjectFluid.Physics.EntityShapes;
 using ProjectFluid.Sounds;
-using ProjectFluid.Stuff;
-using ProjectFluid.Stuff.Content;
 
 namespace ProjectFluid
 {

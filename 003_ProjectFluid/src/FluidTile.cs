@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using QUARAREN;
-using QUARAREN.Level;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

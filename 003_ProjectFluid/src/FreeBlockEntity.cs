@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using QUARAREN;
 using System.Diagnostics;
-using ProjectFluid.Shader;
 using Jitter.Dynamics;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 using ProjectFluid.Sounds;
@@ -15,7 +14,6 @@ using Jitter.Collision.Shapes;
 using Jitter.LinearMath;
 using ProjectFluid.Util;
 using Microsoft.Xna.Framework.Content;
-using GBFreloaded;
 
 
 

@@ -34,6 +34,26 @@ namespace ProjectFluid
             LevelCreators.Add(37, Level37_TITLE.Create);
             LevelCreators.Add(32, Level32_MENU.Create);
             LevelCreators.Add(35, Level34_CREDITS.Create);
+            LevelCreators.Add(24, Level24_MEDIUM1.Create);
+            LevelCreators.Add(28, Level28_INTRO.Create);
+            LevelCreators.Add(38, Level38_MEDIUM2.Create);
+            LevelCreators.Add(39, Level39_TUTORIAL3.Create);
+            LevelCreators.Add(73, Level73_TUTORIAL2.Create);
+            LevelCreators.Add(75, Level75_TUTORIAL4.Create);
+            LevelCreators.Add(76, Level76_MEDIUM2.Create);
+            LevelCreators.Add(77, Level77_MEDIUM4.Create);
+            LevelCreators.Add(80, Level80_MEDIUM3.Create);
+            LevelCreators.Add(81, Level81_TILT2.Create);
+            LevelCreators.Add(83, Level83_TILT4.Create);
+            LevelCreators.Add(84, Level84_TILT5.Create);
+            LevelCreators.Add(92, Level92_MEDIUM4.Create);
+            LevelCreators.Add(93, Level93_MEDIUM3.Create);
+            LevelCreators.Add(94, Level94_MEDIUM2.Create);
+            LevelCreators.Add(95, Level95_MEDIUM3.Create);
+            LevelCreators.Add(96, Level96_MEDIUM4.Create);
+            LevelCreators.Add(133, Level133_MEDIUM2.Create);
+            LevelCreators.Add(148, Level148_MEDIUM2.Create);
+            LevelCreators.Add(177, Level177_MEDIUM3.Create);
 
         }
 

@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using System.Diagnostics;
 using System.IO;
-using Microsoft.Xna;
 using ProjectFluid.Statistics;
 using EdgeAAMode = ProjectFluid.Renderer.EdgeAAMode;
 #endregion
@@ -67,7 +66,22 @@ namespace ProjectFluid
         {
             if(Scene!=null && !Scene.IsSpecialLevel && Scene.LevelStatsMgr!=null)
             {
+                Scene.OnLevelFinished();
+                Scene.LevelStatsMgr.RecordingStatistics.CompletionNumber++;
                 LastSceneStats = LevelPlayStatistics.Clone(Scene.LevelStatsMgr.RecordingStatistics);
+
+                // an earlier completion is merged with this run, a first completion is taken as it is
+                LevelPlayStatistics best;
+                if (LevelPackMgr.LevelBestStats.TryGetValue(Scene.Index, out best) && best.AchievedCompletedLevel)
+                    best = LevelPlayStatistics.MergeBest(best, LastSceneStats);
+                else
+                    best = LevelPlayStatistics.Clone(LastSceneStats);
+                LevelPackMgr.UpdateLevelBestStats(best);
+                using (var stream = FileStreamProvider.GetLevelStatsSaveStream(Scene.Index))
+                {
+                    best.SaveToStream(stream);
+                }
+                GameStatsMgr.OnLevelFinished(Scene.Index);
             }
         }
 
@@ -196,6 +210,8 @@ namespace ProjectFluid
 
         public static GameState CurrentGameState = GameState.INGAME;
         public static bool IntroOutroSplashActive = false;
+        /// <summary> Hidden paintings found, by Achievements.GetInvTriggerAchID </summary>
+        public static bool[] UnlockedAchievments = new bool[12];
 
         // Warp factor: 1==normal, !=1 to warp game time
         static float pe = 1f;

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using QUARAREN;
-using Rectangle = QUARAREN.Rectangle;
 using System.Collections.Generic;
 using ProjectFluid.Util;
 

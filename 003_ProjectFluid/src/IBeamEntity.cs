@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ProjectFluid.Graphics;
 using System.Diagnostics;
 using Microsoft.Xna.Framework.GamerServices;
 using Jitter.Dynamics;

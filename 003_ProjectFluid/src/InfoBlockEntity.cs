@@ -13,7 +13,6 @@ using Jitter.Dynamics;
 using Jitter.Collision.Shapes;
 using System.Diagnostics;
 using Jitter.Collision;
-using Jitter.Collision.Shapes.CompoundShapeHelper;
 
 namespace ProjectFluid
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QUARAREN;
 using System.Linq;
 
-using QUARARENCore;
 
 namespace ProjectFluid
 {

@@ -181,7 +181,7 @@ namespace ProjectFluid
                 ResetCache();
                 int oldSize = CacheSize;
                 CacheSize = GetNewSize(CacheSize, CacheGrowSize);
-                Logger.LogInformation("Instancer.Add: need to grow cache from " + oldSize + " to " + CacheSize, LogTraceVerbosity.MEDIUM);
+                Logger.LogInformation("Instancer.Add: need to grow cache from " + oldSize + " to " + CacheSize, (int)LogTraceVerbosity.MEDIUM);
                 CacheGrowSize = 0; //Reset grow size delta tracking for this polling endpoint
                 InitCache();
                 DirtyStart = 0;

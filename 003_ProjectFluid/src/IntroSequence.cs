@@ -57,9 +57,9 @@ namespace ProjectFluid
         readonly Level28_INTRO level;
         readonly FluidScene scene;
         IntroSequenceState state;
-        MagicFluidEntity magic;
-		MagicFluidEntity magic2;
-		MagicFluidEntity magic3;
+        PlayerMagicEntity magic;
+		PlayerMagicEntity magic2;
+		PlayerMagicEntity magic3;
 		
 		bool cameraFixed;
 		
@@ -403,17 +403,17 @@ namespace ProjectFluid
 					// Each creature is looked up only if not already held, so re-entering the
 					// splash does not look it up again; all start hidden until their own state
 					// shows them.
-					if(magic == null && scene.EntityByID.TryGetValue(MagicFluidEntity.MAGIC_ENTITY_ID, out tempFindMag)){
-						magic = tempFindMag as MagicFluidEntity;
+					if(magic == null && scene.TryGetFirstEntityWithId(PlayerMagicEntity.MAGIC_ENTITY_ID, out tempFindMag)){
+						magic = tempFindMag as PlayerMagicEntity;
 						magic.Show(false);
 					}
 					
-					if(magic2 == null && scene.EntityByID.TryGetValue(MagicFluidEntity.NameMagic(4), out tempFindMag)){
-						magic2 = tempFindMag as MagicFluidEntity;
+					if(magic2 == null && scene.TryGetFirstEntityWithId(PlayerMagicEntity.NameMagic(4), out tempFindMag)){
+						magic2 = tempFindMag as PlayerMagicEntity;
 						magic2.Show(false);
 					}
-					if(magic3 == null && scene.EntityByID.TryGetValue(MagicFluidEntity.NameMagic(3), out tempFindMag)){
-						magic3 = tempFindMag as MagicFluidEntity;
+					if(magic3 == null && scene.TryGetFirstEntityWithId(PlayerMagicEntity.NameMagic(3), out tempFindMag)){
+						magic3 = tempFindMag as PlayerMagicEntity;
 						magic3.Show(false);
 					} 			
                     break;
@@ -421,12 +421,12 @@ namespace ProjectFluid
 				case IntroSequenceState.RED_MAGIC:
 					if (magic2 != null) {
 						magic2.Show(true);
-						magic2.SlowMove();
+						magic2.RequestMoveToNext();
 					}
 					
 					if (magic3 != null) {
 						magic3.Show(true);
-						magic3.SlowMove();
+						magic3.RequestMoveToNext();
 					}
 					break;
 					
@@ -434,19 +434,19 @@ namespace ProjectFluid
 					if(magic != null) 
 					{
 						magic.Show(true);
-						magic.SlowMove();
+						magic.RequestMoveToNext();
 					}
 					break;
 					
 				case IntroSequenceState.MAGIC_HANGOUT_1:
 					if(magic != null) 
 					{
-						magic.SlowMove();
+						magic.RequestMoveToNext();
 					}
 					break;
 					
 				case IntroSequenceState.MAGIC_HANGOUT_2:
-					if(magic != null) magic.SlowMove();
+					if(magic != null) magic.RequestMoveToNext();
 					
 					break;
 					
@@ -479,7 +479,7 @@ namespace ProjectFluid
 					break;
 					
 				case IntroSequenceState.PLAYER_RELEASED:
-					magic.SlowMove();
+					magic.RequestMoveToNext();
 					// Pausing was blocked from the splash onward and becomes possible again only
 					// once the player is released.
 					GameManager.NoPausePossible = false;
@@ -493,14 +493,14 @@ namespace ProjectFluid
 		{
 			// RespondToInput doubles as an already-freed marker; it is set to true at the end of
 			// this method.
-			if(GameManager.GameSettings.RespondToInput) return;
+			if(GameManager.GameSettingsTbl.RespondToInput) return;
 			
 			pl.enable_movements = true;
 			// compensate for the Z-shift
 			pl.SetPosition(new Vector3(3.0f, 23.8179f, 23.24066f));
-			pl.body.AffectedByGravity = true;
-			pl.body.TargetVelocity = new Vector3(1,0,0);
-			GameManager.GameSettings.RespondToInput = true;
+			pl.PlayerBody.AffectedByGravity = true;
+			pl.PlayerBody.TargetVelocity = new Vector3(1,0,0);
+			GameManager.GameSettingsTbl.RespondToInput = true;
 
 			GameManager.TimepadEnabled = true;
 			// Clearing cameraFixed stops Update from calling UpdateCamera, handing position and
@@ -511,7 +511,7 @@ namespace ProjectFluid
 		// do not allow digging and camera-looking
 		private void SetFixedCamera() 
 		{				
-			GameManager.GameSettings.RespondToInput = false;			
+			GameManager.GameSettingsTbl.RespondToInput = false;			
 			cameraFixed = true;
 		}
 		
@@ -528,7 +528,7 @@ namespace ProjectFluid
 		{
 			// Runs every frame while the camera is fixed, pinning the player in place with gravity
 			// off so physics cannot move it.
-			pl.body.AffectedByGravity = false;
+			pl.PlayerBody.AffectedByGravity = false;
 			
 			// Z shifted figure
 			pl.SetPosition(new Vector3(2.5f, 25.8179f, 23.34066f));
@@ -546,7 +546,7 @@ namespace ProjectFluid
 				Vector2 rotation = GameManager.InputManager.PlayerRotate;
 				if(Math.Abs(rotation.X) > 0.01f || Math.Abs(rotation.Y) > 0.01f) had_rotation = true;
 				
-				if(GameManager.GameSettings.YInverted) 
+				if(GameManager.GameSettingsTbl.YInverted) 
 					rotation.Y = -rotation.Y;
 
 				playerLookRotation += rotation * delta*  pl.rotSpeedFactor;

@@ -1,11 +1,8 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using OnTrigger = ProjectFluid.GameLogic.OnTrigger;
 
-using GarageGames.Torque.Core;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Sim;
 
-using JitterXnaConverter;
 
 
 namespace ProjectFluid
@@ -146,9 +143,9 @@ namespace ProjectFluid
 			if (show_overlay) ClearOverlays();
 		}
 
-		public override void OnEndPause()
+		public override void OnEndPause(IngameState ingameState)
 		{
-			base.OnEndPause();
+			base.OnEndPause(ingameState);
 			if (show_overlay) InitOverlays();
 		}
 

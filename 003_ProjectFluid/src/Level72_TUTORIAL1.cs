@@ -5,20 +5,9 @@ using Jitter.LinearMath;
 using Jitter.Collision;
 using Jitter;
 using Jitter.Dynamics.Constraints;
-using Jitter.Dynamics.Constraints.SwingTwist;
-using Jitter.Dynamics.Constraints.Prismatic;
-using Jitter.DataStructures;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using QUARAREN;
-using QUARAREN.Lighting;
-using QUARAREN.Collision;
-using QUARAREN.PostProcess;
-using QUARAREN.Geometry;
-using QUARAREN.ContentWrappers;
-using QUARAREN.Partitions;
-using QUARAREN.Effects;
-using ProjectFluid.Geometry;
 
 namespace ProjectFluid
 {

@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 
-using GarageGames.Torque.Core;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Sim;
 
-using JitterXnaConverter;
 
 namespace ProjectFluid
 {

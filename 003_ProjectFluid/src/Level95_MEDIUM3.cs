@@ -1,9 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using MagicFluid;
-using Buzz.BuzzCore;
-using Buzz.BuzzAPI;
 
 namespace ProjectFluid
 {

@@ -21,9 +21,17 @@ namespace ProjectFluid
             Triggers = new GameLogic.OnTrigger[0];
         }
 
-        protected void SetTriggers(GameLogic.OnTrigger[] t)
+        protected void SetTriggers(params GameLogic.OnTrigger[] t)
         {
             Triggers = t;
+        }
+
+        public virtual string Name { get { return GameManager.Scene.Name; } }
+
+        /// <summary> Index of the level that follows; -1 when the level names none </summary>
+        public virtual int NextLevelIndex()
+        {
+            return -1;
         }
 
         public void SetGameStateManager(GameStateManager state)

@@ -151,7 +151,7 @@ namespace ProjectFluid
 					this.LevelBestStats.Add(levelIndex, stats);
 				}
 				else
-					this.LevelBestStats.Add(levelIndex, new LevelPlayStatistics(levelIndex));
+					this.LevelBestStats.Add(levelIndex, new LevelPlayStatistics(levelIndex, 0));
 			}
 		}
 

@@ -4,15 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using FluidScene = ProjectFluid.Levels.FluidScene;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using ProjectFluid.Entities;
-using ProjectFluid.Events;
-using ProjectFluid.Gameplay;
-using ProjectFluid.Rendering;
 using ProjectFluid.Sounds;
 using ProjectFluid.Statistics;
 
@@ -173,7 +168,7 @@ namespace ProjectFluid
 
             if (state == IngameState.LEVEL_BEGIN && nextLevel == 0x10000)
             {
-                GameManager.MusicManager.StartSong("credits", false);
+                GameManager.MusicManager.PlayMusic("credits");
                 GameStateManager.NextState(GameState.CREDITS);
                 return;
             }
@@ -288,6 +283,7 @@ namespace ProjectFluid
                     break;
 
                 case IngameState.LEVEL_END:
+                    GameManager.OnLevelFinished();
                     // The fade-out lasts 5s when heading to the credits and 0.4s otherwise. Update
                     // and Draw divide by the same pair, so all three places must stay in step.
                     if (nextLevel == 0x10000)
@@ -820,9 +816,9 @@ namespace ProjectFluid
                 soundToPlay[0] = SoundManager.GeneralSound.Score_1;
                 soundToPlay[1] = starsToDraw[1] == starFull
                     ? SoundManager.GeneralSound.Score_2
-                    : SoundManager.GeneralSound.Score_2_Basic;
+                    : SoundManager.GeneralSound.Score_Failure;
                 soundToPlay[2] = (starsToDraw[1] == starFull && starsToDraw[2] != starFull)
-                    ? SoundManager.GeneralSound.Score_2_Basic
+                    ? SoundManager.GeneralSound.Score_Failure
                     : SoundManager.GeneralSound.Score_3;
 
                 // Without a second star, the third star's sound is marked as played in advance, so

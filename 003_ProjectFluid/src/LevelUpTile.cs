@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using QUARAREN;
 using Microsoft.Xna.Framework;
-using ProjectFluid.FluidPhysics;
-using QUARAREN.BlockPhysics.BlockTypes;
 
 namespace ProjectFluid
 {

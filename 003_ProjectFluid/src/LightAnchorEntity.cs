@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using DirectComponents;
 
 namespace ProjectFluid {
 public class LightAnchorEntity: OrientedEntity {

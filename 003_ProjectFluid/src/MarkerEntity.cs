@@ -1,10 +1,7 @@
 using System;
 
 using QUARAREN;
-using QUARAREN.Components;
-using QUARAREN.Entities;
-using QUARAREN.Storage;
-using QUARAREN.Xact;
+using ProjectFluid.Util;
 
 using Jitter;
 using Jitter.Collision;
@@ -16,7 +13,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 namespace ProjectFluid
 {
@@ -139,7 +135,7 @@ namespace ProjectFluid
         }
 
         public MarkerEntity(Vector3 _pos, FluidScene scene, string id, int markerIndex, bool isMagicMarker, int textureIndex)
-            : base(_pos, scene, GameManager.EffectManager.Get("Marker"), modelScale: 1, drawTranslation: null, ironCloudIndex: -1, patrolCloudIndex: -1)
+            : base(_pos, scene, GameManager.EffectManager.Get("Marker"), 1, null, -1, -1)
         {
             this.boundingBox = new BoundingBox(_pos, _pos + new Vector3(1, 1, 1) * GameConstants.BlockSize);
             this.MarkerIndex = markerIndex;

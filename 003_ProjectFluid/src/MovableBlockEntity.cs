@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using ProjectFluid.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectFluid.Entities;
 using ProjectFluid.Util;
 using Jitter.Collision.Shapes;
 using Microsoft.Xna.Framework.Input;
-using ProjectFluid.Input;
 
 namespace ProjectFluid
 {

@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using ProjectFluid.Sounds;
-using QUARARENCore.Debug;
 
 using ProjectFluid.Util;
 
@@ -195,7 +194,7 @@ namespace ProjectFluid
             }
             else if( !Triggered && soundEmitter.IsStarted )
             {
-                soundEmitter.Stop();
+                soundEmitter.Stop(false);
             }
 
             base.UpdateVisualization( deltaSecs );

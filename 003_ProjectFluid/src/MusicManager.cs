@@ -5,9 +5,7 @@ using System.Linq;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectFluid.Sound;
 using ProjectFluid;
-using QUARAREN.Debug;
 
 namespace ProjectFluid
 {
@@ -194,10 +192,10 @@ namespace ProjectFluid
                 // An empty name without '|' is ignored, which leaves the current music playing.
                 if (songNameOrInstruction.Length > 0)
                 {
-                    // Builds "volume|0 or 1|name"; "R" keeps the float exact when it is parsed
-                    // back. The loop flag here is "1", but only "l" turns looping on.
+                    // Builds "volume|l or n|name"; "R" keeps the float exact when it is parsed
+                    // back.
                     string volStr = volume.ToString("R");
-                    string loopStr = loopSong ? "1" : "0";
+                    string loopStr = loopSong ? "l" : "n";
                     string instruction = volStr + "|" + loopStr + "|" + songNameOrInstruction;
                     PlayMusicFromInstruction(instruction);
                 }

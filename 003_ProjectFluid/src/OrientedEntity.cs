@@ -86,7 +86,7 @@ namespace ProjectFluid
         public override Vector3 Up { get { return Orientation.Up; } }
 
 
-        public OrientedEntity(Vector3 pos, FluidScene scene, Microsoft.Xna.Framework.Graphics.Effect e,
+        public OrientedEntity(Vector3 pos, FluidScene scene, Microsoft.Xna.Framework.Graphics.Effect e = null,
             float scale = 1, Matrix? orientation = null, int _OcclusionBodyRef = -1, short blockID = -1, string id = null)
             : base(scene, pos, _OcclusionBodyRef, id)
         {

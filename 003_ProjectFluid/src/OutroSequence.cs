@@ -7,9 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using JitterPhysics;
-using GRYPhysics;
-using QUARARENCore;
 
 namespace ProjectFluid
 {
@@ -85,12 +82,12 @@ namespace ProjectFluid
             GameManager.SystemSettings.GodMode = true;
 
             Entity ent = null;
-            if (magic == null && scene.EntityByID.TryGetValue(MagicFluidEntity.MAGIC_ENTITY_ID, out ent)) {
+            if (magic == null && scene.TryGetFirstEntityWithId(MagicFluidEntity.MAGIC_ENTITY_ID, out ent)) {
                 magic = ent as MagicFluidEntity;
             }
             // The main magic entity is parked at hangout (13, 0) only if it was found; a missing
             // hangout leaves it where it is.
-            if (magic != null && scene.EntityByID.TryGetValue(MagicHangoutEntity.GetEntityID(13, 0), out ent)) {
+            if (magic != null && (ent = MagicHangoutEntity.GetNextHangout(13, 0, MagicHangoutEntity.HangoutFindMode.Exact, scene)) != null) {
                 MagicHangoutEntity hangout = ent as MagicHangoutEntity;
                 if (hangout != null) {
                     magic.MoveTo(hangout, false);
@@ -238,7 +235,7 @@ namespace ProjectFluid
                         // the cake texture; a missing "thecake" entry is swallowed by the catch.
                         if (stateTime > OutroSequence.SHAKE_CAM_RESHAKE_TTL) {
                             try {
-                                GraffitiEntity cakeEnt = GameManager.Scene.EntityByID["thecake"] as GraffitiEntity;
+                                GraffitiEntity cakeEnt = GameManager.Scene.GetFirstEntityWithId("thecake") as GraffitiEntity;
                                 if (cakeEnt != null) {
                                     cakeEnt.SetTextureIndex(7);
                                 }
@@ -332,7 +329,7 @@ namespace ProjectFluid
                     this.positionFixed = true;
                     
                     GameManager.NoPausePossible = true;
-                    GameManager.GameSettings.RespondToInput = false;
+                    GameManager.GameSettingsTbl.RespondToInput = false;
                     // magic is used unchecked here, so entering FIRST_THUNDERBOLTS requires the
                     // main magic entity to exist.
                     magic.ThunderboltToPlayer(true);
@@ -343,19 +340,19 @@ namespace ProjectFluid
                     Entity ent = null;
                     // Companions 19 to 22 are looked up once and hidden until THIRD_BREAK shows
                     // them.
-                    if (magic2 == null && scene.EntityByID.TryGetValue(MagicFluidEntity.NameMagic(19), out ent)) {
+                    if (magic2 == null && scene.TryGetFirstEntityWithId(MagicFluidEntity.NameMagic(19), out ent)) {
                         magic2 = ent as MagicFluidEntity;
                         magic2.Show(false);
                     }
-                    if (magic3 == null && scene.EntityByID.TryGetValue(MagicFluidEntity.NameMagic(20), out ent)) {
+                    if (magic3 == null && scene.TryGetFirstEntityWithId(MagicFluidEntity.NameMagic(20), out ent)) {
                         magic3 = ent as MagicFluidEntity;
                         magic3.Show(false);
                     }
-                    if (magic4 == null && scene.EntityByID.TryGetValue(MagicFluidEntity.NameMagic(21), out ent)) {
+                    if (magic4 == null && scene.TryGetFirstEntityWithId(MagicFluidEntity.NameMagic(21), out ent)) {
                         magic4 = ent as MagicFluidEntity;
                         magic4.Show(false);
                     }
-                    if (magic5 == null && scene.EntityByID.TryGetValue(MagicFluidEntity.NameMagic(22), out ent)) {
+                    if (magic5 == null && scene.TryGetFirstEntityWithId(MagicFluidEntity.NameMagic(22), out ent)) {
                         magic5 = ent as MagicFluidEntity;
                         magic5.Show(false);
                     }
@@ -433,7 +430,7 @@ namespace ProjectFluid
 
         private void UpdateCamera(float delta) {
             // control the camera.
-            pl.body.AffectedByGravity = false;
+            pl.PlayerBody.AffectedByGravity = false;
             if (positionFixed) {
                 pl.SetPosition(new Vector3(29.55683f, 44.00648f, 7.299312f)); 
             }
@@ -458,7 +455,7 @@ namespace ProjectFluid
             pl.lookDir = Vector3.TransformNormal(toDir, cameraRotMat);
             pl.lookDir_Up = Vector3.TransformNormal(toUp, cameraRotMat);
 
-            PlayerCamera cam = GameManager.GetPlayerCam();
+            Camera_PlayerView cam = GameManager.GetPlayerCam();
             cam.SetPlayerView(pl.EyePosition + eyeOffset, pl.EyePosition + pl.LookDir + eyeOffset, pl.lookDir_Up);
         }
     }

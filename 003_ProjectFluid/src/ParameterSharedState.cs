@@ -1,11 +1,6 @@
-using QUARAREN.Networking;
 using Microsoft.Xna.Framework;
 using QUARAREN;
-using QUARAREN.Networking.Lockstep;
-using QUARARENClient.Datapool;
-using QUARARENClient.Utilities;
 using Microsoft.Xna.Framework.Graphics;
-using QUARARENClient.Utilities.Comm;
 
 namespace ProjectFluid
 {

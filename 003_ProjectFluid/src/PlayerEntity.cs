@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using QUARARENGame.Util;
 using ProjectFluid.Util;
-using QUARARENGame.Assets;
 using ProjectFluid;
 using ProjectFluid.Sounds;
 using Microsoft.Xna.Framework.Input;
-using QUARARENCore.Logging;
 using Jitter.Dynamics;
 using Jitter.LinearMath;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using QUARAREN.Graphics.Lights;
 using System.Diagnostics;
 
 using ProjectFluid.Sounds;
@@ -1545,7 +1544,7 @@ namespace ProjectFluid
                 if (buildBlockID != -1
                     && (this.targetBlockEntity == null || this.targetBlockEntity.UniqueID != buildBlockID))
                 {
-                    this.targetBlockEntity = this.scene.GetEntityByUniqueID((int)buildBlockID);
+                    this.targetBlockEntity = this.scene.GetEntityByUniqueID(buildBlockID);
                 }
                 else if (buildBlockID == -1 && this.targetBlockEntity != null)
                 {

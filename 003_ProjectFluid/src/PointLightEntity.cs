@@ -217,7 +217,7 @@ namespace ProjectFluid
             }
         }
 
-        public override void Draw(float deltaSec, DrawStage stage, List<Entity> ents,int whoami)
+        public override void Draw(float deltaSec, int stage, List<Entity> ents, int whoami)
         {
             var Renderer = GameManager.Renderer.Lighting;
             float Scale = UnaffectedByLightScale ? 1.0f : Renderer.GlobalLightScale;

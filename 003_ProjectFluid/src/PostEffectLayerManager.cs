@@ -154,8 +154,8 @@ namespace ProjectFluid
 
         public PostEffectLayerManager()
         {
-            // __SENTINEL__ must stay last in EffectLayer so its value counts the layers.
-            values = new float[(int)EffectLayer.__SENTINEL__];
+            // _Max must stay last in EffectLayer so its value counts the layers.
+            values = new float[(int)EffectLayer._Max];
             layers = new List<ITimedPostEffectLayer>[values.Length];
             for (int i = 0, e = values.Length; i < e; ++i)
             {
@@ -175,9 +175,9 @@ namespace ProjectFluid
                 values[i] = 0;
             }
 
-            // Visibility starts at full while every other layer starts at zero; TimeWarp at zero
-            // is clamped to 0.05 in Update.
-            values[(int)EffectLayer.Visibility] = 1.0f;
+            // TimeWarp combines multiplicatively, so it starts at 1 while every other layer
+            // starts at zero.
+            values[(int)EffectLayer.TimeWarp] = 1.0f;
         }
 
 

@@ -7,7 +7,6 @@ using Jitter.Collision.Shapes;
 using Jitter.Collision;
 using Jitter.Dynamics;
 using ProjectFluid.Util;
-using GBFreloaded;
 
 
 namespace ProjectFluid

@@ -78,6 +78,21 @@ namespace ProjectFluid
 
 		public const int NUM_RENDER_STAGES = 15;
 
+		// Stage names used by the conductive, transparent and pool blocks
+		public const int RENDER_STAGE_DEFERRED = RS_ZPRE_NEWAGE;
+		public const int RENDER_STAGE_CONDUCTIVE_BLOCKS = RS_NORMAL;
+		public const int RENDER_STAGE_CHARGED_CONDUCTIVE_BLOCKS = RS_EMISSIVE;
+
+		[Flags]
+		public enum dbug_RenderStages
+		{
+			Border = RS_NORMAL,
+			ZPre = RS_ZPRE_NEWAGE,
+			Transparent = RS_ALPHA_BLEND,
+			Refract = RS_REFRACT,
+			Reflection = RS_REFRACT_POST
+		}
+
 		public enum ZClearStrategy
 		{
 			ClearPassManualZ,

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ProjectFluid.Render;
 using Microsoft.Xna.Framework;
 
 #pragma warning disable 1591

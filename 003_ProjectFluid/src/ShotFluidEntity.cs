@@ -139,7 +139,7 @@ namespace ProjectFluid
 
             var particles = new List<Entity>();
             particles.Add(this);
-            gravySpot = new GravySpot(Center, ShotScale, GameConstants.GRAVYSHOT_GRAVITY_FORCE*1.5f, Entity.EntityType.All, particles);
+            gravySpot = new GravySpot(Center, ShotScale, GameConstants.GRAVYSHOT_GRAVITY_FORCE*1.5f, EntityType.All, particles);
             sound_Fly = GameManager.SoundManager.CreateGeneralSound(SoundManager.GeneralSound.GravyFly, Position, Forward, Up, false);
             sound_Anch = GameManager.SoundManager.CreateGeneralSound(SoundManager.GeneralSound.GravyAnchored, Position, Forward, Up, false);
         }
@@ -1232,7 +1232,7 @@ namespace ProjectFluid
             public readonly Vector3 Position;
             public readonly float TTL, Scale;
 
-            public override Entity.EntityType EntType { get { return Entity.EntityType.ShotFluidEntity; } }
+            public override EntityType EntType { get { return EntityType.ShotFluidEntity; } }
             public ShotEntityStats(bool isActive, bool anchored, bool isInMoveMode, bool isOnNonAccepting, Vector3 position, float ttl, float scale) {
                 IsActive = isActive;
                 Anchored = anchored;

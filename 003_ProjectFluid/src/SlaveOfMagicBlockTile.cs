@@ -40,7 +40,7 @@ namespace ProjectFluid
 		{
 			return new List<Entity>
 			{
-				new SlaveOfMagicEntity(this.Position, scene, this.ID, TextureIndex, false)
+				new MagicBuildBlockEntity(this.Position, scene, this.ID, TextureIndex, 0, MagicBuildBlockEntity.MagicBuildBlockState.StaticSingle, -1, true)
 			};
 		}
     }

@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework;
 
 using System.Windows.Forms;
 using QUARAREN;
-using QUARARENCore.Debug;
 using QUARAREN.IO;
 
 using ProjectFluid.Util;

@@ -2,10 +2,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using QUARAREN;
-using QUARAREN.Collections;
-using QUARAREN.Compression;
-using QUARAREN.Platform;
-using QUARAREN.Platform.Storage;
 
 namespace ProjectFluid
 {

@@ -11,7 +11,6 @@ using Jitter.Dynamics;
 using Jitter.LinearMath;
 
 using ProjectFluid.Util;
-using ProjectFluid.Manager;
 
 using QUARAREN;
 
@@ -87,7 +86,7 @@ namespace ProjectFluid {
             this.Scale = _Scale;
             
             // ... light
-            this.light = new SpotLightEntity(pos + Vector3.TransformNormal(LIGHT_BASE, Orientation) * _Scale, scene, null, LIGHT_COLOR, LIGHT_INTENSITY, ShadingMode.Gouraud, 1f, Vector3.Zero, LIGHT_ATTENUATION, LIGHT_RANGE, new Vector2(((float)Math.PI) * 10f / 180f, ((float)Math.PI) * 60f / 180f), -Vector3.UnitY);
+            this.light = new SpotLightEntity(pos + Vector3.TransformNormal(LIGHT_BASE, Orientation) * _Scale, scene, null, LIGHT_COLOR, LIGHT_INTENSITY, ShadingMode.Gouraud, 1f, Vector3.Zero, LIGHT_ATTENUATION, LIGHT_RANGE, new Vector2(((float)Math.PI) * 10f / 180f, ((float)Math.PI) * 60f / 180f), -Vector3.UnitY, 0, false, 0);
             // The light is added to the scene here and also reported through GetChildrenEntities.
             scene.AddEntity(light);
             this.childEntities = new Entity[] { light };

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Management; 
 using Microsoft.Xna.Framework.Content;
-using QUARARENCore;
 
 namespace ProjectFluid
 {

@@ -343,5 +343,12 @@ namespace ProjectFluid
             Debug.Assert(false, "Invalid Tile-Code");
             return null;
         }
+        /// <summary>
+        /// Creates a Tile with the provided type information and quadrant attributes
+        /// </summary>
+        public static Tile Create(TileType type, uint x, uint y, uint z, QuadrantAttributes quadrantAttributes)
+        {
+            return Create(type, x, y, z);
+        }
     }
 }

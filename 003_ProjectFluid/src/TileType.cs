@@ -73,6 +73,7 @@ namespace ProjectFluid
 		InfoBlock = 70,
 		Centering = 71,
 		CustomIBeam = 72,
+		SlaveOfMagic = 73,
 		FluidThrow = 80,
 		FluidThrowWater = 81,
 		FluidThrowAcid = 82,

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using QUARAREN;
-using QUARAREN.BlockPhysics.BlockTypes;
 
 namespace ProjectFluid
 {

@@ -7,9 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectFluid.Components;
-using ProjectFluid.Render;
-using ProjectFluid.Render.Bloom;
 using Jitter.Collision.Shapes;
 using ProjectFluid.Sounds;
 
@@ -159,12 +156,12 @@ namespace ProjectFluid
 
             // The box spans one block in X and Z from the corner and reaches 0.2 block below it,
             // so Center lies inside the top face of the tile.
-            this.boundingBox = new BoundingBox(this._pos - new Vector3(0f, 0.2f, 0f) * (float)GameConstants.BlockSize * this._Scale,
-                                               this._pos + new Vector3(1f, 0f, 1f) * (float)GameConstants.BlockSize * this._Scale);
+            this.boundingBox = new BoundingBox(this._pos - new Vector3(0f, 0.2f, 0f) * (float)GameConstants.BlockSize * this.Scale,
+                                               this._pos + new Vector3(1f, 0f, 1f) * (float)GameConstants.BlockSize * this.Scale);
 
             this.bodyComp = new StaticBodyComp(this, Vector3.Zero, new BoxShape(JitterConvert.Convert(new Vector3(this.Scale, 0.175f * this.Scale, this.Scale))), GameConstants.MATERIAL_BLOCK_SURFACE);
 
-            this.scene.GravySpotMgr.AddSpot(new GravySpot(this.Center, FLUIDPOOL_SNAPIN_RANGE * this._Scale, 0.0f, this.EntType, null, DampingFactor));
+            this.scene.GravySpotMgr.AddSpot(new GravySpot(this.Center, FLUIDPOOL_SNAPIN_RANGE * this.Scale, 0.0f, this.EntType, null, DampingFactor));
 
             // TargetPos is the middle of the pad's top face, the point that weighed entities are
             // measured against.

@@ -7,7 +7,6 @@ using Jitter.Dynamics;
 using Jitter.Collision;
 using Jitter.LinearMath;
 using Jitter.Collision.Shapes;
-using DirectComponents;
 using ProjectFluid.Util;
 
 namespace ProjectFluid {
@@ -86,17 +85,21 @@ public class WeightTriggerEntity: TriggerEntity {
 		// The light sits at LIGHT_BASE rotated by the orientation and scaled, so it follows the
 		// plate however it is placed.
 		light = new SpotLightEntity(
-			position: pos + Vector3.TransformNormal(LIGHT_BASE, Orientation) * _Scale,
+			_Position: pos + Vector3.TransformNormal(LIGHT_BASE, Orientation) * _Scale,
 			scene: scene,
-			color: LIGHT_COLOR,
-			intensity: LIGHT_INTENSITY,
-			shadingMode: ShadingMode.Gouraud,
-			range: LIGHT_RANGE,
-			inFront: Vector3.Zero,
-			attenuation: LIGHT_ATTENUATION,
-			lightShaftIntensity: 1,
-			lightShaftAngles: new Vector2((float)Math.PI/3f, (float)Math.PI*2f/3f),
-			lightShaftTangent: Vector3.UnitY
+			ID: null,
+			_Color: LIGHT_COLOR,
+			_Intensity: LIGHT_INTENSITY,
+			_ShadingMode: ShadingMode.Gouraud,
+			_SpecularIntensity: 1,
+			_Range: LIGHT_RANGE,
+			_LocalPos: Vector3.Zero,
+			_Attenuation: LIGHT_ATTENUATION,
+			_ShaftIntensity: 1,
+			_Angles: new Vector2((float)Math.PI/3f, (float)Math.PI*2f/3f),
+			_Direction: Vector3.UnitY,
+			_ShadowLevel: 0,
+			_DrawLightShafts: false
 		);
 		// The light is added to the scene here and also returned as a child entity, so the scene
 		// owns it alongside this trigger.

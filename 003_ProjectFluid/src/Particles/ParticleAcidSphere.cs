@@ -2,9 +2,6 @@ using Jitter;
 using Jitter.LinearMath;
 using Jitter.Collision;
 using QUARAREN;
-using QUARAREN.Display.Graphics;
-using QUARAREN.Graphics;
-using QUARAREN.Geometry;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

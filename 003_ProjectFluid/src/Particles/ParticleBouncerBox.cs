@@ -1,9 +1,7 @@
 #region using
 
-using QUARARENCore.Particles;
 using Jitter.LinearMath;
 using Microsoft.Xna.Framework;
-using QUARARENCore;
 using Microsoft.Xna.Framework.Graphics;
 
 #endregion

@@ -2,9 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using QUARAREN;
-using QUARAREN.Util;
 using ProjectFluid.Util;
-using ProjectFluid.Effects;
 
 namespace ProjectFluid.Particles
 {

@@ -1,5 +1,4 @@
 namespace ProjectFluid.Particles {
-    using FluidEvolution.Components;
     using Microsoft.Xna.Framework;
 
     /// <summary>

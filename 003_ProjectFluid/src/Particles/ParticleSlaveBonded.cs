@@ -2,9 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using GarageGames.Torque.Core;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Sim;
 
 namespace ProjectFluid.Particles
 {
@@ -63,6 +60,11 @@ namespace ProjectFluid.Particles
 			this.parent = parent;
 			emitter = new ParticleSphere(defaultDescription, 0.2f, 0f, "Particle");
 		}
+
+        public override void DisposeEmitters()
+        {
+            emitter.Dispose();
+        }
 
         public override void Update(float deltaSecs)
         {

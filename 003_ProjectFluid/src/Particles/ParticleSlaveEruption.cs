@@ -2,9 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using GarageGames.Torque.Core;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Sim;
 
 namespace ProjectFluid.Particles
 {
@@ -56,6 +53,11 @@ namespace ProjectFluid.Particles
             this.color = color;
             this.parent = parent;
             emitter = new ParticleBoxToBox(defaultDescription, -new Vector3(GameConstants.HalfBlockSize), new Vector3(GameConstants.HalfBlockSize), -new Vector3(GameConstants.BlockSize * 1.4f), new Vector3(GameConstants.BlockSize * 1.4f));
+        }
+
+        public override void DisposeEmitters()
+        {
+            emitter.Dispose();
         }
 
         public override void Update(float deltaSecs)

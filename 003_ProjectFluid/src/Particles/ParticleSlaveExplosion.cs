@@ -64,6 +64,11 @@ namespace ProjectFluid.Particles
 			this.parent = parent;
             emitter = new ParticleBox(defaultDescription, "Particle_Smooth");
         }
+        public override void DisposeEmitters()
+        {
+            emitter.Dispose();
+        }
+
         public override void Update(float deltaSecs)
         {
             // Emission rate drops to zero while fading out, so existing particles finish but no

@@ -2,9 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using GarageGames.Torque.Core;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Sim;
 
 namespace ProjectFluid.Particles
 {
@@ -57,6 +54,11 @@ namespace ProjectFluid.Particles
 			this.parent = parent;
             emitter = new ParticleBoxToBox(defaultDescription, -new Vector3(GameConstants.HalfBlockSize * 1.25f), new Vector3(GameConstants.HalfBlockSize * 1.25f), -new Vector3(0f), new Vector3(0f));
 		}
+
+        public override void DisposeEmitters()
+        {
+            emitter.Dispose();
+        }
 
         public override void Update(float deltaSecs)
         {

@@ -194,7 +194,7 @@ namespace ProjectFluid.Sounds
             }
         }
 
-        public SoundEmitter CreateGeneralSound(GeneralSound sound, Vector3 soundPos, Vector3 soundForward, Vector3 soundUp, bool disposeWhenFinished)
+        public SoundEmitter CreateGeneralSound(GeneralSound sound, Vector3 soundPos, Vector3 soundForward, Vector3 soundUp, bool disposeWhenFinished = false)
         {
             if (IsSoundWorking())
             {

@@ -1,4 +1,3 @@
-using QUARARENCore;
 
 namespace ProjectFluid.Statistics
 {

@@ -67,6 +67,7 @@ namespace Microsoft.Xna.Framework
             set { packedValue = (packedValue & 0x00FFFFFFu) | ((uint)value << 24); }
         }
 
+        public static Color Transparent { get { return new Color(0, 0, 0, 0); } }
         public static Color Black { get { return new Color(0, 0, 0); } }
         public static Color White { get { return new Color(255, 255, 255); } }
         public static Color Red { get { return new Color(255, 0, 0); } }
