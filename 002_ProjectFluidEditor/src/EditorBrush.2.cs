@@ -1,6 +1,5 @@
 using ProjectFluid;
 using System.Windows.Forms;
-using ABWEGui;
 
 namespace ProjectFluidEditor
 {

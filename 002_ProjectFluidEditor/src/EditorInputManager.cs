@@ -243,7 +243,7 @@ namespace ProjectFluidEditor
             keyDown_MenuBreak = KeyboardState.IsKeyDown(Keys.Escape);
 
 
-            if (GameManager.CamType == CameraManager.CameraStrategyType.PLAYER)
+            if (GameManager.CamType == CameraManager.CameraStrategyType.PlayerView)
             {
                 // On the first frame of the player camera only the cursor position is stored. This
                 // keeps the jump from wherever the cursor was from turning into a rotation.

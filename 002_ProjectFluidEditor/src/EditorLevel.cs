@@ -9,13 +9,10 @@ using System.Drawing.Design;
 using System.ComponentModel;
 using QUARAREN;
 using QUARAREN.IO;
-using QUARAREN.IO.Xml.Serialisation;
 using QUARAREN.Security;
-using ProjectFluid.Rendering;
 using System.Threading;
 using ProjectFluid.Statistics;
 using System.Diagnostics;
-using ProjectFluid.ZoneAdjancency;
 using ProjectFluid.Util;
 using ProjectFluidEditor.GUI;
 
@@ -701,7 +698,7 @@ namespace ProjectFluidEditor
                         {
                             Tile tile = tiles[x, y, z];
 
-                            if (tile != null && tile.Type == TileType.PLAYER)
+                            if (tile != null && tile.Type == TileType.Player)
                             {
                                 return y;
                             }
@@ -813,7 +810,7 @@ namespace ProjectFluidEditor
                         {
                             FluidThrowTile fluidThrower = tile as FluidThrowTile;
 
-                            if (fluidThrower.ThrowType == FluidThrowEntity.FluidThrowType.LAVAFLUID)
+                            if (fluidThrower.ThrowType == FluidThrowEntity.FluidThrowType.Lava)
                             {
                                 if (!fluidThrower.LevelStatisticsIgnore)
                                 {
@@ -907,7 +904,7 @@ namespace ProjectFluidEditor
                         {
                             FluidThrowTile fluidThrower = tile as FluidThrowTile;
 
-                            if (fluidThrower.ThrowType == FluidThrowEntity.FluidThrowType.LAVAFLUID && !fluidThrower.LevelStatisticsIgnore)
+                            if (fluidThrower.ThrowType == FluidThrowEntity.FluidThrowType.Lava && !fluidThrower.LevelStatisticsIgnore)
                             {
                                 ret.Add(fluidThrower);
                             }
@@ -1354,7 +1351,7 @@ namespace ProjectFluidEditor
                     targetStream.Write(staticAcceptingShotsPhysics[i + 1].Z);
                 }
 
-                List<Vector3> staticPAseudoPhysics = GetBatchedDirectionBlocks(blocks, TileType.CURRENTPIPE);
+                List<Vector3> staticPAseudoPhysics = GetBatchedDirectionBlocks(blocks, TileType.CurrentPipe);
                 targetStream.Write(staticPAseudoPhysics.Count);
                 for (int i = 0; i < staticPAseudoPhysics.Count; i += 2)
                 {
@@ -1366,7 +1363,7 @@ namespace ProjectFluidEditor
                     targetStream.Write(staticPAseudoPhysics[i + 1].Z);
                 }
 
-                List<Vector3> staticIBeams = GetBatchedDirectionBlocks(blocks, TileType.IBEAM);
+                List<Vector3> staticIBeams = GetBatchedDirectionBlocks(blocks, TileType.IBeam);
                 targetStream.Write(staticIBeams.Count);
                 for (int i = 0; i < staticIBeams.Count; i += 2)
                 {
@@ -1457,11 +1454,11 @@ namespace ProjectFluidEditor
 
                             switch ((tile as LevelUpTile).LevelUpMode)
                             {
-                                case LevelUpTile.NextLevelMode.CUSTOM:
+                                case LevelUpTile.NextLevelMode.Custom:
                                     followingLevel = (tile as LevelUpTile).LevelUpCustomIndex;
                                     break;
 
-                                case LevelUpTile.NextLevelMode.NEXT:
+                                case LevelUpTile.NextLevelMode.LevelpackNext:
                                     followingLevel = -1;
 
                                     List<uint> levels = EditorManager.LevelpackMgr.GetGameLevelList();
@@ -1476,7 +1473,7 @@ namespace ProjectFluidEditor
                                     GameManager.Logger.LogWarning("EditorLevel", "GetFollowingLevels", "TODO");
 
                                     break;
-                                case LevelUpTile.NextLevelMode.NONE:
+                                case LevelUpTile.NextLevelMode.End:
                                     followingLevel = 65536;
                                     break;
 
@@ -1739,7 +1736,7 @@ namespace ProjectFluidEditor
                 count = loadStream.ReadInt32();
                 while (count > 0)
                 {
-                    Tile TMP = Tile.CreateFromStream(loadStream, version);
+                    Tile TMP = Tile.CreateFromStream(loadStream, version, false);
                     try
                     {
                         // A tile whose coordinates fall outside the grid ends the load here. The
@@ -1890,7 +1887,7 @@ namespace ProjectFluidEditor
         public Tile DeleteTile(uint x, uint y, uint z)
         {
             // The empty tile takes the current texture brush.
-            Tile t = TileLibrary.Create(TileType.EMPTY, x, y, z, EditorManager.CurrentTileTextureBrush);
+            Tile t = TileLibrary.Create(TileType.Empty, x, y, z, EditorManager.CurrentTileTextureBrush);
 
             tiles[x, y, z] = t;
 
@@ -2046,8 +2043,8 @@ namespace ProjectFluidEditor
                         GetMin(), GetMax(),
                         blocks.ToArray(), this.GetBatchedPhysicsBlocks(blocksOnly, false).ToArray(),
                         this.GetBatchedPhysicsBlocks(blocksOnly, true).ToArray(),
-                        this.GetBatchedDirectionBlocks(blocksOnly, TileType.CURRENTPIPE).ToArray(),
-                        this.GetBatchedDirectionBlocks(blocksOnly, TileType.IBEAM).ToArray(),
+                        this.GetBatchedDirectionBlocks(blocksOnly, TileType.CurrentPipe).ToArray(),
+                        this.GetBatchedDirectionBlocks(blocksOnly, TileType.IBeam).ToArray(),
                         occCorners.ToArray(),
                         NearPlane, FarPlane, FogEnable, FogDistance, new Vector3(FogColor.R / 255f, FogColor.G / 255f, FogColor.B / 255f) * FogColorIntensity, directionLightDirections,
                         directionLightColors, EnableVolumetricFog, VolumetricFogDensity, this.VolumetricFogOffset, this.HDRMiddleGray, this.HDRMaxLuminance,
@@ -2280,7 +2277,7 @@ namespace ProjectFluidEditor
                                 (z == 0 || tiles[x, y, z - 1].IsIntransparent) &&
                                 (z == this.Depth - 1 || tiles[x, y, z + 1].IsIntransparent));
 
-                            if (!visible && tiles[x, y, z].Type == TileType.SOLID)
+                            if (!visible && tiles[x, y, z].Type == TileType.SolidBlock)
                             {
                                 continue;
                             }
@@ -2333,7 +2330,7 @@ namespace ProjectFluidEditor
         {
             for (int i = 0; i < blocks.Count; ++i)
             {
-                if (blocks[i].Type == TileType.SOLID)
+                if (blocks[i].Type == TileType.SolidBlock)
                 {
                     Vector3 min = new Vector3(blocks[i].X, blocks[i].Y, blocks[i].Z) * GameConstants.BlockSize;
                     Vector3 max = new Vector3(blocks[i].X + 1, blocks[i].Y + 1, blocks[i].Z + 1) * GameConstants.BlockSize;
@@ -2594,7 +2591,7 @@ namespace ProjectFluidEditor
 
                 foreach (Tile block in blocks)
                 {
-                    if (block.Type == TileType.SOLID && (block as SolidBlockTile).TextureIndex == j)
+                    if (block.Type == TileType.SolidBlock && (block as SolidBlockTile).TextureIndex == j)
                     {
                         if (IsBlockInsideLevelBounds(block))
                         {
@@ -2643,7 +2640,7 @@ namespace ProjectFluidEditor
 
                 foreach (Tile block in blocks)
                 {
-                    if (block.Type == TileType.IBEAM)
+                    if (block.Type == TileType.IBeam)
                     {
                         if (!IsBlockInsideLevelBounds(block))
                         {
@@ -2743,33 +2740,33 @@ namespace ProjectFluidEditor
 
                             if (tile.IsEmpty) continue;
 
-                            if (tile.Type == TileType.CONDUCTIVE)
+                            if (tile.Type == TileType.ConductiveBlock)
                             {
-                                (tile as ConductiveBlockTile).SetNieghbourCurrentPipes (this.FindNeighbourDirectionBlock (x, y, z, false, Direction.INVALID, TileType.CURRENTPIPE));
+                                (tile as ConductiveBlockTile).SetNieghbourCurrentPipes (this.FindNeighbourDirectionBlock (x, y, z, false, (Direction)(-1), TileType.CurrentPipe));
                             }
 
-                            else if (tile.Type == TileType.CURRENTPIPE)
+                            else if (tile.Type == TileType.CurrentPipe)
                             {
                                 CurrentPipeBlockTile currentPipe = (CurrentPipeBlockTile) tile;
 
-                                currentPipe.SetNieghbourCurrentPipes (this.FindNeighbourDirectionBlock (x, y, z, true, currentPipe.Direction, TileType.CURRENTPIPE));
+                                currentPipe.SetNieghbourCurrentPipes (this.FindNeighbourDirectionBlock (x, y, z, true, currentPipe.Direction, TileType.CurrentPipe));
                                 currentPipe.SetNieghbourConductiveBlocks (this.FindNeighbourConductiveBlocks (x, y, z, true, currentPipe.Direction));
                             }
 
-                            else if (tile.Type == TileType.IBEAM)
+                            else if (tile.Type == TileType.IBeam)
                             {
                                 IBeamTile iBeam = (IBeamTile) tile;
 
-                                iBeam.SetBodyBatchNeighbours (this.FindNeighbourDirectionBlock (x, y, z, true, iBeam.Direction, TileType.IBEAM));
+                                iBeam.SetBodyBatchNeighbours (this.FindNeighbourDirectionBlock (x, y, z, true, iBeam.Direction, TileType.IBeam));
                             }
 
-                            else if (tile.Type == TileType.INVISIBLETRIGGER)
+                            else if (tile.Type == TileType.InvisibleTrigger)
                             {
                                 InvisibleTriggerTile triggTile = (InvisibleTriggerTile) tile;
 
                                 triggTile.SetTargetIDs (this.FindTriggerTargets (triggTile.TargetID, x, y, z));
                             }
-                            else if (tile.Type == TileType.MOVABLEBLOCKTRIGGER)
+                            else if (tile.Type == TileType.MovableBlockTrigger)
                             {
                                 MovableBlockTriggerTile mbTile = (MovableBlockTriggerTile) tile;
 
@@ -2876,6 +2873,42 @@ namespace ProjectFluidEditor
             }
 
             return ret.ToArray ();
+        }
+
+        /// <summary>
+        /// Finds the conductive blocks next to a tile, along the same axes as
+        /// FindNeighbourDirectionBlock: UP/DOWN along x, LEFT/RIGHT along y, BACKWARD/FORWARD
+        /// along z. With fixedDirection false, all three axes are searched.
+        /// </summary>
+        private int[] FindNeighbourConductiveBlocks (uint x, uint y, uint z, bool fixedDirection, Direction dir)
+        {
+            List<Tile> candidates = new List<Tile> ();
+
+            if (! fixedDirection || dir == Direction.DOWN || dir == Direction.UP)
+            {
+                if (x >= 1) candidates.Add (this.tiles[x - 1, y, z]);
+                if (x + 1 < this.Width) candidates.Add (this.tiles[x + 1, y, z]);
+            }
+            if (! fixedDirection || dir == Direction.LEFT || dir == Direction.RIGHT)
+            {
+                if (y >= 1) candidates.Add (this.tiles[x, y - 1, z]);
+                if (y + 1 < this.LayerCount) candidates.Add (this.tiles[x, y + 1, z]);
+            }
+            if (! fixedDirection || dir == Direction.BACKWARD || dir == Direction.FORWARD)
+            {
+                if (z >= 1) candidates.Add (this.tiles[x, y, z - 1]);
+                if (z + 1 < this.Depth) candidates.Add (this.tiles[x, y, z + 1]);
+            }
+
+            List<int> neighbour = new List<int> ();
+            foreach (Tile nt in candidates)
+            {
+                if (nt.Type == TileType.ConductiveBlock)
+                {
+                    neighbour.Add (((ConductiveBlockTile) nt).GetBlockID ());
+                }
+            }
+            return neighbour.ToArray ();
         }
 
         /// <summary>
@@ -2993,7 +3026,7 @@ namespace ProjectFluidEditor
         public void MoveTiles (Integer3 min, Integer3 max, Integer3 moveAmount)
         {
             Tile[,,] clipboard = this.TilesToClipboard (min, max);
-            this.SetTiles (min, max, TileType.EMPTY);
+            this.SetTiles (min, max, TileType.Empty);
             this.SetTiles (min + moveAmount, max + moveAmount, clipboard);
         }
 

@@ -461,7 +461,7 @@ namespace ProjectFluidEditor
             ProjectFluid.GameManager.DebugKeysKeyboardDebugActive = false;
             EditorManager.editForm.Show();
             ScenePrevieForm.Show();
-            ProjectFluid.GameManager.CamType = ProjectFluid.CameraManager.CameraStrategyType.BASIC_VIEW_CAM;
+            ProjectFluid.GameManager.CamType = ProjectFluid.CameraManager.CameraStrategyType.PassivePlayerView;
             ProjectFluid.GameManager.GameSettingsTbl.MusicVolume = sceneSoundVolume;
             ProjectFluid.GameManager.GameSettingsTbl.SoundVolume = sceneSoundVolume;
     
@@ -1119,7 +1119,7 @@ namespace ProjectFluidEditor
                     // Holding Ctrl places a plain geometry tile at the target position instead of
                     // the brush.
                     if(KeyboardState.IsKeyDown(MXInput.Keys.LeftControl) || KeyboardState.IsKeyDown(MXInput.Keys.RightControl)) {
-                        return ProjectFluid.TileLibrary.Create(TileType.TT_Geometry, x, y, z, 0);
+                        return ProjectFluid.TileLibrary.Create(TileType.SolidBlock, x, y, z, 0);
                     }
                     if(CurrentBrush.Brush is Tile) {
                         // The brush tile is cloned. The second argument is true when the brush's
@@ -1228,7 +1228,7 @@ namespace ProjectFluidEditor
         /// <param name="index">The level index to get the name of</param>
         /// <param name="def">The default name to use when not found any name in level file</param>
         /// <returns>The level name to show</returns>
-        public static string GetLevelDisplayName(uint index, string def)
+        public static string GetLevelDisplayName(uint index, string def = "Unnamed")
         {
             // A cached name is returned as it was stored, without the index and developer-name
             // suffixes added below.

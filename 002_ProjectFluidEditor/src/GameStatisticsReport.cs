@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using ProjectFluid.Statistics;
 using System.IO;
-using QUARARENCore;
 using QUARAREN.Security;
-using QUARAREN.ConsoleAppHelper;
 using ProjectFluid;
 using QUARAREN;
 using QUARAREN.IO;
-using QUARAREN.Exceptions;
 using System.Windows.Forms;
 
 using QUARAREN.GUI;

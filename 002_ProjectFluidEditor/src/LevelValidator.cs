@@ -85,7 +85,7 @@ namespace ProjectFluidEditor
                     for(uint z = 0; z < level.Depth; ++z)
                     {
                         Tile tile = level.GetTile(x, y, z);
-                        if(tile.Type == TileType.PLAYER)
+                        if(tile.Type == TileType.Player)
                         {
                             // Only the first player tile found is checked, and the method returns
                             // after a single entry is added.

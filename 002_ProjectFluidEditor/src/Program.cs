@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using QUARAREN;
-using QUARARENCore;
 using ProjectFluid;
 using ProjectFluidEditor.GUI;
 

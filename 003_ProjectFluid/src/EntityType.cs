@@ -54,10 +54,13 @@ namespace ProjectFluid
 		ConductiveBlock = Conductive,
 		ConductiveEntity = Conductive,
 		ConnectionEnd = Conductive,
-		WeightSensor = WeightTrigger,
 		LightningFluidEntity = MagicFluidEntity,
 		Fluid = AcidFluidEntity | LavaFluidEntity,
 		AnyFluid = Fluid,
+		/// <summary>
+		/// What a weight pad weighs: fluids and the player.
+		/// </summary>
+		WeightSensor = Fluid | PlayerEntity,
 		FluidEntityMini = Fluid,
 		FluidEntityNonMini = Fluid,
 		FluidEntity_DynamicMass = Fluid,

@@ -1544,7 +1544,7 @@ namespace ProjectFluid {
 
 			GC.Collect();
 			SceneRunningTime = 0;
-			GameManager.MusicManager.PlayMusicFromInstruction(musicList);
+			GameManager.MusicManager.ShuffleSongQueue(musicList);
 			StartPhysicsThread();
 			GameManager.Logger.LogInformation("New scene started", (int) LogOptions.IgnoreOnDisplayRestrictions);
 

@@ -521,7 +521,7 @@ namespace ProjectFluid
             if (loadMenuScene)
             {
                 GameManager.SetScene(FluidScene.LoadScene(0xFFFF)); // menu scene
-                GameManager.MusicManager.PlayMusic("menutheme", 1.0f, true);
+                GameManager.MusicManager.StartSong("menutheme", true, 1.0f);
                 loadMenuScene = false;
             }
 
@@ -569,7 +569,7 @@ namespace ProjectFluid
             if (shouldLoadCredits)
             {
                 GameManager.SetScene(FluidScene.LoadScene(0x10000)); // credits scene
-                GameManager.MusicManager.PlayMusic("credits", 1.0f, false);
+                GameManager.MusicManager.StartSong("credits", false, 1.0f);
                 GameManager.PhysicsEnabled = false;
                 shouldLoadCredits = false;
             }

@@ -168,7 +168,7 @@ namespace ProjectFluid
 
             if (state == IngameState.LEVEL_BEGIN && nextLevel == 0x10000)
             {
-                GameManager.MusicManager.PlayMusic("credits");
+                GameManager.MusicManager.StartSong("credits", false);
                 GameStateManager.NextState(GameState.CREDITS);
                 return;
             }

@@ -16,7 +16,8 @@ namespace ProjectFluid
     /// </summary>
     public class MagicBuildBlockEntity : OrientedEntity
     {
-        public const int DRAWORDER = SolidBlockEntity.DRAWORDER_BASE;
+        /// <summary> Just above the solid-block batching range, so the block instancing never takes it for a SolidBlockEntity </summary>
+        public const int DRAWORDER = SolidBlockEntity.MAX_DRAWORDER + 1;
         public static Vector3 PARTICLE_COLOR = new Vector3(0.6f, 0.8f, 1.0f);
 
         public enum MagicBuildBlockState

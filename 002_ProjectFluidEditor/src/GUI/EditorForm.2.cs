@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using ProjectFluid;
 using QUARAREN;
-using QUARAREN.Achievements;
 using QUARAREN.IO;
 using System.IO;
 using Microsoft.Xna.Framework;
@@ -334,7 +333,7 @@ namespace ProjectFluidEditor.GUI
             }
             if (EditorManager.ExportLevelpack(asExportDirectories))
             {
-                QUARAREN.GUI.MessageboxHelper.ShowEditorInfoMessage("All game levels successfully exported", System.Windows.Forms.MessageBoxButtons.OK);
+                MessageboxHelper.ShowEditorInfoMessage("All game levels successfully exported", System.Windows.Forms.MessageBoxButtons.OK);
             }
         }
 
@@ -373,7 +372,7 @@ namespace ProjectFluidEditor.GUI
                                             || form.AchTriggerFilter == "*"
                                             || iAchievementTrigger.Key.Contains(form.AchTriggerFilter))
                                         {
-                                            QUARAREN.GUI.MessageboxHelper.ShowEditorMessage("Achievement Trigger in level " + lLoadLevel.Index + "("+lLoadLevel.Name+"/"+ lLoadLevel.InternalName + "):\r\n\""+ iAchievementTrigger.Key+"\" at "+iAchievementTrigger.Value, System.Windows.Forms.MessageBoxButtons.OK);
+                                            MessageboxHelper.ShowEditorMessage("Achievement Trigger in level " + lLoadLevel.Index + "("+lLoadLevel.Name+"/"+ lLoadLevel.InternalName + "):\r\n\""+ iAchievementTrigger.Key+"\" at "+iAchievementTrigger.Value, System.Windows.Forms.MessageBoxButtons.OK);
                                         }
                                     }
                                 }
@@ -387,7 +386,7 @@ namespace ProjectFluidEditor.GUI
                         // incremented.
                         prog.UpdateProgress(i, fiFiles.Length);
                     }
-                    QUARAREN.GUI.MessageboxHelper.ShowEditorMessage("Search finished", System.Windows.Forms.MessageBoxButtons.OK);
+                    MessageboxHelper.ShowEditorMessage("Search finished", System.Windows.Forms.MessageBoxButtons.OK);
                 }
                 finally
                 {
@@ -416,7 +415,7 @@ namespace ProjectFluidEditor.GUI
 
                 return (this.gameStatsReport != null);
             }
-            QUARAREN.GUI.MessageboxHelper.ShowEditorErrorMessage("Cannot find Feedback folder", System.Windows.Forms.MessageBoxButtons.OK);
+            MessageboxHelper.ShowEditorErrorMessage("Cannot find Feedback folder", System.Windows.Forms.MessageBoxButtons.OK);
             return false;
         }
 
@@ -430,7 +429,7 @@ namespace ProjectFluidEditor.GUI
             }
             else
             {
-                QUARAREN.GUI.MessageboxHelper.ShowEditorErrorMessage("Cannot show stats: Unable to analyze stats", System.Windows.Forms.MessageBoxButtons.OK);
+                MessageboxHelper.ShowEditorErrorMessage("Cannot show stats: Unable to analyze stats", System.Windows.Forms.MessageBoxButtons.OK);
             }
         }
 
@@ -445,7 +444,7 @@ namespace ProjectFluidEditor.GUI
                 switch ((string)tsMenuItem.Tag)
                 {
                     case "pos":
-                        overlayMode = LevelStatsOverlay.OverlayMode.PlayerPosition;
+                        overlayMode = LevelStatsOverlay.OverlayMode.Position;
                         break;
                     case "fps":
                         overlayMode = LevelStatsOverlay.OverlayMode.FPS;
@@ -460,13 +459,13 @@ namespace ProjectFluidEditor.GUI
                         overlayMode = LevelStatsOverlay.OverlayMode.ShotsAnchored;
                         break;
                     case "reverse":
-                        overlayMode = LevelStatsOverlay.OverlayMode.ReverseTime;
+                        overlayMode = LevelStatsOverlay.OverlayMode.TimeReverse;
                         break;
                     case "bblocks":
-                        overlayMode = LevelStatsOverlay.OverlayMode.CollectedBlocks;
+                        overlayMode = LevelStatsOverlay.OverlayMode.BuildblocksCollect;
                         break;
                     case "thrower":
-                        overlayMode = LevelStatsOverlay.OverlayMode.LavaThrowers;
+                        overlayMode = LevelStatsOverlay.OverlayMode.LavaThrows;
                         break;
                     default:
                         return;
@@ -553,7 +552,7 @@ namespace ProjectFluidEditor.GUI
 
                                                         switch (overlayMode)
                                                         {
-                                                            case LevelStatsOverlay.OverlayMode.PlayerPosition:
+                                                            case LevelStatsOverlay.OverlayMode.Position:
                                                                 overlayPoints.Add(new OverlayPoint(v3PlayerPos, v3PlayerDirection, vRandomColor, 1));
                                                                 break;
                                                             case LevelStatsOverlay.OverlayMode.FPS:
@@ -598,17 +597,17 @@ namespace ProjectFluidEditor.GUI
                                                                     overlayPoints.Add(new OverlayPoint(v3PlayerPos, v3PlayerDirection, vRandomColor, 3 * 3));
                                                                 }
                                                                 break;
-                                                            case LevelStatsOverlay.OverlayMode.ReverseTime:
+                                                            case LevelStatsOverlay.OverlayMode.TimeReverse:
                                                             if (dpPreviousFrame != null && dpFrame.LevelStats.TimeReverseTime > dpPreviousFrame.LevelStats.TimeReverseTime) {
                                                                     overlayPoints.Add(new OverlayPoint(v3PlayerPos, v3PlayerDirection, vRandomColor, 3.5f * 1));
                                                                 }
                                                                 break;
-                                                            case LevelStatsOverlay.OverlayMode.CollectedBlocks:
+                                                            case LevelStatsOverlay.OverlayMode.BuildblocksCollect:
                                                             if (dpPreviousFrame != null && dpFrame.LevelStats.CollectedBuildBlocks.Count > dpPreviousFrame.LevelStats.CollectedBuildBlocks.Count) {
                                                                     overlayPoints.Add(new OverlayPoint(v3PlayerPos, v3PlayerDirection, vRandomColor, 3 * 3));
                                                                 }
                                                                 break;
-                                                            case LevelStatsOverlay.OverlayMode.LavaThrowers:
+                                                            case LevelStatsOverlay.OverlayMode.LavaThrows:
                                                             if (dpPreviousFrame != null && dpFrame.LevelStats.TriggeredLavaThrowers.Count > dpPreviousFrame.LevelStats.TriggeredLavaThrowers.Count) {
                                                                     overlayPoints.Add(new OverlayPoint(v3PlayerPos, v3PlayerDirection, vRandomColor, 3 * 3));
                                                                 }
@@ -642,7 +641,7 @@ namespace ProjectFluidEditor.GUI
                     }
                     catch (Exception ex)
                     {
-                        QUARAREN.GUI.MessageboxHelper.ShowEditorErrorMessage("Failed to analyze statistics: " + ex.Message, MessageBoxButtons.OK);
+                        MessageboxHelper.ShowEditorErrorMessage("Failed to analyze statistics: " + ex.Message, MessageBoxButtons.OK);
                     }
                 }
 
@@ -784,7 +783,7 @@ namespace ProjectFluidEditor.GUI
             {
                 // In texture mode, only solid tiles that do not accept shots can supply a brush
                 // texture. Any other tile leaves the brushes unchanged.
-                if (LastSelectedTile.Type == TileType.Solid && !(LastSelectedTile as SolidBlockTile).AcceptShot)
+                if (LastSelectedTile.Type == TileType.SolidBlock && !(LastSelectedTile as SolidBlockTile).AcceptShot)
                 {
                     this.ResetBrushHeight();
                     string sBrushTexture = ProjectFluid.BlockTextureLibrary.GetBlockColorMap_Name((LastSelectedTile as SolidBlockTile).TextureIndex);

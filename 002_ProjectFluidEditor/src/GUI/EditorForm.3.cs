@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using QUARAREN.GUI;
 using Microsoft.Xna.Framework;
 using ProjectFluid;
-using ProjectFluid.LightingSystem;
 
 using Graphics = System.Drawing.Graphics;
 

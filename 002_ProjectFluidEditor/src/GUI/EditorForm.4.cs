@@ -2,16 +2,10 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using ProjectFluidEditor;
-using GUIomaticForms;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ProjectFluid;
-using GUIomatic.Fields;
 using Steamworks;
-using GGST = ProjectFluid.GlobalGameStateTable;
-
-using ABWEGui;
-using IOUtility;
 
 namespace ProjectFluidEditor.GUI
 {
@@ -35,11 +29,6 @@ namespace ProjectFluidEditor.GUI
             }
         }
 
-
-        /// <summary>
-        /// Delegate for parameterless methods that refresh button state.
-        /// </summary>
-        public delegate void SetButtonStateDelegate();
     }
 
 }

@@ -5,14 +5,7 @@ using ProjectFluid;
 using QUARAREN.GUI;
 using System.Drawing;
 using QUARAREN;
-using ProjectFluidEditor.GUI.Manager;
-using ProjectFluid.Backend;
-using ProjectFluid.Options;
-using ProjectFluidEditor.GUI.Tracking;
-using ProjectFluid.GameManagement.Datas;
-using ProjectFluid.PlayBackend;
 using System.Diagnostics;
-using ProjectFluidEditor.GUI.Trace;
 
 namespace ProjectFluidEditor.GUI
 {
@@ -81,7 +74,7 @@ namespace ProjectFluidEditor.GUI
         public int CurrentBrushHeightDown = 0;
 
         Tile lastBrushTile = new EmptyTile(0, 0, 0);
-        TileType lastSelectedTileType = TileType.Solid;
+        TileType lastSelectedTileType = TileType.SolidBlock;
 
         EditorLevel lv = null; //the level to edit
 
@@ -95,8 +88,6 @@ namespace ProjectFluidEditor.GUI
 
         LevelPropertiesForm levelPropertiesForm = null;
         readonly List<LevelLayerForm> levelLayerForms = new List<LevelLayerForm>();
-
-        Image[] listBox_TexturePalette_IconCache;
 
         MaterialEditor materialForm = null;
         TileAssistantForm tileAssistForm = null;
@@ -314,7 +305,7 @@ namespace ProjectFluidEditor.GUI
             _settingBrush = true;
             // The type palette holds TileTypePaletteItem objects and header strings, not raw
             // TileType values, so this selection depends on how the items compare for equality.
-            listBox_TypePalette.SelectedItem = TileType.Solid;
+            listBox_TypePalette.SelectedItem = TileType.SolidBlock;
             listBox_TexturePalette.SelectedIndex = 0;
             _settingBrush = false;
 
@@ -376,93 +367,95 @@ namespace ProjectFluidEditor.GUI
             listBox_TypePalette.Items.Clear();
 
             listBox_TypePalette.Items.Add("--- Basic Blocks ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Solid));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SolidFade));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Ice));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Lava));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Drag));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SolidBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.AcceptShot));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.TransparentBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BouncyBlock));
 
             listBox_TypePalette.Items.Add("--- Spheres ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Sphere01));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Sphere05));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Sphere10));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Sphere20));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Sphere20Blue));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SphereHome));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Acid));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Lava));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Stone));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Water));
 
             listBox_TypePalette.Items.Add("--- I-Beam ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LineStandDown01));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LineStandDown05));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LineRot));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LineStandUp01));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.IBeam_LeftRight));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.IBeam_UpDown));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.IBeam_Forward));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.CustomIBeam));
 
             listBox_TypePalette.Items.Add("--- Current ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Current01));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Current01Up));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Current05));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Current05Up));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Current10));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Current10Up));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.ConductiveBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.InsulatedConductiveBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.CurrentSource));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.CurrentPipe_LeftRight));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.CurrentPipe_UpDown));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.CurrentPipe_Forward));
 
             listBox_TypePalette.Items.Add("--- Sensors/Triggers ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SensorShot));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SensorJukebox));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SensorDetectorInverted));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SensorDetector));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SensorTrigger));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SensorTriggerDelay));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.AciditySensor));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.AcidityTrigger));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.TemperatureSensor));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.TemperatureTrigger));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.WeightSensor));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.WeightTrigger));
 
             listBox_TypePalette.Items.Add("--- Teleport Block ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.TeleportFrom));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.TeleportTo));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Teleport));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.MovableBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Marker));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.MovableBlockTrigger));
 
             listBox_TypePalette.Items.Add("--- Decorative Blocks ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Water));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Waterfall));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.DecorativeLava));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LavaNotDeadly));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.FreeBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.HalfBrokenBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BrokenBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BlockDispenser));
 
             listBox_TypePalette.Items.Add("--- Player + Interaction ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.PlayerSpawn));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LevelFlag));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BulletFields));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Cam));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.MovingPlatform));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.DeathPlane));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Climb));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Player));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.InfoBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LevelUp));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.EndOfLevel));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.InvisibleTrigger));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.GraviTilt));
 
             listBox_TypePalette.Items.Add("--- Pink/Construction Orbs ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BuildBlock));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Star));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Heart));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BuildSwitch));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BuildTimer));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BuildSwitchInvisibleWhenActive));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.KeyBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.PlayerMagic));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Magic));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.MagicSpawn));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.MagicHangout));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.MagicBuildBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.MagicMarker));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BuildblockKiller));
 
             listBox_TypePalette.Items.Add("--- Throw Orbs ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Bom));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.WallBom));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Acrid));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.AcridTrigger));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.FluidThrowWater));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.FluidThrowAcid));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.FluidThrowStone));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.FluidThrowLava));
 
             listBox_TypePalette.Items.Add("--- Lights ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LightCircle));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LightCone));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LightCircleSpot));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LightConeSpot));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.PointLight));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.SpotLight));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.LightAnchor));
 
             listBox_TypePalette.Items.Add("--- Decoration ---");
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Slab));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Pillar));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Gravity));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Windcatcher));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Crystalwall));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Crystalwall2_5D));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Plants1));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Plants2));
-            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Column));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.BorderSteelBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Grass));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.GrassBurnable));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Skybox));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Particle));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.IntroGiantBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.EndGiantBlock));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Graffiti));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.FogVolume));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Gate));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.FluidPool));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Projector));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.EnergyField));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.FixedGraviSpot));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.EntropySpot));
+            listBox_TypePalette.Items.Add(new TileTypePaletteItem(TileType.Centering));
         }
 
         void Init_BrushPalette()

@@ -6,10 +6,8 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using QUARAREN.File;
 using QUARAREN.GUI;
 using ProjectFluid;
-using ProjectFluidEditor.Automation;
 using ProjectFluidEditor.GUI;
 
 namespace ProjectFluidEditor.GUI

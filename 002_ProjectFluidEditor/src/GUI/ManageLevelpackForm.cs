@@ -481,10 +481,10 @@ namespace ProjectFluidEditor.GUI
 
         private void btSetName_Click( object sender, EventArgs e )
         {
-            EnterNameForm nameForm = new EnterNameForm( "Entropy Rising Editor", "Enter new name: ", EditorManager.LevelpackMgr.LevelpackName );
+            QUARAREN.GUI.EnterTextForm nameForm = new QUARAREN.GUI.EnterTextForm( "Entropy Rising Editor", "Enter new name: " );
             if( nameForm.ShowDialog() == DialogResult.OK )
             {
-                if(!EditorManager.LevelpackMgr.RenameLevelpack( nameForm.EnteredName ))
+                if(!EditorManager.LevelpackMgr.RenameLevelpack( nameForm.EnteredText ))
                 {
                     MessageboxHelper.ShowEditorErrorMessage( "Failed to rename levelpack", MessageBoxButtons.OK );
                 }

@@ -406,7 +406,7 @@ namespace ProjectFluidEditor.GUI
 
         public void InitializeControls()
         {
-            toolStripButtonControls.Checked = ProjectFluid.GameManager.CamType == ProjectFluid.CameraManager.CameraStrategyType.GAMEPLAY;
+            toolStripButtonControls.Checked = ProjectFluid.GameManager.CamType == ProjectFluid.CameraManager.CameraStrategyType.PlayerView;
             toolStripButtonPhysics.Checked = ProjectFluid.GameManager.PhysicsEnabled;
             toolStripButtonGodMode.Checked = ProjectFluid.GameManager.SystemSettings.GodMode;
             toolStripButtonMute.Checked = EditorManager.SceneSoundVolume == 0;
@@ -451,8 +451,10 @@ namespace ProjectFluidEditor.GUI
                 // Subtracts fixed margins, then rounds down to a multiple of 16; e.g. 1281x721
                 // gives 1265 & ~15 = 1264 and 683 & ~15 = 672.
                 xnaBox.Size = new Size((this.Width - 16) & ~15, (this.Height - 38) & ~15);
-                // Keeps the renderer size equal to the rounded box size.
-                ProjectFluid.GameManager.Resize(xnaBox.Size.Width, xnaBox.Size.Height);
+                // Keeps the renderer size equal to the rounded box size. Before the editor has
+                // started there is no renderer yet; StartEditor sizes it afterwards.
+                if (ProjectFluid.GameManager.Renderer != null)
+                    ProjectFluid.GameManager.Resize(xnaBox.Size.Width, xnaBox.Size.Height);
             }
         }
 
@@ -506,7 +508,7 @@ namespace ProjectFluidEditor.GUI
             // state.
             if (toolStripButtonControls.Checked)
             {
-                ProjectFluid.GameManager.CamType = ProjectFluid.CameraManager.CameraStrategyType.GAMEPLAY;
+                ProjectFluid.GameManager.CamType = ProjectFluid.CameraManager.CameraStrategyType.PlayerView;
                 // This also disables this button, so leaving gameplay mode has to come from the
                 // game side; UpdateTick then re-enables the toolbar.
                 toolBarStrip.Enabled = false;
@@ -514,7 +516,7 @@ namespace ProjectFluidEditor.GUI
             }
             else
             {
-                ProjectFluid.GameManager.CamType = ProjectFluid.CameraManager.CameraStrategyType.FREECAM;
+                ProjectFluid.GameManager.CamType = ProjectFluid.CameraManager.CameraStrategyType.FloatingView;
                 toolBarStrip.Enabled = true;
             }
         }
@@ -556,12 +558,12 @@ namespace ProjectFluidEditor.GUI
             {
                 toolStripButtonPhysics.Checked = ProjectFluid.GameManager.PhysicsEnabled;
             }
-            if (toolStripButtonControls.Checked != (ProjectFluid.GameManager.CamType == ProjectFluid.CameraManager.CameraStrategyType.GAMEPLAY))
+            if (toolStripButtonControls.Checked != (ProjectFluid.GameManager.CamType == ProjectFluid.CameraManager.CameraStrategyType.PlayerView))
             {
-                toolStripButtonControls.Checked = (ProjectFluid.GameManager.CamType == ProjectFluid.CameraManager.CameraStrategyType.GAMEPLAY);
+                toolStripButtonControls.Checked = (ProjectFluid.GameManager.CamType == ProjectFluid.CameraManager.CameraStrategyType.PlayerView);
                 // Mirrors OnChangeC: the toolbar is disabled exactly while the gameplay camera is
                 // active.
-                toolBarStrip.Enabled = ProjectFluid.GameManager.CamType != ProjectFluid.CameraManager.CameraStrategyType.GAMEPLAY;
+                toolBarStrip.Enabled = ProjectFluid.GameManager.CamType != ProjectFluid.CameraManager.CameraStrategyType.PlayerView;
                 
             }  
 

@@ -80,11 +80,11 @@ namespace ProjectFluidEditor.GUI
         {
             if (tbItemTitle.Text.Length == 0)
             {
-                GUI.MessageboxHelper.ShowEditorMessage("Please enter a Title", MessageBoxButtons.OK);
+                MessageboxHelper.ShowEditorMessage("Please enter a Title", MessageBoxButtons.OK);
             }
             else if (tbItemDescription.Text.Length == 0)
             {
-                GUI.MessageboxHelper.ShowEditorMessage("Please enter a Description", MessageBoxButtons.OK);
+                MessageboxHelper.ShowEditorMessage("Please enter a Description", MessageBoxButtons.OK);
             }
             else
             {
@@ -99,26 +99,26 @@ namespace ProjectFluidEditor.GUI
                     }
                     catch(Exception ex)
                     {
-                        GUI.MessageboxHelper.ShowEditorMessage("Invalid item ID: " + ex.Message, MessageBoxButtons.OK);
+                        MessageboxHelper.ShowEditorMessage("Invalid item ID: " + ex.Message, MessageBoxButtons.OK);
                         return;
                     }
                 }
 
                 if (tbItemTitle.Text.Length > 128)
                 {
-                    GUI.MessageboxHelper.ShowEditorMessage("Title must not be longer than 128 characters", MessageBoxButtons.OK);
+                    MessageboxHelper.ShowEditorMessage("Title must not be longer than 128 characters", MessageBoxButtons.OK);
                 }
                 else if (tbItemDescription.Text.Length > 8000)
                 {
-                    GUI.MessageboxHelper.ShowEditorMessage("Description must not be longer than 8000 characters", MessageBoxButtons.OK);
+                    MessageboxHelper.ShowEditorMessage("Description must not be longer than 8000 characters", MessageBoxButtons.OK);
                 }
                 else if (tbChangeNotes.Text.Length > 2000)
                 {
-                    GUI.MessageboxHelper.ShowEditorMessage("Change Notes must not be longer than 2000 characters", MessageBoxButtons.OK);
+                    MessageboxHelper.ShowEditorMessage("Change Notes must not be longer than 2000 characters", MessageBoxButtons.OK);
                 }
                 else if (GetTags().Count < 2)
                 {
-                    GUI.MessageboxHelper.ShowEditorMessage("Please select at least two tags", MessageBoxButtons.OK);
+                    MessageboxHelper.ShowEditorMessage("Please select at least two tags", MessageBoxButtons.OK);
                 }
                 else
                 {

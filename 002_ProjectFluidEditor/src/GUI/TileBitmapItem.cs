@@ -5,9 +5,7 @@ using System.Drawing;
 using ProjectFluid;
 using QUARAREN.GUI;
 using System.Windows.Forms;
-using QUARAREN.Content;
 using System.Drawing.Drawing2D;
-using ProjectFluid.Monogame;
 
 namespace ProjectFluidEditor.GUI
 {
@@ -424,13 +422,13 @@ namespace ProjectFluidEditor.GUI
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             break;
                         }
-                    case TileType.MoveTarget:
+                    case TileType.Marker:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             graphics.DrawString(((MarkerTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 3));
                             break;
                         }
-                    case TileType.AcidFluid:
+                    case TileType.Acid:
                         {
                             graphics.FillEllipse(new SolidBrush(Tile_Water_Color), new Rectangle(location, size));
                             // The inner circle's diameter is the mean of min and max acidness
@@ -447,7 +445,7 @@ namespace ProjectFluidEditor.GUI
                             graphics.FillRectangle(new SolidBrush(Tile_End_Color), new Rectangle(location, size));
                             break;
                         }
-                    case TileType.LavaFluid:
+                    case TileType.Lava:
                         {
                             graphics.FillEllipse(new SolidBrush(Tile_Stone_Color), new Rectangle(location, size));
                             // Same centring as the acid tile, with the mean of min and max heat as
@@ -472,7 +470,7 @@ namespace ProjectFluidEditor.GUI
                             graphics.FillRectangle(new SolidBrush(MoveBlock_Color), new Rectangle(location.X + size.Width / 4, location.Y + size.Width / 4, size.Width / 2, size.Height / 2));
                             break;
                         }
-                    case TileType.InvTrig:
+                    case TileType.InvisibleTrigger:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             graphics.DrawImage(TileIconResources.TileIcon_InvTrig, new Rectangle(location, size));
@@ -537,11 +535,11 @@ namespace ProjectFluidEditor.GUI
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             CurrentPipeBlockTile pipe = (CurrentPipeBlockTile)tile;
                             if (pipe.SteelCage) graphics.DrawRectangle(new Pen(Color.Black, 4), new Rectangle(location.X + 2, location.Y + 2, size.Width - 4, size.Height - 4));
-                            if (pipe.Direction == Direction.Down || pipe.Direction == Direction.Up)
+                            if (pipe.Direction == Direction.DOWN || pipe.Direction == Direction.UP)
                             {
                                 graphics.FillRectangle(new SolidBrush(Tile_Current_Insulated_Color), new Rectangle(new Point(location.X + size.Width / 4, location.Y), new Size(size.Width / 2, size.Height)));
                             }
-                            else if (pipe.Direction == Direction.Left || pipe.Direction == Direction.Right)
+                            else if (pipe.Direction == Direction.LEFT || pipe.Direction == Direction.RIGHT)
                             {
                                 graphics.FillRectangle(new SolidBrush(Tile_Current_Insulated_Color), new Rectangle(new Point(location.X, location.Y + size.Width / 4), new Size(size.Width, size.Height / 2)));
                             }
@@ -562,11 +560,11 @@ namespace ProjectFluidEditor.GUI
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             IBeamTile iBeam = (IBeamTile)tile;
-                            if (iBeam.Direction == Direction.Down || iBeam.Direction == Direction.Up)
+                            if (iBeam.Direction == Direction.DOWN || iBeam.Direction == Direction.UP)
                             {
                                 graphics.FillRectangle(new SolidBrush(Tile_IBeam_Color), new Rectangle(new Point(location.X + size.Width / 4, location.Y), new Size(size.Width / 2, size.Height)));
                             }
-                            else if (iBeam.Direction == Direction.Left || iBeam.Direction == Direction.Right)
+                            else if (iBeam.Direction == Direction.LEFT || iBeam.Direction == Direction.RIGHT)
                             {
                                 graphics.FillRectangle(new SolidBrush(Tile_IBeam_Color), new Rectangle(new Point(location.X, location.Y + size.Width / 4), new Size(size.Width, size.Height / 2)));
                             }
@@ -582,40 +580,12 @@ namespace ProjectFluidEditor.GUI
                             graphics.FillRectangle(new HatchBrush(HatchStyle.DiagonalCross, Tile_CustomIBeam_Color, Tile_IBeam_Color), new Rectangle(new Point(location.X + size.Width / 4, location.Y), new Size(size.Width / 2, size.Height)));
                             break;
                         }
-                    case TileType.IronBars:
-                        {
-                            graphics.FillRectangle(new HatchBrush(HatchStyle.Cross, Tile_Empty_Color, Tile_SolidBlock_Color), new Rectangle(location, size));
-                            break;
-                        }
-                    case TileType.SmallIronBars:
-                        {
-                            graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
-                            graphics.FillRectangle(new HatchBrush(HatchStyle.Cross, Tile_Empty_Color, Tile_SolidBlock_Color), new Rectangle(location, new Size(size.Width / 2, size.Height)));
-                            break;
-                        }
-                    case TileType.SmallerIronBlock:
-                        {
-                            graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
-                            graphics.FillRectangle(new SolidBrush(Tile_SolidBlock_Color),
-                                new Rectangle(new Point(location.X + size.Width / 4, location.Y + size.Height / 4), new Size(size.Width / 2, size.Height / 2)));
-                            break;
-                        }
-                    case TileType.SolidDiamond:
-                        {
-                            graphics.FillRectangle(new HatchBrush(HatchStyle.SolidDiamond, Tile_SolidBlock_Color, Tile_Empty_Color), new Rectangle(location, size));
-                            break;
-                        }
-                    case TileType.SolidFrame:
-                        {
-                            graphics.FillRectangle(new HatchBrush(HatchStyle.LargeConfetti, Color.Black, Tile_Empty_Color), new Rectangle(location, size));
-                            break;
-                        }
-                    case TileType.MagicTile:
+                    case TileType.Magic:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Magic_Color), new Rectangle(location, size));
                             graphics.DrawEllipse(new Pen(Color.Black), new Rectangle(new Point(location.X + 1, location.Y + 1), new Size(size.Width - 2, size.Height - 2)));
                             graphics.DrawString(((MagicTile)tile).Path.ToString(), new Font("Arial", 9, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
-                            Color b = ((MagicTile)tile).MagicType == WorkerMagicEntity.MagicFluidType.Water ? Color.HotPink : Color.Green;
+                            Color b = ((MagicTile)tile).MagicType == WorkerMagicEntity.MagicFluidType.PlayerMagic ? Color.HotPink : Color.Green;
                             graphics.FillEllipse(new SolidBrush(b), new Rectangle(new Point(location.X + size.Width / 2, location.Y + size.Width / 2), new Size(size.Width / 2, size.Height / 2)));
                             if (((MagicTile)tile).IsStartTile)
                             {
@@ -624,7 +594,7 @@ namespace ProjectFluidEditor.GUI
                             }
                             break;
                         }
-                    case TileType.FluidThrowTile:
+                    case TileType.FluidThrow:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Magic_Color), new Rectangle(location, size));
                             graphics.DrawEllipse(new Pen(Color.Black), new Rectangle(new Point(location.X + 1, location.Y + 1), new Size(size.Width - 2, size.Height - 2)));
@@ -641,14 +611,14 @@ namespace ProjectFluidEditor.GUI
                                 case FluidThrowEntity.FluidThrowType.Lava:
                                     b = Color.Gray;
                                     break;
-                                case FluidThrowEntity.FluidThrowType.Metal:
+                                case FluidThrowEntity.FluidThrowType.Stone:
                                     b = Color.Red;
                                     break;
                             }
                             graphics.FillEllipse(new SolidBrush(b), new Rectangle(new Point(location.X + 3, location.Y + 3), new Size(size.Width - 6, size.Height - 6)));
                             break;
                         }
-                    case TileType.MagicSpawnTile:
+                    case TileType.MagicSpawn:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Magic_Color), new Rectangle(location, size));
                             graphics.DrawLine(new Pen(Color.Black), new Point(location.X + size.Width / 2, location.Y), new Point(location.X, location.Y + size.Height));
@@ -661,7 +631,7 @@ namespace ProjectFluidEditor.GUI
                             }
                             break;
                         }
-                    case TileType.Hangout:
+                    case TileType.MagicHangout:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Magic_Color), new Rectangle(location, size));
                             graphics.DrawRectangle(new Pen(Color.Black), new Rectangle(new Point(location.X + 1, location.Y + 1), new Size(size.Width - 2, size.Height - 2)));
@@ -674,11 +644,6 @@ namespace ProjectFluidEditor.GUI
                         {
                             graphics.FillRectangle(new HatchBrush(HatchStyle.LargeConfetti, Tile_SolidBlock_Color, Tile_Magic_Color), new Rectangle(location, size));
                             graphics.DrawString(((MagicBuildBlockTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
-                            break;
-                        }
-                    case TileType.MaterializeHidden:
-                        {
-                            graphics.FillRectangle(new HatchBrush(HatchStyle.LargeConfetti, Color.Red, Tile_Magic_Color), new Rectangle(location, size));
                             break;
                         }
                     case TileType.Grass:
@@ -697,13 +662,13 @@ namespace ProjectFluidEditor.GUI
                             }
                             break;
                         }
-                    case TileType.Tilter:
+                    case TileType.GraviTilt:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             graphics.DrawImage(TileIconResources.TileIcon_Tilter, new Rectangle(location, size));
                             break;
                         }
-                    case TileType.AcidSensor:
+                    case TileType.AciditySensor:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             graphics.DrawImage(TileIconResources.TileIcon_AcidSensor, new Rectangle(location, size));
@@ -739,16 +704,10 @@ namespace ProjectFluidEditor.GUI
                             graphics.DrawImage(TileIconResources.TileIcon_TempTrigger, new Rectangle(location, size));
                             break;
                         }
-                    case TileType.LevelTile:
+                    case TileType.LevelUp:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             graphics.DrawImage(TileIconResources.TileIcon_LevelUp, new Rectangle(location, size));
-                            break;
-                        }
-                    case TileType.LevelBounds:
-                        {
-                            graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
-                            graphics.DrawImage(TileIconResources.TileIcon_LevelBounds, new Rectangle(location, size));
                             break;
                         }
                     case TileType.FluidPool:
@@ -757,7 +716,7 @@ namespace ProjectFluidEditor.GUI
                             graphics.DrawImage(TileIconResources.TileIcon_FluidPool, new Rectangle(location, size));
                             break;
                         }
-                    case TileType.FixedGravispot:
+                    case TileType.FixedGraviSpot:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             graphics.DrawImage(TileIconResources.TileIcon_FixedGravispot, new Rectangle(location, size));
@@ -786,15 +745,10 @@ namespace ProjectFluidEditor.GUI
                             graphics.DrawImage(TileIconResources.TileIcon_Skybox, new Rectangle(location, size));
                             break;
                         }
-                    case TileType.SteelBorderBlock:
+                    case TileType.BorderSteelBlock:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
                             graphics.DrawImage(TileIconResources.TileIcon_SteelBorderBlock, new Rectangle(location, size));
-                            break;
-                        }
-                    case TileType.TileCoverer:
-                        {
-                            graphics.FillRectangle(new HatchBrush(HatchStyle.DiagonalCross, Color.OrangeRed, Tile_SolidBlock_Color), new Rectangle(location, size));
                             break;
                         }
                     case TileType.IntroGiantBlock:
@@ -805,12 +759,6 @@ namespace ProjectFluidEditor.GUI
                     case TileType.EndGiantBlock:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_EndGiantBlock_Color), new Rectangle(location, size));
-                            break;
-                        }
-                    case TileType.RandomImpact:
-                        {
-                            graphics.FillRectangle(new SolidBrush(Tile_SolidBlock_Color), new Rectangle(location, size));
-                            graphics.DrawString("?", new Font("Arial", 12, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
                             break;
                         }
                     case TileType.Centering:
@@ -884,12 +832,12 @@ namespace ProjectFluidEditor.GUI
             }
             // Move mark
             if (EditorManager.CurrentEditorMode != EditorMode.ZoneDisplay
-                && (tile.Type == TileType.MovableBlock || tile.Type == TileType.MoveTarget))
+                && (tile.Type == TileType.MovableBlock || tile.Type == TileType.Marker))
             {
                 // Corner squares a quarter of the tile wide mark movable blocks and move targets;
                 // for 32 px they are 8 x 8 at offsets 0 and 24. Magic markers get black corners
                 // instead of the move colour.
-                Color c = tile.Type == TileType.MoveTarget && ((MarkerTile)tile).IsMagicMarker ? Color.Black : MoveBlock_Color;
+                Color c = tile.Type == TileType.Marker && ((MarkerTile)tile).IsMagicMarker ? Color.Black : MoveBlock_Color;
                 graphics.FillRectangle(new SolidBrush(c), new Rectangle(location, new Size(size.Width / 4, size.Height / 4)));
                 graphics.FillRectangle(new SolidBrush(c), new Rectangle(new Point(location.X + size.Width / 4 * 3, location.Y), new Size(size.Width / 4, size.Height / 4)));
                 graphics.FillRectangle(new SolidBrush(c), new Rectangle(new Point(location.X, location.Y + size.Height / 4 * 3), new Size(size.Width / 4, size.Height / 4)));
@@ -911,7 +859,7 @@ namespace ProjectFluidEditor.GUI
                         graphics.DrawString(((MovableBlockTriggerTile)tile).MovableBlockID0, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 3));
                         break;
                     }
-                case TileType.AcidSensor:
+                case TileType.AciditySensor:
                     {
                         graphics.DrawString(((AciditySensorTile)tile).TargetID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
                         break;
@@ -926,7 +874,7 @@ namespace ProjectFluidEditor.GUI
                         graphics.DrawString(((TemperatureSensorTile)tile).TargetID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
                         break;
                     }
-                case TileType.MoveTarget:
+                case TileType.Marker:
                     {
                         graphics.DrawString(((MarkerTile)tile).MarkerIndex.ToString(), new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + size.Width / 4, location.Y + 1));
                         break;

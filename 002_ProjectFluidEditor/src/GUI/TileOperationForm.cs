@@ -23,15 +23,14 @@ namespace ProjectFluidEditor.GUI {
             nud_FromZ.Maximum = nud_ToZ.Maximum = this.level.Depth;
 
             cb_SetTo.Items.Add(TileType.Empty);
-            cb_SetTo.Items.Add(TileType.One_By_One_Normal);
-            cb_SetTo.Items.Add(TileType.Two_By_Two_Normal);
-            cb_SetTo.Items.Add(TileType.Three_By_Three_Normal);
-            cb_SetTo.Items.Add(TileType.Four_By_Four_Normal);
-            cb_SetTo.Items.Add(TileType.One_By_One_Decoration);
-            cb_SetTo.Items.Add(TileType.Two_By_Two_Decoration);
-            cb_SetTo.Items.Add(TileType.Three_By_Three_Decoration);
-            cb_SetTo.Items.Add(TileType.Four_By_Four_Decoration);
-            cb_SetTo.Items.Add(TileType.Door);
+            cb_SetTo.Items.Add(TileType.SolidBlock);
+            cb_SetTo.Items.Add(TileType.AcceptShot);
+            cb_SetTo.Items.Add(TileType.TransparentBlock);
+            cb_SetTo.Items.Add(TileType.BouncyBlock);
+            cb_SetTo.Items.Add(TileType.FreeBlock);
+            cb_SetTo.Items.Add(TileType.HalfBrokenBlock);
+            cb_SetTo.Items.Add(TileType.BrokenBlock);
+            cb_SetTo.Items.Add(TileType.Gate);
 
             cb_SetTo.SelectedItem = TileType.Empty;
 
