@@ -208,7 +208,7 @@ namespace ProjectFluid_PCClient
 
             // Mouse look only applies while the player camera is active and the mouse is captured;
             // otherwise the next entry re-seeds the anchor position.
-            if (GameManager.CamType == CameraManager.CameraStrategyType.PLAYER && CameraManager.CaptureMouse)
+            if (GameManager.CamType == CameraManager.CameraStrategyType.PlayerView && CameraManager.CaptureMouse)
             {
                 // On the first captured frame there is no previous position, so the anchor is
                 // stored and no rotation is produced; this avoids a jump from wherever the cursor

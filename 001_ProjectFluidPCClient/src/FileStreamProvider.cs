@@ -1,3 +1,4 @@
+using ProjectFluid;
 using QUARAREN;
 using QUARAREN.IO;
 using QUARAREN.Security;
@@ -24,6 +25,11 @@ namespace ProjectFluid_PCClient
         private long profile;
 
         private FluidGame _game = null;
+
+        /// <summary>
+        /// The pack chosen through ChangeLevelPack; null while none is chosen.
+        /// </summary>
+        public string ChangedLevelPackName { get; private set; }
 
         public string GetGamedataDir()
         {
@@ -114,6 +120,7 @@ namespace ProjectFluid_PCClient
             // Reuses the profile id stored by SetupLevelPackStart, so that must have run first or
             // the id is 0.
             levelStatsPath = levelStatPath + "\\" + profile + "_Level_" + levelPackNameNew + "_";
+            ChangedLevelPackName = levelPackNameNew;
         }
 
         public void SetGame(FluidGame game)

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using QUARAREN;
 using QUARAREN.IO;
-using QUARAREN.Localization;
 using QUARAREN.Security;
 using ProjectFluid;
 using ProjectFluid.Statistics;
@@ -132,7 +131,7 @@ namespace ProjectFluid_PCClient
 
         protected override void Initialize()
         {
-            if (_options.WindowMode == WindowMode.WM_BORDERLESS)
+            if (_options.WindowMode == WindowMode.BorderlessFullscreen)
             {
                 // Borderless uses the adapter's desktop resolution and ignores the configured
                 // width and height; IsFullScreen stays false, and the border is removed after
@@ -144,7 +143,7 @@ namespace ProjectFluid_PCClient
             {
                 GrDeviceMgr.PreferredBackBufferWidth = _options.Width;
                 GrDeviceMgr.PreferredBackBufferHeight = _options.Height;
-                GrDeviceMgr.IsFullScreen = _options.WindowMode == WindowMode.WM_FULLSCREEN;
+                GrDeviceMgr.IsFullScreen = _options.WindowMode == WindowMode.Fullscreen;
             }
 
             GrDeviceMgr.PreferredDepthStencilFormat = DepthFormat.Depth24Stencil8;
@@ -163,7 +162,7 @@ namespace ProjectFluid_PCClient
 
             _gameState = new GameStateManager(_input, Logger);
             GameManager.InjectGameStateManager(_gameState);
-            if(_options.WindowMode == WindowMode.WM_BORDERLESS)
+            if(_options.WindowMode == WindowMode.BorderlessFullscreen)
             {
                 // Only valid once the window handle exists, which is why the border change comes
                 // after device setup.

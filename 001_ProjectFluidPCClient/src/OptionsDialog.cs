@@ -46,9 +46,9 @@ namespace ProjectFluid_PCClient {
             updatePossibleResolutions();
 
             comboBoxGraphicsQuality.Items.Clear();
-            // ZERO is left out, so a combo index is one less than the quality level it stands for.
+            // ExtremelyLow is left out, so a combo index is one less than the quality level it stands for.
             foreach (object obj in System.Enum.GetValues(typeof(QualityLevel))) {
-                if ((QualityLevel)obj == QualityLevel.ZERO)
+                if ((QualityLevel)obj == QualityLevel.ExtremelyLow)
                     continue;
                 comboBoxGraphicsQuality.Items.Add(obj.ToString());
             }

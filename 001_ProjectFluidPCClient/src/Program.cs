@@ -1,7 +1,6 @@
 namespace ProjectFluid_PCClient
 {
     using ProjectFluid;
-    using ProjectFluid.IO;
     using ProjectFluid.Statistics;
     using System;
     using System.Collections.Generic;
@@ -443,12 +442,13 @@ namespace ProjectFluid_PCClient
                                 }
 
 
-                                //get level pack
-                                string callLevelPack = "Default";
+                                //get level pack: the one chosen in the launcher's level pack dialog, else Default
+                                string callLevelPack = FileStreamProvider.ChangedLevelPackName ?? "Default";
+                                string callLevelPackDir = FileStreamProvider.ChangedLevelPackName != null ? FileStreamProvider.GetLevelPackFolderPath() : GameDir + "\\LevelPacks\\" + callLevelPack;
 
                                 // Set the level pack up before the player, since both configure
                                 // the same provider for this run.
-                                FileStreamProvider.SetupLevelPackStart(accountId, GetProfileID(profileName), GameDir + "\\LevelPacks\\" + callLevelPack, callLevelPack);
+                                FileStreamProvider.SetupLevelPackStart(accountId, GetProfileID(profileName), callLevelPackDir, callLevelPack);
                                 FileStreamProvider.SetupPlayer(accountId, GetProfileID(profileName));
 
                                 IGameStatsEventHandler statsHandler = new SteamStatisticsHandler(Logger);
