@@ -42,7 +42,7 @@ namespace ProjectFluid_PCClient {
         }
 
         private void btMore_Click(object sender, EventArgs e) {
-            Process.Start("http://steamcommunity.com/workshop/browse/?appid=YOUR_STEAM_APP_ID&browsesort=trend&section=readytouseitems");
+            Process.Start("http://steamcommunity.com/workshop/browse/?appid=334830&browsesort=trend&section=readytouseitems");
         }
 
         private void btSelect_Click(object sender, EventArgs e) {

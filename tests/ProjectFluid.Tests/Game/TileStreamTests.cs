@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using QUARAREN;
+using Xunit;
+
+namespace ProjectFluid.Tests.Game
+{
+    [Collection("Game")]
+    public class TileStreamTests
+    {
+        private static byte[] Bytes(Tile t)
+        {
+            MemoryStream ms = new MemoryStream();
+            t.Save(new StreamOperator(ms, true, null));
+            return ms.ToArray();
+        }
+
+        /// <summary>
+        /// Every tile the editor can place is written one after another into one level stream, the
+        /// way a level holds its tiles, and read back by TileLibrary: the same tiles come back, in
+        /// order, each one saving the same bytes again.
+        /// </summary>
+        [Fact]
+        public void TilesWrittenToALevelStreamAreReadBackByTheTileLibrary()
+        {
+            GameRun.Start();
+            uint x = 1;
+            List<Tile> tiles = Enum.GetValues(typeof(TileType)).Cast<TileType>()
+                // no editor tile: stream-only codes, and achievement triggers load as invisible triggers
+                .Where(type => type != TileType.AchievementTrigger && type != TileType.FluidThrow && type != TileType.SlaveOfMagic)
+                .Select(type => TileLibrary.Create(type, x++, 2, 3, 1))
+                .Where(t => t != null).ToList();
+            MovableBlockTile movable = (MovableBlockTile)tiles.First(t => t is MovableBlockTile);
+            movable.TargetID = "target";
+            movable.ID = "block";
+            ((AcidFluidTile)tiles.First(t => t is AcidFluidTile)).MaxAcidness = 0.5f;
+
+            MemoryStream ms = new MemoryStream();
+            StreamOperator writer = new StreamOperator(ms, true, null);
+            foreach (Tile t in tiles) t.Save(writer);
+            ms.Seek(0, SeekOrigin.Begin);
+            StreamOperator reader = new StreamOperator(ms, true, null);
+
+            foreach (Tile written in tiles)
+            {
+                Tile read = TileLibrary.CreateFromStream(reader, Tile.LevelSaveVersion, false);
+                Assert.Equal(written.GetType(), read.GetType());
+                Assert.Equal(written.Position, read.Position);
+                Assert.Equal(Bytes(written), Bytes(read));
+            }
+            Assert.Equal(ms.Length, ms.Position);
+            Assert.Equal("target", ((MovableBlockTile)TileLibrary.CreateFromStream(new StreamOperator(new MemoryStream(Bytes(movable)), true, null), Tile.LevelSaveVersion, false)).TargetID);
+        }
+    }
+}
