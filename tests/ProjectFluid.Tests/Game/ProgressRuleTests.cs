@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ProjectFluid.Statistics;
+using QUARAREN;
+using QUARAREN.IO;
+using Xunit;
+using static ProjectFluid.Tests.Game.PlayRun;
+using Keys = Microsoft.Xna.Framework.Input.Keys;
+
+namespace ProjectFluid.Tests.Game
+{
+    /// <summary>
+    /// The rules the jobs rest on: which levels are open, how a level's best statistics are kept,
+    /// the statistics files, and death with rewind.
+    /// </summary>
+    [Collection("Play")]
+    public class ProgressRuleTests
+    {
+        private readonly PlayRun run = new PlayRun();
+
+        [Fact]
+        public void LevelsOpenInPackOrderThreeAheadOfTheFinishedOnes()
+        {
+            run.PackDir = run.DataDir + "/Pack";
+            Directory.CreateDirectory(run.PackDir);
+            foreach (string f in Directory.GetFiles(GameDir + "/LevelPacks/Default"))
+                File.Copy(f, run.PackDir + "/" + Path.GetFileName(f));
+            for (uint i = 3; i <= 5; i++)
+                File.Copy(run.PackDir + "/2.level", run.PackDir + "/" + i + ".level");
+            using (var levels = FileStreamOperator.GetSaveStream(run.PackDir + "/LP_Levels.bin", null))
+            {
+                levels.Write(0);
+                levels.Write(5);
+                foreach (uint i in new uint[] { 1, 2, 3, 4, 5 })
+                    levels.Write(i);
+            }
+            var open = new List<uint[]>();
+            IEnumerable<object> Script()
+            {
+                yield return Until(() => GameManager.CurrentGameState == GameState.SPLASH, "the splash");
+                GameStatistics profile = GameManager.GameStatsMgr.ProfileStatistics;
+                open.Add(profile.UnlockedLevels.OrderBy(l => l).ToArray());
+                GameManager.GameStatsMgr.OnLevelFinished(1);
+                open.Add(profile.UnlockedLevels.OrderBy(l => l).ToArray());
+                GameManager.GameStatsMgr.OnLevelFinished(3);
+                open.Add(profile.UnlockedLevels.OrderBy(l => l).ToArray());
+            }
+            run.Play(Script());
+
+            Assert.Equal(new uint[] { 1, 2, 3 }, open[0]);
+            Assert.Equal(new uint[] { 1, 2, 3, 4 }, open[1]);
+            Assert.Equal(new uint[] { 1, 2, 3, 4, 5 }, open[2]);
+        }
+
+        [Fact]
+        public void ALevelsBestStatisticsKeepTheBestValueOfEveryCompletion()
+        {
+            // an earlier, quicker completion of level 2 without jumps
+            LevelPlayStatistics earlier = new LevelPlayStatistics(2, 1) { LevelPlayTime = 1.5f, WalkedDistance = 9f, Deaths = 2 };
+            Directory.CreateDirectory(run.DataDir + "/ProfileData");
+            using (var s = FileStreamOperator.GetSaveStream(run.LevelStatsFile(2), null))
+                earlier.SaveToStream(s);
+            LevelPlayStatistics kept = null, best = null;
+            IEnumerable<object> Script()
+            {
+                yield return run.ToMenu();
+                yield return run.ChooseLevel(1);
+                yield return run.Tap(Keys.Space);
+                yield return Wait(1.5);
+                GameManager.OnLevelFinished();
+                best = GameManager.LevelPackMgr.GetLevelBestStatistics(2);
+                using (var s = FileStreamOperator.GetLoadStream(run.LevelStatsFile(2), null))
+                    kept = new LevelPlayStatistics(s);
+            }
+            run.Play(Script());
+
+            Assert.Equal(2, kept.CompletionNumber);
+            Assert.Equal(1.5f, kept.LevelPlayTime);
+            Assert.Equal(0, kept.Jumps);
+            Assert.Equal(0, kept.Deaths);
+            Assert.InRange(kept.WalkedDistance, 0f, 1f);
+            Assert.Equal(kept.LevelPlayTime, best.LevelPlayTime);
+        }
+
+        [Fact]
+        public void StatisticsFilesReadBackWhatWasWritten()
+        {
+            LevelPlayStatistics level = new LevelPlayStatistics(7, 3)
+            {
+                GraviShotsFired = 4, GraviShotsAnchored = 2, LevelPlayTime = 12.5f, TimeReverseTime = 1.25f,
+                Deaths = 1, WalkedDistance = 33f, Jumps = 5
+            };
+            level.HiddenPaintingsFound.Add("pt01");
+            level.CollectedBuildBlocks.Add(9);
+            level.TriggeredLavaThrowers.Add(4);
+            GameStatistics game = new GameStatistics("Player") { Jumps = 6, Deaths = 2, DeathsFallDown = 1, LevelStarts = 3, LevelFinishs = 1, PlayTime = 40f };
+            game.UnlockedLevels.UnionWith(new uint[] { 1, 2, 3 });
+            game.FinishedLevels.Add(1);
+            game.HiddenPaintingsFound.Add("pt02");
+
+            MemoryStream levelBytes = new MemoryStream(), gameBytes = new MemoryStream();
+            level.SaveToStream(new StreamOperator(levelBytes, true, null));
+            game.SaveToStream(new StreamOperator(gameBytes, true, null));
+            levelBytes.Position = gameBytes.Position = 0;
+            LevelPlayStatistics levelBack = new LevelPlayStatistics(new StreamOperator(levelBytes, true, null));
+            GameStatistics gameBack = new GameStatistics(new StreamOperator(gameBytes, true, null));
+
+            Assert.Equal(new object[] { 7u, 3, 4, 2, 12.5f, 1.25f, 0.1f, 1, 33f, 5, "pt01", 9, 4 },
+                new object[] { levelBack.LevelIndex, levelBack.CompletionNumber, levelBack.GraviShotsFired, levelBack.GraviShotsAnchored,
+                    levelBack.LevelPlayTime, levelBack.TimeReverseTime, levelBack.TimeReverseRatio, levelBack.Deaths, levelBack.WalkedDistance,
+                    levelBack.Jumps, levelBack.HiddenPaintingsFound.Single(), levelBack.CollectedBuildBlocks.Single(), levelBack.TriggeredLavaThrowers.Single() });
+            Assert.Equal(new object[] { "Player", 6, 2, 1, 3, 1, 40f, "1,2,3", "1", "pt02" },
+                new object[] { gameBack.AccountId, gameBack.Jumps, gameBack.Deaths, gameBack.DeathsFallDown, gameBack.LevelStarts, gameBack.LevelFinishs,
+                    gameBack.PlayTime, string.Join(",", gameBack.UnlockedLevels.OrderBy(l => l)), string.Join(",", gameBack.FinishedLevels),
+                    gameBack.HiddenPaintingsFound.Single() });
+        }
+
+        [Fact]
+        public void FallingOffTheFloorKillsThePlayerAndRewindingBringsHimBack()
+        {
+            int deaths = 0, crushedDeaths = 0;
+            bool deadAfterRewind = true;
+            float height = 0, depth = 0;
+            IEnumerable<object> Script()
+            {
+                yield return run.ToMenu();
+                yield return run.ChooseLevel(1);
+                // time is recorded once the level has run for two seconds
+                yield return Wait(1.5);
+                // back over the floor's edge behind the player
+                run.Down(Keys.S);
+                yield return Until(() => run.Player.HealthController.DeathSignaled, "the player's death", 10);
+                run.Up(Keys.S);
+                deaths = GameManager.Scene.LevelStatsMgr.RecordingStatistics.Deaths;
+                // falling out of the level counts as crushed
+                crushedDeaths = GameManager.GameStatsMgr.ProfileStatistics.DeathsCrushed;
+                yield return run.Hold(Keys.J, 3);
+                yield return Wait(0.5);
+                deadAfterRewind = run.Player.HealthController.DeathSignaled;
+                height = run.Player.Position.Y;
+                depth = run.Player.Position.Z;
+            }
+            run.Play(Script());
+
+            Assert.True(deaths > 0);
+            Assert.True(crushedDeaths > 0);
+            Assert.False(deadAfterRewind);
+            Assert.InRange(height, 1.5f, 1.7f);
+            Assert.InRange(depth, 1f, 11.9f);
+        }
+    }
+}
