@@ -3,6 +3,7 @@ using ProjectFluid.Statistics;
 using ProjectFluid.Tests.Launcher;
 using ProjectFluid_PCClient;
 using QUARAREN.IO;
+using Steamworks;
 using Xunit;
 using static ProjectFluid.Tests.Game.PlayRun;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
@@ -12,7 +13,7 @@ namespace ProjectFluid.Tests.Game
     /// <summary>
     /// The whole way: the launcher, behind its Steam gate (set owned here), starts the game from its
     /// folder with the shipped data; the game reaches the menu, plays the first level to its exit
-    /// and starts the second, and the statistics are written.
+    /// and starts the second, and the statistics are written, the developer level's to Steam too.
     /// </summary>
     [Collection("Launcher")]
     public class LauncherPlayTests
@@ -21,6 +22,10 @@ namespace ProjectFluid.Tests.Game
         public void TheLauncherStartsTheGameWhichPlaysTheFirstLevelIntoTheSecond()
         {
             LauncherRun.Fresh();
+            SteamAPI.StandInAppOwned = true;
+            SteamAPI.Init();
+            SteamUserStats.GetStat("TOTAL_LEVEL_FINISHS", out int finishesBefore);
+            SteamAPI.Shutdown();
             PlayRun run = new PlayRun();
             Driver driver = null;
             uint secondLevel = 0;
@@ -55,11 +60,15 @@ namespace ProjectFluid.Tests.Game
             GameStatistics profile;
             using (var s = FileStreamOperator.GetLoadStream(LauncherRun.DataDir + "/ProfileData/" + id + ".stats", null))
                 profile = new GameStatistics(s);
+            SteamAPI.Init();
+            SteamUserStats.GetStat("TOTAL_LEVEL_FINISHS", out int finishesAfter);
+            SteamAPI.Shutdown();
             Assert.DoesNotContain("TIMEOUT", seen);
             Assert.True(driver.Finished);
             Assert.Equal(2u, secondLevel);
             Assert.Equal(1, levelStats.CompletionNumber);
             Assert.Contains(1u, profile.FinishedLevels);
+            Assert.Equal(finishesBefore + 1, finishesAfter);
         }
     }
 }
