@@ -628,8 +628,9 @@ namespace ProjectFluidEditor
         /// Imports a level file under a new index. Index is assigned after loading, and the result
         /// is written to this index's .bin without an undo point.
         /// </summary>
-        public EditorLevel(string levelFile, uint index)
+        public EditorLevel(string levelFile, uint index, EditorForm editForm)
         {
+            this.editForm = editForm;
             string levelpath = EditorManager.LevelpackMgr.LevelpackPath + "\\Levels";
             if (!Directory.Exists(levelpath))
             {
@@ -637,6 +638,7 @@ namespace ProjectFluidEditor
             }
             FileStreamOperator loadStream = FileStreamOperator.GetLoadStream(levelFile, EditorManager.GetLogger(), true);
             _LoadFromStream(loadStream, true, false);
+            loadStream.Close();
             Index = index;
             levelFilePath = levelpath + "\\" + index.ToString() + ".bin";
 
@@ -945,9 +947,9 @@ namespace ProjectFluidEditor
                     {
                         Tile tile = tiles[x, y, z];
 
-                        if (tile is AchievementTriggerTile)
+                        if (tile is InvisibleTriggerTile)
                         {
-                            AchievementTriggerTile trigg = tile as AchievementTriggerTile;
+                            InvisibleTriggerTile trigg = tile as InvisibleTriggerTile;
 
                             if (! string.IsNullOrEmpty(trigg.AchievementTriggerID))
                             {
@@ -1918,6 +1920,9 @@ namespace ProjectFluidEditor
             }
             else
             {
+                // Started here already, so a request right after this one finds it running and
+                // starts no second worker.
+                updateSW.Start();
                 Thread updateThread = new Thread(UpdateLevelDisplayAndSave_Delayer);
                 updateThread.Start();
             }

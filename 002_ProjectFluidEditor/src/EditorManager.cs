@@ -564,14 +564,15 @@ namespace ProjectFluidEditor
                 return;
             }
 
-            // If connecting fails, only an error is shown and execution continues.
             if(!SteamAccess.ConnectedToApi) {
                 if(MessageboxHelper.ShowEditorQuestionMessage("Not connected to steam - connect now?",
                                 MessageBoxButtons.YesNo) == DialogResult.Yes) {
                     SteamAccess.TryConnect();
-                    if(!SteamAccess.ConnectedToApi)
+                    if(!SteamAccess.ConnectedToApi) {
                         MessageboxHelper.ShowEditorErrorMessage("Failed to connect to steam",
                             MessageBoxButtons.OK);
+                        return;
+                    }
                 }
                 else return;
             }
@@ -677,23 +678,22 @@ namespace ProjectFluidEditor
                 if(Directory.Exists(tempPath))
                     Directory.Delete(tempPath, true);
 
-                // The file is rewritten in the format the reader above expects. Title,
-                // description, visibility and tags come from the values read earlier, not from the
-                // form.
+                // The file is rewritten in the format the reader above expects, with the values
+                // entered in the form.
                 using(TextWriter steamInfoFileWriter = new StreamWriter(LevelpackMgr.LevelpackPath + "\\SteamWorkshopItem.txt")) {
                     try {
                         if(existingWorkshopId != "")
                             steamInfoFileWriter.WriteLine("existingId=" + existingWorkshopId);
-                        steamInfoFileWriter.WriteLine("itemTitle=" + existingWorkshopTitle);
+                        steamInfoFileWriter.WriteLine("itemTitle=" + uploadingForm.EnteredItemTitle);
                         // A multi-line description becomes one itemDescr= line per line, with the
                         // CR removed. For example, "a\r\nb" is saved as "itemDescr=a" and
                         // "itemDescr=b".
-                        foreach(string line in existingWorkshopDescription.Split('\n')) {
+                        foreach(string line in uploadingForm.EnteredItemDescription.Split('\n')) {
                             steamInfoFileWriter.WriteLine("itemDescr=" + line.Replace("\r", ""));
                         }
-                        steamInfoFileWriter.WriteLine("visibility=" + existingWorkshopVisibility);
-                        steamInfoFileWriter.WriteLine("tags=" + existingWorkshopTags.Count);
-                        foreach(string existingTag in existingWorkshopTags) {
+                        steamInfoFileWriter.WriteLine("visibility=" + uploadingForm.EnteredVisibility);
+                        steamInfoFileWriter.WriteLine("tags=" + uploadingForm.EnteredTags.Count);
+                        foreach(string existingTag in uploadingForm.EnteredTags) {
                             steamInfoFileWriter.WriteLine(existingTag);
                         }
                     }
@@ -1816,7 +1816,7 @@ namespace ProjectFluidEditor
                     // The imported file is given the next free index. The source file name does
                     // not decide the index.
                     uint index = HighestLevelIndex + 1;
-                    EditorLevel imported = new EditorLevel(openfile.FileName, index);
+                    EditorLevel imported = new EditorLevel(openfile.FileName, index, editForm);
                     ChangeLevel(imported);
                     return true;
                 }

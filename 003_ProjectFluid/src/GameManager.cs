@@ -769,9 +769,13 @@ namespace ProjectFluid
 
         public static void SwitchLevelpack(string levelpack)
         {
-            LevelPackMgr = new LevelPackManager(levelpack, FileStreamProvider.GetLevelPackFolderPath(), FileStreamProvider.GetSpecialLevelFolderPath());
-            // A new pack gets its unlocks checked and its info texts reloaded, as at startup.
-            LevelPackMgr.CheckUnlockedLevels();
+            // A new pack gets its unlocks checked and its info texts reloaded, as at startup, where
+            // the level pack manager is created only outside editor mode.
+            if (!EditorMode)
+            {
+                LevelPackMgr = new LevelPackManager(levelpack, FileStreamProvider.GetLevelPackFolderPath(), FileStreamProvider.GetSpecialLevelFolderPath());
+                LevelPackMgr.CheckUnlockedLevels();
+            }
             InfoTextManager.ReloadLoadInfoTexts(FileStreamProvider.GetInfoTextPath());
         }
 

@@ -227,6 +227,7 @@ namespace ProjectFluidEditor.GUI
 
         private void TileAssistForm_FormClosing(object sender, FormClosingEventArgs e) {
             // Clearing the reference here lets the menu item create a fresh form next time.
+            EditorManager.OnTileSetEvent -= tileAssistForm.OnTileSet;
             tileAssistForm = null;
         }
 
@@ -317,7 +318,7 @@ namespace ProjectFluidEditor.GUI
                     // the levels get indices 11, 12 and 13.
                     for (uint i = 0; i < enumNumbers.EnteredValue; i++)
                     {
-                        EditorLevel testLevel = new EditorLevel((EditorManager.HighestLevelIndex) + i + 1, this, false, enumTxt.EnteredText, "", true);
+                        EditorLevel testLevel = new EditorLevel((EditorManager.HighestLevelIndex) + 1, this, false, null, enumTxt.EnteredText, true);
                     }
                 }
             }
@@ -777,6 +778,9 @@ namespace ProjectFluidEditor.GUI
                 this.ResetBrushHeight();
                 this.lastBrushTile = ProjectFluid.Tile.Clone(LastSelectedTile, false);
                 this.listBox_RecentBrushes.Items.Insert(0, new EditorBrush(EditorMode.TileType, CurrentBrush.BrushType, this.lastBrushTile));
+                // Cleared first, as a list box that keeps index 0 selected across the insert
+                // would raise no change for the new brush.
+                this.listBox_RecentBrushes.ClearSelected();
                 this.listBox_RecentBrushes.SelectedIndex = 0;
             }
             else if (CurrentEditorMode == EditorMode.TileTexture)
@@ -788,6 +792,7 @@ namespace ProjectFluidEditor.GUI
                     this.ResetBrushHeight();
                     string sBrushTexture = ProjectFluid.BlockTextureLibrary.GetBlockColorMap_Name((LastSelectedTile as SolidBlockTile).TextureIndex);
                     this.listBox_RecentBrushes.Items.Insert(0, new EditorBrush(EditorMode.TileTexture, CurrentBrush.BrushType, sBrushTexture));
+                    this.listBox_RecentBrushes.ClearSelected();
                     this.listBox_RecentBrushes.SelectedIndex = 0;
                 }
                 else

@@ -234,7 +234,11 @@ namespace ProjectFluidEditor.GUI
 		public void UpdateLevelDisplay(bool resetPos)
 		{
 			if (lv == null)
+			{
+				// The cells of the level shown before are taken off the grid.
+				RepopulateLevelGrid_Reset();
 				return;
+			}
 
 			settingLevel = true;
 

@@ -315,18 +315,22 @@ namespace ProjectFluidEditor.GUI
             this.copyTileToolStripMenuItem.Name = "copyTileToolStripMenuItem";
             this.copyTileToolStripMenuItem.Size = new System.Drawing.Size(184, 22);
             this.copyTileToolStripMenuItem.Text = "Copy Tile";
+            this.copyTileToolStripMenuItem.Click += new System.EventHandler(this.setCloneTile);
             // pasteTileToolStripMenuItem
             this.pasteTileToolStripMenuItem.Name = "pasteTileToolStripMenuItem";
             this.pasteTileToolStripMenuItem.Size = new System.Drawing.Size(184, 22);
             this.pasteTileToolStripMenuItem.Text = "Paste Tile";
+            this.pasteTileToolStripMenuItem.Click += (sender, e) => this.PasteTile();
             // cutTileToolStripMenuItem
             this.cutTileToolStripMenuItem.Name = "cutTileToolStripMenuItem";
             this.cutTileToolStripMenuItem.Size = new System.Drawing.Size(184, 22);
             this.cutTileToolStripMenuItem.Text = "Cut Tile";
+            this.cutTileToolStripMenuItem.Click += (sender, e) => this.CutSelectedTile();
             // deleteTileToolStripMenuItem
             this.deleteTileToolStripMenuItem.Name = "deleteTileToolStripMenuItem";
             this.deleteTileToolStripMenuItem.Size = new System.Drawing.Size(184, 22);
             this.deleteTileToolStripMenuItem.Text = "Delete Tile";
+            this.deleteTileToolStripMenuItem.Click += (sender, e) => this.DeleteSelectedTile();
             // tileOperationsToolStripMenuItem
             this.tileOperationsToolStripMenuItem.Name = "tileOperationsToolStripMenuItem";
             this.tileOperationsToolStripMenuItem.Size = new System.Drawing.Size(184, 22);
@@ -478,15 +482,18 @@ namespace ProjectFluidEditor.GUI
             "Log Messages Level <= 5"});
             this.toolStripComboBox_LoggingLevel.Name = "toolStripComboBox_LoggingLevel";
             this.toolStripComboBox_LoggingLevel.Size = new System.Drawing.Size(121, 23);
+            this.toolStripComboBox_LoggingLevel.SelectedIndexChanged += new System.EventHandler(this.toolStripComboBox_LoggingLevel_SelectedIndexChanged);
             // logStackTraceToolStripMenuItem
             this.logStackTraceToolStripMenuItem.CheckOnClick = true;
             this.logStackTraceToolStripMenuItem.Name = "logStackTraceToolStripMenuItem";
             this.logStackTraceToolStripMenuItem.Size = new System.Drawing.Size(225, 22);
             this.logStackTraceToolStripMenuItem.Text = "Log StackTrace";
+            this.logStackTraceToolStripMenuItem.CheckedChanged += new System.EventHandler(this.logStackTraceToolStripMenuItem_CheckedChanged);
             // editMaterialsToolStripMenuItem
             this.editMaterialsToolStripMenuItem.Name = "editMaterialsToolStripMenuItem";
             this.editMaterialsToolStripMenuItem.Size = new System.Drawing.Size(225, 22);
             this.editMaterialsToolStripMenuItem.Text = "Edit Materials";
+            this.editMaterialsToolStripMenuItem.Click += new System.EventHandler(this.editMaterialsToolStripMenuItem_Click);
             // camPathToolStripMenuItem
             this.camPathToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.quickstartPathTrackingToolStripMenuItem,
@@ -787,6 +794,7 @@ namespace ProjectFluidEditor.GUI
             this.toolBar_CutTile.Size = new System.Drawing.Size(52, 22);
             this.toolBar_CutTile.Text = "Cut Tile";
             this.toolBar_CutTile.ToolTipText = "Cut selected tile (Ctrl+X)";
+            this.toolBar_CutTile.Click += (sender, e) => this.CutSelectedTile();
             // toolBar_CopyTile
             this.toolBar_CopyTile.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
             this.toolBar_CopyTile.Image = ((System.Drawing.Image)(resources.GetObject("toolBar_CopyTile.Image")));
@@ -795,6 +803,7 @@ namespace ProjectFluidEditor.GUI
             this.toolBar_CopyTile.Size = new System.Drawing.Size(61, 22);
             this.toolBar_CopyTile.Text = "Copy Tile";
             this.toolBar_CopyTile.ToolTipText = "Copies selected tile (Ctrl+C)";
+            this.toolBar_CopyTile.Click += new System.EventHandler(this.setCloneTile);
             // toolBar_PasteTile
             this.toolBar_PasteTile.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
             this.toolBar_PasteTile.Image = ((System.Drawing.Image)(resources.GetObject("toolBar_PasteTile.Image")));
@@ -812,6 +821,7 @@ namespace ProjectFluidEditor.GUI
             this.toolStripButtonCopyMoveAreas.Size = new System.Drawing.Size(106, 22);
             this.toolStripButtonCopyMoveAreas.Text = "Copy/Move Areas";
             this.toolStripButtonCopyMoveAreas.ToolTipText = "Copies or move an area";
+            this.toolStripButtonCopyMoveAreas.Click += new System.EventHandler(this.tileOperationsToolStripMenuItem_Click);
             // toolStripSeparator8
             this.toolStripSeparator8.Name = "toolStripSeparator8";
             this.toolStripSeparator8.Size = new System.Drawing.Size(6, 25);

@@ -155,12 +155,12 @@ namespace ProjectFluidEditor.GUI
         }
 
         /// <summary>
-        /// Marker setting is turned on when tab index 1 is the current tab. The checkbox is checked
+        /// Marker setting is turned on when tab index 1 is being selected. The checkbox is checked
         /// to match it.
         /// </summary>
         private void tabCtrl_Brushes_Selecting(object sender, TabControlCancelEventArgs e)
         {
-            if (tabCtrl_Brushes.SelectedIndex == 1)
+            if (e.TabPageIndex == 1)
             {
                 IsMarkerSetting = true;
                 cb_SetMarkers.Checked = true;

@@ -491,6 +491,8 @@ namespace ProjectFluidEditor.GUI
                 // The name box is refreshed from LevelpackMgr whether or not the rename succeeded,
                 // so it always shows the name actually in effect.
                 tbName.Text = EditorManager.LevelpackMgr.LevelpackName;
+                lpPreviewPath = EditorManager.LevelpackMgr.LevelpackPath + "\\LP_Preview.png";
+                wsPreviewPath = EditorManager.LevelpackMgr.LevelpackPath + "\\WS_Preview.png";
             }
         }
 

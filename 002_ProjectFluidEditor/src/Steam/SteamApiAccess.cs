@@ -22,7 +22,7 @@ namespace ProjectFluidEditor.Steam
 
         private readonly Logger logger;
 
-        private const uint EntropyGameAppId = 0; // placeholder: workshop app id
+        private const uint EntropyGameAppId = 334830;
 
         public SteamApiAccess(Logger logger)
         {

@@ -41,15 +41,26 @@ namespace QUARAREN.GUI
             get { return Canceled; }
         }
 
+        private volatile bool closeRequested = false;
+
         /// <summary>
-        /// Closes the form from any thread, which ends a ShowDialog running on the UI thread.
+        /// Closes the form from any thread, which ends a ShowDialog running on the UI thread. Asked
+        /// before ShowDialog has made the window, the form closes as soon as it is loaded.
         /// </summary>
         public void CloseInvoke()
         {
+            closeRequested = true;
             if (InvokeRequired)
                 Invoke(new Action(Close));
-            else
+            else if (IsHandleCreated)
                 Close();
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (closeRequested)
+                BeginInvoke(new Action(Close));
         }
     }
 }
