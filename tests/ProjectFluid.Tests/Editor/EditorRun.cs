@@ -23,6 +23,8 @@ namespace ProjectFluid.Tests.Editor
                 Directory.CreateDirectory(Path.Combine(Folder, sub));
             // The editor keeps its settings under the application data folder.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "config"));
+            // Mono's file dialog opens in the desktop folder, which a fresh home folder lacks.
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Folder);
         }
 
         /// <summary>
