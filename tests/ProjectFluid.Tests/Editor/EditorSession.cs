@@ -276,8 +276,8 @@ namespace ProjectFluid.Tests.Editor
         {
             // Mono's dialog makes its thumbnails on a thread that waits for the window; closing
             // the dialog before they are done deadlocks it.
-            for (Stopwatch shown = Stopwatch.StartNew(); shown.ElapsedMilliseconds < 500; Thread.Sleep(10))
-                Application.DoEvents();
+            Stopwatch shown = Stopwatch.StartNew();
+            WaitUntil(() => shown.ElapsedMilliseconds >= 500, "the dialog's thumbnails");
             List<Control> all = new List<Control>();
             Stack<Control> open = new Stack<Control>(dialog.Controls.Cast<Control>());
             while (open.Count > 0)
