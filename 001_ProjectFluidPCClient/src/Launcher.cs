@@ -142,7 +142,7 @@ namespace ProjectFluid_PCClient
             this.MaximizeBox = false;
             this.Name = "Launcher";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = "Entropy Rising";
+            this.Text = "Launcher";
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -481,7 +481,7 @@ namespace ProjectFluidEditor.GUI
 
         private void btSetName_Click( object sender, EventArgs e )
         {
-            QUARAREN.GUI.EnterTextForm nameForm = new QUARAREN.GUI.EnterTextForm( "Entropy Rising Editor", "Enter new name: " );
+            QUARAREN.GUI.EnterTextForm nameForm = new QUARAREN.GUI.EnterTextForm( EditorManager.ApplicationName, "Enter new name: " );
             if( nameForm.ShowDialog() == DialogResult.OK )
             {
                 if(!EditorManager.LevelpackMgr.RenameLevelpack( nameForm.EnteredText ))

@@ -22,7 +22,7 @@ namespace ProjectFluidEditor.Steam
 
         private readonly Logger logger;
 
-        private const uint EntropyGameAppId = 334830;
+        private const uint GameAppId = 334830;
 
         public SteamApiAccess(Logger logger)
         {
@@ -84,7 +84,7 @@ namespace ProjectFluidEditor.Steam
         public PublishedFileId_t? CreateWorkshopLevelpack(long timeout = 5000)
         {
             PublishedFileId_t? publishedFileId = null;
-            var apiCall = SteamUGC.CreateItem(new AppId_t(EntropyGameAppId), EWorkshopFileType.k_EWorkshopFileTypeFirst);
+            var apiCall = SteamUGC.CreateItem(new AppId_t(GameAppId), EWorkshopFileType.k_EWorkshopFileTypeFirst);
             var createItemResultDel = new CallResult<CreateItemResult_t>.APIDispatchDelegate((param, bIOFailure) =>
             {
                 if (!bIOFailure)
@@ -131,7 +131,7 @@ namespace ProjectFluidEditor.Steam
 
             // Each setter stops at its first failure, and nothing is submitted before all of them
             // have passed.
-            UGCUpdateHandle_t updateHandle = SteamUGC.StartItemUpdate(new AppId_t(EntropyGameAppId), packId);
+            UGCUpdateHandle_t updateHandle = SteamUGC.StartItemUpdate(new AppId_t(GameAppId), packId);
 
             if (!SteamUGC.SetItemTitle(updateHandle, title))
             {

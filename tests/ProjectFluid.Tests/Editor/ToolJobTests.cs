@@ -160,7 +160,7 @@ namespace ProjectFluid.Tests.Editor
         /// </summary>
         private static void WriteFeedback(string tester, uint level, string difficulty, string fun, int deaths, params Vector3[] positions)
         {
-            string folder = Path.Combine(Feedback, tester, "Entropy Rising", "TesterStats", "Level" + level + "_1");
+            string folder = Path.Combine(Feedback, tester, EditorManager.ApplicationName.Replace(" Editor", ""), "TesterStats", "Level" + level + "_1");
             Directory.CreateDirectory(folder);
             File.WriteAllLines(Path.Combine(folder, "LevelFeedback.txt"), new[] { difficulty, fun, "Said " + tester });
             LevelPlayStatistics stats = new LevelPlayStatistics(level, 1) { Deaths = deaths, LevelPlayTime = 60 };

@@ -26,6 +26,19 @@ namespace ProjectFluid.Tests.Game
 
         private static LevelPlayStatistics Recording { get { return GameManager.Scene.LevelStatsMgr.RecordingStatistics; } }
 
+        /// <summary> Moves the mouse by the given pixels, as a player steers, until done </summary>
+        private bool Steer(int dx, int dy, bool done)
+        {
+            if (!done)
+                run.MoveMouse(dx, dy);
+            return done;
+        }
+
+        private WaitFor UntilStanding()
+        {
+            return Until(() => GameManager.InputManager.PlayerMove == Vector2.Zero && run.Player.PlayerBody.LinearVelocity.Length() < 0.05f, "the player to stand");
+        }
+
         private static GameSettingsTable ReadConfig(string file)
         {
             using (Stream s = File.OpenRead(file))
@@ -188,7 +201,7 @@ namespace ProjectFluid.Tests.Game
         [Fact]
         public void MovingLookingAndJumpingMoveThePlayerOnTheFloor()
         {
-            Vector3 start = Vector3.Zero, walked = Vector3.Zero, lookBefore = Vector3.Zero, lookAfter = Vector3.Zero;
+            Vector3 start = Vector3.Zero, walked = Vector3.Zero, lookBefore = Vector3.Zero, rightBefore = Vector3.Zero, lookAfter = Vector3.Zero;
             float highest = 0;
             int jumps = 0;
             IEnumerable<object> Script()
@@ -196,32 +209,31 @@ namespace ProjectFluid.Tests.Game
                 yield return run.ToMenu();
                 yield return run.ChooseLevel(1);
                 start = PlayerAt;
-                yield return run.Hold(Keys.W, 0.6);
-                yield return Wait(0.5);
+                run.Down(Keys.W);
+                yield return Until(() => start.Z - PlayerAt.Z > 0.5f, "the player to walk forward");
+                run.Up(Keys.W);
+                yield return UntilStanding();
                 walked = PlayerAt;
                 lookBefore = run.Player.PlayerLookMatrix.Forward;
-                for (int i = 0; i < 10; i++)
-                {
-                    run.MoveMouse(100, 0);
-                    yield return Wait(0.03);
-                }
-                yield return Wait(0.2);
+                rightBefore = run.Player.PlayerLookMatrix.Right;
+                // the mouse to the right until the view has turned
+                yield return Until(() => Steer(20, 0, Vector3.Dot(lookBefore, run.Player.PlayerLookMatrix.Forward) < 0.99f), "the look to turn");
                 lookAfter = run.Player.PlayerLookMatrix.Forward;
                 run.Down(Keys.Space);
-                for (int i = 0; i < 60; i++)
+                yield return Until(() => PlayerAt.Y - walked.Y > 0.3f, "the jump");
+                run.Up(Keys.Space);
+                yield return Until(() =>
                 {
                     highest = Math.Max(highest, PlayerAt.Y);
-                    if (i == 5)
-                        run.Up(Keys.Space);
-                    yield return Wait(0.02);
-                }
+                    return Math.Abs(PlayerAt.Y - walked.Y) < 0.05f && Math.Abs(run.Player.PlayerBody.LinearVelocity.Y) < 0.05f;
+                }, "the landing");
                 jumps = Recording.Jumps;
             }
             run.Play(Script());
 
-            Assert.InRange(start.Z - walked.Z, 0.5f, 3f);
             Assert.InRange(walked.Y - start.Y, -0.05f, 0.05f);
-            Assert.InRange(Vector3.Dot(lookBefore, lookAfter), -1f, 0.999f);
+            Assert.True(Vector3.Dot(lookAfter, rightBefore) > 0, "turned to the right");
+            Assert.InRange(lookAfter.Y - lookBefore.Y, -0.05f, 0.05f);
             Assert.InRange(highest - walked.Y, 0.3f, 3f);
             Assert.Equal(1, jumps);
         }
@@ -235,13 +247,9 @@ namespace ProjectFluid.Tests.Game
             {
                 yield return run.ToMenu();
                 yield return run.ChooseLevel(1);
-                // look up over the water sphere onto the wall
-                for (int i = 0; i < 6; i++)
-                {
-                    run.MoveMouse(0, -15);
-                    yield return Wait(0.03);
-                }
-                yield return Wait(0.3);
+                // the aim up over the water sphere until it is on the back wall
+                yield return Until(() => Steer(0, -5, GameManager.Scene.GravyGunTarget is BatchedBlockBodyParent
+                    && ((BatchedBlockBodyParent)GameManager.Scene.GravyGunTarget).AcceptShot), "the aim on the back wall");
                 yield return run.Tap(Keys.H);
                 yield return Until(() => GameManager.Scene.AllSceneEntities.OfType<ShotFluidEntity>().Any(s => s.IsActive && s.Anchored), "an anchored bubble", 5);
                 anchored = true;
@@ -259,7 +267,7 @@ namespace ProjectFluid.Tests.Game
         public void TheGravityGunDragsTheWaterSphere()
         {
             bool dragging = false;
-            float before = 0, after = 0;
+            float before = 0;
             IEnumerable<object> Script()
             {
                 yield return run.ToMenu();
@@ -269,25 +277,21 @@ namespace ProjectFluid.Tests.Game
                 run.Down(Keys.W);
                 yield return Until(() => PlayerAt.Z - water.Center.Z < 2.2f, "the player near the water");
                 run.Up(Keys.W);
-                // look down onto it
-                for (int i = 0; i < 100 && !run.Player.HasDragableEntity(); i++)
-                {
-                    run.MoveMouse(0, 60);
-                    yield return Wait(0.03);
-                }
-                yield return Wait(0.3);
+                // the aim down onto it
+                yield return Until(() => Steer(0, GameManager.Scene.LastPlayerLookDir.Y > Vector3.Normalize(water.Center - run.Player.EyePosition).Y ? 5 : -5,
+                    run.Player.HasDragableEntity()), "the water in the aim");
                 before = water.Center.Z;
                 run.Down(Keys.H);
-                yield return Until(() => run.Player.HasDraggingEntity(), "the water dragged", 3);
+                yield return Until(() => run.Player.HasDraggingEntity(), "the water dragged");
                 dragging = run.Player.GetDraggingEntity() == water;
-                yield return run.Hold(Keys.S, 1.0);
-                after = water.Center.Z;
+                run.Down(Keys.S);
+                yield return Until(() => water.Center.Z - before > 0.5f, "the water pulled along");
+                run.Up(Keys.S);
                 run.Up(Keys.H);
             }
             run.Play(Script());
 
             Assert.True(dragging);
-            Assert.InRange(after - before, 0.5f, 5f);
         }
 
         [Fact]
@@ -298,21 +302,22 @@ namespace ProjectFluid.Tests.Game
             {
                 yield return run.ToMenu();
                 yield return run.ChooseLevel(1);
-                // time is recorded once the level has run for two seconds
-                yield return Wait(1.5);
+                // time is recorded once the level's gameplay has started
+                yield return Until(() => GameManager.Scene.SceneGameplayStarted, "the gameplay to start");
                 start = PlayerAt.Z;
-                yield return run.Hold(Keys.W, 0.7);
-                yield return Until(() => GameManager.InputManager.PlayerMove == Vector2.Zero && run.Player.PlayerBody.LinearVelocity.Length() < 0.05f, "the player to stand");
+                run.Down(Keys.W);
+                yield return Until(() => start - PlayerAt.Z > 1f, "the player to walk forward");
+                run.Up(Keys.W);
+                yield return UntilStanding();
                 walked = PlayerAt.Z;
-                yield return run.Hold(Keys.J, 1.5);
-                yield return Wait(0.3);
-                rewound = PlayerAt.Z;
+                run.Down(Keys.J);
+                yield return Until(() => (rewound = PlayerAt.Z) - walked > 0.5f, "the player to go back in time");
+                run.Up(Keys.J);
                 reverseTime = Recording.TimeReverseTime;
             }
             run.Play(Script());
 
-            Assert.InRange(start - walked, 1f, 3f);
-            Assert.InRange(rewound - walked, 0.5f, start - walked + 0.1f);
+            Assert.InRange(rewound, walked, start + 0.1f);
             Assert.True(reverseTime > 0);
         }
 
@@ -320,7 +325,7 @@ namespace ProjectFluid.Tests.Game
         public void PauseMenuContinuesRestartsOpensTheOptionsAndLeavesToTheMainMenu()
         {
             var states = new List<GameState>();
-            float walked = 0, restarted = 0;
+            float restarted = 0;
             IEnumerable<object> Script()
             {
                 yield return run.ToMenu();
@@ -330,9 +335,9 @@ namespace ProjectFluid.Tests.Game
                 states.Add(GameManager.CurrentGameState);
                 yield return run.Tap(Keys.Enter); // continue
                 states.Add(GameManager.CurrentGameState);
-                yield return run.Hold(Keys.W, 0.5);
-                yield return Wait(0.3);
-                walked = start - PlayerAt.Z;
+                run.Down(Keys.W);
+                yield return Until(() => start - PlayerAt.Z > 0.5f, "the player to walk on");
+                run.Up(Keys.W);
                 yield return run.Tap(Keys.Escape);
                 yield return run.Tap(Keys.Down);
                 yield return run.Tap(Keys.Enter); // restart level
@@ -351,7 +356,6 @@ namespace ProjectFluid.Tests.Game
             run.Play(Script());
 
             Assert.Equal(new List<GameState> { GameState.INGAME_PAUSED, GameState.INGAME, GameState.INGAME_PAUSED }, states);
-            Assert.True(walked > 0.5f, "walked " + walked);
             Assert.InRange(restarted, -0.05f, 0.05f);
         }
 

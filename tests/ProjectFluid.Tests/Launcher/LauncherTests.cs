@@ -12,6 +12,9 @@ namespace ProjectFluid.Tests.Launcher
     [Collection("Launcher")]
     public class LauncherTests
     {
+        /// <summary> The game's name, as the program names its data folder </summary>
+        private static readonly string GameName = Path.GetFileName(DataDir);
+
         public LauncherTests()
         {
             Fresh();
@@ -27,7 +30,7 @@ namespace ProjectFluid.Tests.Launcher
         {
             var seen = Main(false);
 
-            Assert.Equal(new[] { "Entropy" }, seen);
+            Assert.Equal(new[] { GameName.Split(' ')[0] }, seen);
             Assert.False(Directory.Exists(DataDir));
         }
 
@@ -36,7 +39,7 @@ namespace ProjectFluid.Tests.Launcher
         {
             var seen = Main(true, EnterName("Tester"), Press("btExit"));
 
-            Assert.Equal(new[] { "Create Profile", "Entropy Rising" }, seen);
+            Assert.Equal(new[] { "Create Profile", "Launcher" }, seen);
             long id = Id("Tester");
             Assert.Equal("Tester", Call("ReadProfile", id));
             Assert.Equal(id.ToString(), File.ReadAllText(DataDir + "/last_player.txt").Trim());
@@ -107,7 +110,7 @@ namespace ProjectFluid.Tests.Launcher
             }, Press("btPlay"));
 
             Assert.Equal(new[] { "Default Levelpack", "Workshop Pack" }, listed);
-            Assert.DoesNotContain("Entropy Rising - Crash", seen);
+            Assert.DoesNotContain(GameName + " - Crash", seen);
             Assert.Equal("Workshop Pack", ProjectFluid.GameManager.LevelPackMgr.LevelPackName);
             Assert.Equal(new DirectoryInfo(pack).FullName, Get<FileStreamProvider>("FileStreamProvider").GetLevelPackFolderPath());
         }
@@ -117,8 +120,8 @@ namespace ProjectFluid.Tests.Launcher
         {
             var seen = Main(true, EnterName("P"), Press("btPlay"));
 
-            Assert.Contains("Entropy Rising - " + typeof(FluidGame).Assembly.GetName().Version, seen);
-            Assert.DoesNotContain("Entropy Rising - Crash", seen);
+            Assert.Contains(GameName + " - " + typeof(FluidGame).Assembly.GetName().Version, seen);
+            Assert.DoesNotContain(GameName + " - Crash", seen);
         }
 
         [Fact]
@@ -131,7 +134,7 @@ namespace ProjectFluid.Tests.Launcher
             {
                 var seen = Main(true, EnterName("P"), Press("btPlay"));
 
-                Assert.Contains("Entropy Rising - Crash", seen);
+                Assert.Contains(GameName + " - Crash", seen);
                 Assert.Single(Directory.GetFiles(DataDir, "Crashlog_*.txt"));
             }
             finally
