@@ -77,6 +77,7 @@ namespace QUARAREN
         /// <param name="showPrintDialog"> If true a <see cref="PrintDialog"/> will be shown before printing </param>
         public void ExecuteJob(string documentName, bool showPrintDialog)
         {
+            progress = 0;
             // A null or empty page list prints nothing and shows no dialog.
             if (pages != null && pages.Count > 0)
             {
@@ -104,9 +105,7 @@ namespace QUARAREN
 
         private void PrintPage(object sender, PrintPageEventArgs e)
         {
-            // Progress persists across PrintPage calls; after a completed job it equals
-            // pages.Count, so a second ExecuteJob reaches the reset branch first and prints one
-            // blank page.
+            // Progress persists across PrintPage calls; ExecuteJob sets it back to 0.
             if (progress < pages.Count)
             {
                 Graphics g = e.Graphics;

@@ -46,6 +46,7 @@ namespace QUARAREN
         {
             // pageCount is stored even when it is zero or negative; then nothing is printed.
             this.pageCount = pageCount;
+            progress = 0;
 
             if (pageCount > 0)
             {
@@ -73,8 +74,6 @@ namespace QUARAREN
 
         private void PrintPage(object sender, PrintPageEventArgs e)
         {
-            // Progress is not reset by ExecuteJob; it returns to 0 only through the else branch,
-            // so reusing the job after a full run first produces an empty final page.
             if (progress < pageCount)
             {
                 // With no subscriber, pages are still counted and emitted, but blank.

@@ -140,13 +140,10 @@ namespace QUARAREN.GUI
             UpdateZoomPanel();
         }
 
-        /// <summary>
-        /// This constructor skips SetDefaultValues, so privateValues is still null when
-        /// MinZoomFactor's setter runs UpdateZoomPanel.
-        /// </summary>
         public BitMapItemZoomPanel(string description, float minZoomFactor, float maxZoomFactor)
         {
             InitializeComponent();
+            SetDefaultValues();
             privateValues.description = description;
             MinZoomFactor = minZoomFactor;
             MaxZoomFactor = maxZoomFactor;

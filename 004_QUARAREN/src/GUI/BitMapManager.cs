@@ -28,7 +28,7 @@ namespace QUARAREN.GUI
             String[] paths = System.IO.Directory.GetFiles(directoryPath);
             foreach (String path in paths)
             {
-                String fileName = FileHelper.ExtractFileNameFromPath(path);
+                String fileName = System.IO.Path.GetFileName(path);
                 #region merge File name to item and state
 
                 String extension = FileHelper.ExtractFileExtension(fileName);

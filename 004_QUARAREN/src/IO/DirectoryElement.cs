@@ -171,7 +171,7 @@ namespace QUARAREN.IO
         {
             return !string.IsNullOrEmpty(dirName)
                 && dirName != "." && dirName != ".."
-                && dirName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
+                && dirName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && !dirName.Contains("\\");
         }
 
         public string Name

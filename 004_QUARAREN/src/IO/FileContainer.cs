@@ -193,7 +193,8 @@ namespace QUARAREN.IO
         }
 
         /// <summary>
-        /// The passwordKey parameter is not used. A password is requested by dialog only.
+        /// A password-encoded container is decoded with passwordKey; without a key the password is
+        /// requested by dialog.
         /// </summary>
         public void LoadContainer(string sourcePath, byte[] passwordKey)
         {
@@ -227,10 +228,12 @@ namespace QUARAREN.IO
                               && fs.ReadByte() == 0xB4 && fs.ReadByte() == 0x14)
                         {
                             fs.Close();
-                            // Without dialogs no password can be obtained, so an encrypted
-                            // container always fails here. If the dialog is cancelled, nothing is
-                            // decoded and the marker check below fails.
-                            if (showDialogs)
+                            // Without a key and without dialogs no password can be obtained, so an
+                            // encrypted container fails here. If the dialog is cancelled, nothing
+                            // is decoded and the marker check below fails.
+                            if (passwordKey != null)
+                                FileHelper.DecodeFile(tempContainerPath, passwordKey, false);
+                            else if (showDialogs)
                             {
                                 PasswordDialog passwordDialog = new PasswordDialog(
                                     "Verschlüsselung", "Passwort:", "");

@@ -70,7 +70,7 @@ namespace QUARAREN.IO
         public void WriteToDirectory(string targetDirPath)
         {
             if (string.IsNullOrEmpty(name) || name == "." || name == ".."
-                || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+                || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || name.Contains("\\"))
                 throw new InvalidDataException("Invalid file name: \"" + name + "\"");
             WriteToPath(targetDirPath + "\\" + name);
         }

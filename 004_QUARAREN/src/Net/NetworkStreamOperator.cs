@@ -133,7 +133,7 @@ namespace QUARAREN.Net {
                     }
                     if (synchroniseSubDirs) {
                         foreach (DirectoryInfo otherDir in directory.GetDirectories()) {
-                            _SynchroniseDirectoryAsMaster(otherDir, true, syncOptions, fileSelectOptions);
+                            SynchroniseDirectoryAsMaster(otherDir, true, syncOptions, fileSelectOptions);
                         }
                     }
                 } else logger.LogError(ToString(), "SynchroniseDirectoryAsMaster(4)", "Synchronisiation canceled by Slave: Directory not found");
@@ -265,7 +265,7 @@ namespace QUARAREN.Net {
                     }
                     if (synchroniseSubDirs) {
                         foreach (DirectoryInfo otherDir in directory.GetDirectories()) {
-                            _SynchroniseDirectoryAsSlave(otherDir, true, syncOptions, fileSelectOptions);
+                            SynchroniseDirectoryAsSlave(otherDir, fileSelectOptions);
                         }
                     }
                 } else {
@@ -379,7 +379,7 @@ namespace QUARAREN.Net {
 
         private static void CheckFileName(string name) {
             if (string.IsNullOrEmpty(name) || name == "." || name == ".."
-                || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+                || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || name.Contains("\\"))
                 throw new IOException("Invalid file name: \"" + name + "\"");
         }
 
@@ -455,7 +455,7 @@ namespace QUARAREN.Net {
             return RecieveFile(new FileInfo(path));
         }
         public bool RecieveFile(FileInfo file) {
-            if (stream.ReadByte() == 1) {
+            if (ReadByte() == 1) {
                 DateTime time = ReadDateTime();
                 if (!file.Exists
                     || file.LastWriteTime != time) {
@@ -484,6 +484,7 @@ namespace QUARAREN.Net {
                     byte[] recievedBytes = new byte[length];
                     if (!readCollectedBytes) {
                         baseSocket.Receive(recievedBytes, length, SocketFlags.None);
+                        if (encoder != null) return encoder.Encode(recievedBytes);
                     } else {
                         for (int i = 0; i < length; i++) {
                             recievedBytes[i] = collectedReadBytes[collectedReadBytesIndex];
@@ -513,6 +514,7 @@ namespace QUARAREN.Net {
                     while (readingAsync) {
                         Thread.Sleep(100);
                     }
+                    if (encoder != null && asyncBuffer != null) asyncBuffer = encoder.Encode(asyncBuffer);
                     Write(asyncBuffer != null);
                     return asyncBuffer;
                 }
@@ -549,6 +551,7 @@ namespace QUARAREN.Net {
 
         protected override byte ReadByteFromStream() {
             if (!readCollectedBytes) {
+                if (encoder != null) return encoder.Encode((byte)stream.ReadByte());
                 return (byte)stream.ReadByte();
             } else {
                 collectedReadBytesIndex++;
@@ -560,7 +563,7 @@ namespace QUARAREN.Net {
             writeMutex.WaitOne();
             try {
                 if (!collectBytesToWrite)
-                    baseSocket.Send(buffer);
+                    baseSocket.Send(encoder != null ? encoder.Encode(buffer) : buffer);
                 else {
                     for (int i = 0; i < buffer.Length; i++)
                         collectedBytesToWrite.Add(buffer[i]);
@@ -574,11 +577,11 @@ namespace QUARAREN.Net {
                     if (buffer.Length <= StateObject.BufferSize) {
                         Write(buffer.Length);
                         if (buffer.Length > 0)
-                            baseSocket.Send(buffer);
+                            baseSocket.Send(encoder != null ? encoder.Encode(buffer) : buffer);
                     } else {
                         Write(-1);
                         Write(buffer.Length);
-                        baseSocket.Send(buffer);
+                        baseSocket.Send(encoder != null ? encoder.Encode(buffer) : buffer);
                         if (!ReadBoolean())
                             logger.LogError(ToString(), "WriteAsArrayToStream(1)", "Sending big package failed");
                     }
@@ -591,7 +594,8 @@ namespace QUARAREN.Net {
         }
         protected override void WriteToStream(byte value) {
             if (!collectBytesToWrite) {
-                stream.WriteByte(value);
+                if (encoder != null) stream.WriteByte(encoder.Encode(value));
+                else stream.WriteByte(value);
             } else {
                 collectedBytesToWrite.Add(value);
             }

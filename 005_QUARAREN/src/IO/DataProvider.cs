@@ -178,18 +178,15 @@ namespace QUARAREN.IO
                     for (int i = 0; i < loadedPaths.Length; i++)
                         {
                             string realFilePath = loadedPaths[i];
-                            // The suffix keeps the separator that follows realDirPath, so with a
-                            // virtual prefix the name has two separators, for example "maps" +
-                            // "\\" + "\\a.dat" gives "maps\\\\a.dat".
-                            string virtualSuffix = realFilePath.Substring(realDirPath.Length);
+                            // The separator that follows realDirPath is dropped, so "maps" + "\\" +
+                            // "a.dat" gives "maps\\a.dat", the name GetStream is asked for.
+                            string virtualSuffix = realFilePath.Substring(realDirPath.Length).TrimStart('\\', '/');
                             if (virtualDirPath != null && virtualDirPath != "")
                             {
                                 LoadFileToRAM(realFilePath, virtualDirPath + "\\" + virtualSuffix);
                             }
                             else
                             {
-                                // Without a prefix the virtual name still starts with the
-                                // separator, for example "\\a.dat".
                                 LoadFileToRAM(realFilePath, "" + virtualSuffix);
                             }
                         }

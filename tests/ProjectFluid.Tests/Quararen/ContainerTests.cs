@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using QUARAREN;
 using QUARAREN.IO;
 using QUARAREN.Security;
@@ -57,11 +58,13 @@ namespace ProjectFluid.Tests.Quararen
             }
         }
 
-        [Fact]
-        public void DirectoryElementRefusesNameThatEscapesTarget()
+        [Theory]
+        [InlineData("..")]
+        [InlineData("..\\x")]
+        public void DirectoryElementRefusesNameThatEscapesTarget(string name)
         {
             var inner = new ByteArrayWriter(new Logger());
-            inner.Write(".."); inner.Write(false); inner.Write(0);
+            inner.Write(name); inner.Write(false); inner.Write(0);
             var outer = new ByteArrayWriter(new Logger());
             outer.Write("root"); outer.Write(true); outer.Write(0); outer.Write(1); outer.Write(inner.GetArray());
             using (var dir = new TempDir())
@@ -69,6 +72,19 @@ namespace ProjectFluid.Tests.Quararen
                 var element = new DirectoryElement(outer.GetArray(), new Logger());
                 Exception e = Assert.ThrowsAny<Exception>(() => element.WriteToDirectory(dir.Sub("out")));
                 Assert.IsType<InvalidDataException>(e.InnerException);
+            }
+        }
+
+        [Fact]
+        public void FileElementRefusesNameThatEscapesTarget()
+        {
+            var w = new ByteArrayWriter(new Logger());
+            w.Write("..\\x.txt"); w.Write(DateTime.Now); w.Write(new byte[] { 1 });
+            using (var dir = new TempDir())
+            {
+                var element = new FileElement(w.GetArray(), new Logger());
+                Assert.Throws<InvalidDataException>(() => element.WriteToDirectory(dir.Sub("out")));
+                Assert.False(File.Exists(dir.Sub("x.txt")));
             }
         }
 
@@ -95,11 +111,13 @@ namespace ProjectFluid.Tests.Quararen
                 MakeTree(dir);
                 Selection(dir).SaveContainer(dir.Sub("plain.gfc"), true);
                 Selection(dir).SaveContainerWithDirectEncoding(dir.Sub("direct.gfc"), true, SecurityLevel.High);
+                byte[] key = Encoding.UTF8.GetBytes("container password");
+                Selection(dir).SaveContainerWithChainEncoding(dir.Sub("chain.gfc"), true, SecurityLevel.High, key);
                 Directory.Delete(dir.Sub("src"), true);
-                foreach (string name in new[] { "plain", "direct" })
+                foreach (string name in new[] { "plain", "direct", "chain" })
                 {
                     var fc = new FileContainer(false, new Logger(), true);
-                    fc.LoadContainer(dir.Sub(name + ".gfc"), null);
+                    fc.LoadContainer(dir.Sub(name + ".gfc"), name == "chain" ? key : null);
                     Assert.True(fc.LoadedFromContainer);
                     fc.RestoreContainer(dir.Sub(name), null);
                     AssertRestored(dir.Sub(name));

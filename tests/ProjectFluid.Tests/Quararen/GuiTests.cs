@@ -59,6 +59,29 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void BitMapItemZoomPanelKeepsZoomInItsGivenRange()
+        {
+            using (var panel = new BitMapItemZoomPanel("Level", 0.5f, 4f))
+            {
+                panel.ZoomFactor = 10f;
+                Assert.Equal(4f, panel.ZoomFactor);
+            }
+        }
+
+        [Fact]
+        public void BitMapManagerGroupsFolderImagesByItemAndState()
+        {
+            using (var dir = new TempDir())
+            {
+                new Bitmap(8, 8).Save(dir.Sub("tree_green_small.png"), System.Drawing.Imaging.ImageFormat.Png);
+                new Bitmap(32, 32).Save(dir.Sub("tree_green_big.png"), System.Drawing.Imaging.ImageFormat.Png);
+                var manager = new BitMapManager(dir.Path);
+                Assert.Equal(1, manager.Count);
+                Assert.Equal(32, manager.GetBitMap("tree", "green", new SizeF(30, 30)).Width);
+            }
+        }
+
+        [Fact]
         public void ListTextBoxEditsItsListInListForm()
         {
             using (var box = new ListTextBox { Int32Filter = true })
@@ -147,6 +170,22 @@ namespace ProjectFluid.Tests.Quararen
             Assert.Equal(2, pages.Count);
             Assert.All(pages, p => Assert.True(HasInk(p)));
             Assert.Equal(new RectangleF(20, 20, 0.254f * 827 - 40, 0.254f * 1169 - 40), areas[0]);
+        }
+
+        [Fact]
+        public void GraphicsPrintJobStartsOverWhenRunAgain()
+        {
+            var job = new GraphicsPrintJob();
+            job.PagePrinting += (area, g) => g.FillRectangle(Brushes.Black, area);
+            for (int run = 1; run <= 2; run++)
+            {
+                // Each run is started through its print dialog, closed here so nothing reaches a printer; its pages are drawn as above.
+                WhenDialogOpens<Form>(f => { });
+                job.ExecuteJob("Run " + run, 2, true);
+                List<Bitmap> pages = RenderPages(job);
+                Assert.Equal(2, pages.Count);
+                Assert.All(pages, p => Assert.True(HasInk(p)));
+            }
         }
 
         [Fact]

@@ -2,9 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using QUARAREN;
 using QUARAREN.Net;
+using QUARAREN.Security;
 using Xunit;
 
 namespace ProjectFluid.Tests.Quararen
@@ -30,8 +32,10 @@ namespace ProjectFluid.Tests.Quararen
             Assert.True(Task.WaitAll(new[] { t1, t2 }, 60000), "network job timed out");
         }
 
-        [Fact]
-        public void SendsAFileOverSocketPair()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SendsAFileOverSocketPair(bool encoded)
         {
             using (var dir = new TempDir())
             {
@@ -41,8 +45,9 @@ namespace ProjectFluid.Tests.Quararen
                 File.SetLastWriteTime(dir.Sub("big.bin"), new DateTime(2014, 5, 6, 7, 8, 9));
                 Socket a, b;
                 SocketPair(out a, out b);
-                var sender = new NetworkStreamOperator(a, true, new Logger());
-                var receiver = new NetworkStreamOperator(b, true, new Logger());
+                byte[] password = Encoding.UTF8.GetBytes("secret"), salt = new byte[20];
+                var sender = new NetworkStreamOperator(a, true, new Logger(), encoded ? new ChainEncoder(password, salt, SecurityLevel.High) : null);
+                var receiver = new NetworkStreamOperator(b, true, new Logger(), encoded ? new ChainDecoder(password, salt, SecurityLevel.High) : null);
                 bool sent = false, received = false;
                 RunBothSides(() => sent = sender.SendFile(dir.Sub("big.bin")),
                              () => received = receiver.RecieveFile(dir.Sub("copy.bin")));
@@ -60,6 +65,7 @@ namespace ProjectFluid.Tests.Quararen
             {
                 dir.File("master/one.txt", "1");
                 dir.File("master/sub/two.txt", "2");
+                dir.File("master/sub/deep/three.txt", "3");
                 dir.File("slave/old.txt", "old");
                 Socket a, b;
                 SocketPair(out a, out b);
@@ -70,9 +76,42 @@ namespace ProjectFluid.Tests.Quararen
                              () => slave.SynchroniseDirectoryAsSlave(dir.Sub("slave")));
                 Assert.Equal("1", File.ReadAllText(dir.Sub("slave/one.txt")));
                 Assert.Equal("2", File.ReadAllText(dir.Sub("slave/sub/two.txt")));
+                Assert.Equal("3", File.ReadAllText(dir.Sub("slave/sub/deep/three.txt")));
                 Assert.False(File.Exists(dir.Sub("slave/old.txt")));
                 a.Close(); b.Close();
             }
+        }
+
+        [Fact]
+        public void SlaveRefusesFolderNameThatEscapesTarget()
+        {
+            using (var dir = new TempDir())
+            {
+                Directory.CreateDirectory(dir.Sub("slave"));
+                Socket a, b;
+                SocketPair(out a, out b);
+                // A master with no files of its own offering one subfolder, named to leave the slave's folder.
+                var master = new NetworkStreamOperator(a, true, new Logger());
+                master.WriteByte(1); master.Write((int)NetworkStreamOperator.SynchroniseFileOptions.CopyThisSide);
+                master.Write(true); master.Write(0); master.Write(1); master.Write("..\\x");
+                var slave = new NetworkStreamOperator(b, true, new Logger());
+                Assert.Throws<IOException>(() => slave.SynchroniseDirectoryAsSlave(dir.Sub("slave")));
+                Assert.False(Directory.Exists(dir.Sub("x")));
+                a.Close(); b.Close();
+            }
+        }
+
+        [Fact]
+        public void EncodedOperatorKeepsPlainTextOffTheWire()
+        {
+            Socket a, b;
+            SocketPair(out a, out b);
+            var encoder = new ChainEncoder(Encoding.UTF8.GetBytes("secret"), new byte[20], SecurityLevel.High);
+            new NetworkStreamOperator(a, true, new Logger(), encoder).Write("PLAINTEXT-SECRET");
+            byte[] wire = new byte[4 + 4 + 16]; // array length, code page, text
+            for (int n = 0; n < wire.Length; ) n += b.Receive(wire, n, wire.Length - n, SocketFlags.None);
+            Assert.True(Encoding.UTF8.GetString(wire).IndexOf("PLAINTEXT-SECRET") < 0);
+            a.Close(); b.Close();
         }
     }
 }

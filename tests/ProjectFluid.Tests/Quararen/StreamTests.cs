@@ -105,5 +105,18 @@ namespace ProjectFluid.Tests.Quararen
                 Assert.Equal("disk", new StreamReader(provider.GetStream("levels\\a.dat").UnderlyingStream).ReadToEnd());
             }
         }
+
+        [Fact]
+        public void DataProviderServesLoadedDirectoryFromMemory()
+        {
+            using (var dir = new TempDir())
+            {
+                dir.File("maps/m1.dat", "first map");
+                var provider = new DataProvider(dir.Path, true, new Logger());
+                provider.LoadDirectoryToRAM("maps");
+                File.Delete(dir.Sub("maps/m1.dat"));
+                Assert.Equal("first map", new StreamReader(provider.GetStream("maps\\m1.dat").UnderlyingStream).ReadToEnd());
+            }
+        }
     }
 }
