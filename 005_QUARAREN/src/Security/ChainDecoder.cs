@@ -3311,7 +3311,7 @@ namespace QUARAREN.Security
                     }
                 }else
                 {
-                    if (down > 0 && up > 0)
+                    if (down > 1 && up > 0)
                     {
                         if (rawCode < 0x80) return index - 1;
                         else return index + 1;

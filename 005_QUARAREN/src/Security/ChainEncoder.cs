@@ -4021,7 +4021,7 @@ namespace QUARAREN.Security
                         return index + 4;
                 }
             }
-            else if (i2 > 0 && i1 > 0)
+            else if (i2 > 1 && i1 > 0)
             {
                 if (rawCode < 128)
                 {

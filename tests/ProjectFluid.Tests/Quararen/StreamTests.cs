@@ -75,6 +75,25 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void ChainEncoderRoundTripsShortBuffersUpToTheLastByte()
+        {
+            // buffers of 11 to 20 bytes swap each byte with a neighbour, the last one too
+            byte[] password = Encoding.UTF8.GetBytes("secret"), salt = new byte[20];
+            var random = new Random(5);
+            foreach (SecurityLevel level in new[] { SecurityLevel.High, SecurityLevel.Medium })
+            {
+                var encoder = new ChainEncoder(password, salt, level);
+                var decoder = new ChainDecoder(password, salt, level);
+                for (int i = 0; i < 200; i++)
+                {
+                    byte[] plain = new byte[11 + i % 10];
+                    random.NextBytes(plain);
+                    Assert.Equal(plain, decoder.Encode(encoder.Encode(plain)));
+                }
+            }
+        }
+
+        [Fact]
         public void DamagedStreamWithTooLongArrayThrows()
         {
             var ms = new MemoryStream();
