@@ -1076,7 +1076,8 @@ namespace ProjectFluid {
 		//Not thread-save!
 		public Entity GetFirstEntityWithId(string id) {
 			var e = entitiesByID[id].GetEnumerator();
-			Debug.Assert(e.MoveNext() && e.Current != null);
+			bool found = e.MoveNext();
+			Debug.Assert(found && e.Current != null);
 			return e.Current;
 		}
 
@@ -1085,7 +1086,8 @@ namespace ProjectFluid {
 			HashSet<Entity> ents;
 			if (entitiesByID.TryGetValue(id, out ents)) {
 				var e = ents.GetEnumerator();
-				Debug.Assert(e.MoveNext() && e.Current != null);
+				bool found = e.MoveNext();
+				Debug.Assert(found && e.Current != null);
 				value = e.Current;
 				return true;
 			}
