@@ -7,16 +7,13 @@ using QUARAREN.IO;
 namespace ProjectFluid_PCClient {
     public partial class LevelpackDialog : Form {
 
-        /// <summary>
-        /// This is set only inside the folder loop. A LevelPackItem exists only when the loop ran,
-        /// and that is the only case where btSelect uses it.
-        /// </summary>
         FileStreamProvider fsp;
 
         public LevelpackDialog(FileStreamProvider fsp, FluidGame game) {
             InitializeComponent();
+            this.fsp = fsp;
 
-            // Entry 0 is a plain string, not a LevelPackItem, so btSelect turns it down.
+            // Entry 0 is a plain string, not a LevelPackItem; btSelect takes it for the shipped Default pack.
             listBox1.Items.Add("Default Levelpack");
             foreach (string path in SteamWorkshopAccess.InstalledUgcFolders) {
                 DirectoryInfo di = new DirectoryInfo(path);
@@ -35,8 +32,6 @@ namespace ProjectFluid_PCClient {
                         fs.Close();
                     }
                 }
-
-                this.fsp = fsp;
             }
 
         }
@@ -46,13 +41,13 @@ namespace ProjectFluid_PCClient {
         }
 
         private void btSelect_Click(object sender, EventArgs e) {
-            if (listBox1.SelectedItem == null || !(listBox1.SelectedItem is LevelPackItem)) {
+            if (listBox1.SelectedItem == null) {
                 MessageBox.Show("No levelpack selected", "Entropy Rising");
                 return;
             }
 
             // load levelpack
-            LevelPackItem lpi = (LevelPackItem)listBox1.SelectedItem;
+            LevelPackItem lpi = listBox1.SelectedItem as LevelPackItem ?? new LevelPackItem("Default", Program.GameDir + "\\LevelPacks\\Default");
             fsp.ChangeLevelPack(lpi.Path, lpi.Name);
 
             Close();

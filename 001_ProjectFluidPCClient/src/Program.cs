@@ -431,10 +431,11 @@ namespace ProjectFluid_PCClient
                                 {
                                     profileName = launcher.selectedProfile;
                                     SaveLastProfile(GetProfileID(profileName));
+                                    // Settings are saved even when the launcher is cancelled, so that
+                                    // changes made in the dialog persist. With every profile deleted
+                                    // there is none to save them to, and only Exit is left.
+                                    SaveProfileOpts(GetProfileID(profileName), launcher.options);
                                 }
-                                // Settings are saved even when the launcher is cancelled, so that
-                                // changes made in the dialog persist.
-                                SaveProfileOpts(GetProfileID(profileName), launcher.options);
 
                                 if (result == DialogResult.Cancel)
                                 {

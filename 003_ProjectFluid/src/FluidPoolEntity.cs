@@ -19,7 +19,7 @@ namespace ProjectFluid
         /// </summary>
         public const int DRAWORDER = 1099; // Blocks are 0, this is 2nd-last
 
-        public readonly EntityType EntType = EntityType.Pool; //Used to check if a spot as attempting to register... or is in some other way denoting a fluid pool.
+        public readonly EntityType EntType = EntityType.Fluid; //What the pool pulls in and snaps: the fluid spheres.
 
         /// <summary>
         /// Snap-in radius in block units, scaled by the pool's Scale.

@@ -4,6 +4,7 @@ using System.Linq;
 using ProjectFluid.Statistics;
 using QUARAREN;
 using QUARAREN.IO;
+using Microsoft.Xna.Framework;
 using Xunit;
 using static ProjectFluid.Tests.Game.PlayRun;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
@@ -12,7 +13,7 @@ namespace ProjectFluid.Tests.Game
 {
     /// <summary>
     /// The rules the jobs rest on: which levels are open, how a level's best statistics are kept,
-    /// the statistics files, and death with rewind.
+    /// the statistics files, death with rewind, and a pool's pull on the fluid spheres.
     /// </summary>
     [Collection("Play")]
     public class ProgressRuleTests
@@ -148,6 +149,30 @@ namespace ProjectFluid.Tests.Game
             Assert.False(deadAfterRewind);
             Assert.InRange(height, 1.5f, 1.7f);
             Assert.InRange(depth, 1f, 11.9f);
+        }
+
+        [Fact]
+        public void APoolPullsAFluidSphereInAndSnapsIt()
+        {
+            run.PackDir = run.DataDir + "/Pack";
+            Directory.CreateDirectory(run.PackDir);
+            foreach (string f in Directory.GetFiles(GameDir + "/LevelPacks/Default"))
+                File.Copy(f, run.PackDir + "/" + Path.GetFileName(f));
+            // a water sphere near the rim of a damped pool that is sunk into the floor
+            GameRun.WriteLevel(run.PackDir + "/1.level", 1, new[] { Vector3.Zero, new Vector3(16, 1, 16) },
+                new PlayerTile(2, 1, 2, PlayerEntity.StartDir.Forward), new FluidPoolTile(6, 0, 6) { DampingFactor = 1f },
+                new AcidFluidTile(8, 1, 9, 0f, 0f) { ID = "sphere" });
+            IEnumerable<object> Script()
+            {
+                yield return run.ToMenu();
+                yield return run.ChooseLevel(0);
+                FluidPoolEntity pool = (FluidPoolEntity)GameManager.Scene.GetDynamicEntitiesInRadius(new Vector3(8, 0, 8), 8, EntityType.Pool).Single();
+                FluidEntity sphere = (FluidEntity)GameManager.Scene.GetFirstEntityWithId("sphere");
+                // at the pool's target, sunk in by the pool's full fake depth
+                yield return Until(() => new Vector2(sphere.Center.X - pool.TargetPos.X, sphere.Center.Z - pool.TargetPos.Z).Length() < 0.05f
+                    && sphere.FakeYShift < -0.9f * FluidPoolEntity.FLUIDPOOL_FAKE_DEPTH, "the sphere snapped into the pool", 60);
+            }
+            run.Play(Script());
         }
     }
 }

@@ -176,5 +176,31 @@ namespace ProjectFluid.Tests.Launcher
             Assert.Equal(7, stored);
             SteamAPI.Shutdown();
         }
+
+        [Fact]
+        public void DefaultChosenInLevelPacksStartsTheShippedDefaultPack()
+        {
+            var seen = Main(true, EnterName("P"), Press("btLevelpacks"), f =>
+            {
+                LauncherRun.Control<ListBox>(f, "listBox1").SelectedIndex = 0;
+                Click(f, "btSelect");
+            }, Press("btPlay"));
+
+            FileStreamProvider files = Get<FileStreamProvider>("FileStreamProvider");
+            Assert.DoesNotContain(seen, title => title.EndsWith("Crash"));
+            Assert.Equal("Default", files.ChangedLevelPackName);
+            Assert.Equal(Path.Combine(GameFolder, "LevelPacks", "Default"), files.GetLevelPackFolderPath().Replace('\\', '/'));
+        }
+
+        [Fact]
+        public void ExitAfterDeletingTheOnlyProfileEndsNormallyAndTheNextStartAsksForAName()
+        {
+            var seen = Main(true, EnterName("P"), Press("btProfiles"), Press("btProfileDelete"), Answer(DialogResult.Yes),
+                Press("buttonOk"), Press("btExit"));
+
+            Assert.DoesNotContain(seen, title => title.EndsWith("Crash"));
+            Assert.Empty(Directory.GetFiles(DataDir + "/ProfileData"));
+            Assert.Equal("Create Profile", Main(true)[0]);
+        }
     }
 }
