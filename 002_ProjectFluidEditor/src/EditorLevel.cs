@@ -626,7 +626,7 @@ namespace ProjectFluidEditor
 
         /// <summary>
         /// Imports a level file under a new index. Index is assigned after loading, and the result
-        /// is written to this index's .bin without an undo point.
+        /// is written to this index's .bin as the first undo point.
         /// </summary>
         public EditorLevel(string levelFile, uint index, EditorForm editForm)
         {
@@ -642,7 +642,7 @@ namespace ProjectFluidEditor
             Index = index;
             levelFilePath = levelpath + "\\" + index.ToString() + ".bin";
 
-            Save(false);
+            Save(true);
 
             UpdateLevelDisplay(true);
         }

@@ -311,11 +311,12 @@ namespace ProjectFluidEditor
         public static bool StartEditor(string editorRoot, EditorForm editForm, OutputForm outForm, HostingGame hostGame, SteamApiAccess steamAccess, EditorLogger logger_)
         {
             editorRootPath = editorRoot;
-            // These are relative paths to the client's Debug and Release output folders.
+            // These are paths to the launcher's Debug and Release build folders, relative to the
+            // editor's build folder that it is started from.
             // CreateConfigFiles copies GameConstants.bin and Materials.bin into each of them.
             ExportDirectories = new string[] {
-                "../../../../../\\ProjectFluid_PCClient\\ProjectFluid_PCClient\\bin\\x86\\Debug",
-                "../../../../../\\ProjectFluid_PCClient\\ProjectFluid_PCClient\\bin\\x86\\Release"
+                "../../../../001_ProjectFluidPCClient\\bin\\Debug\\net48",
+                "../../../../001_ProjectFluidPCClient\\bin\\Release\\net48"
             };
             logger = logger_;
             SteamAccess = steamAccess;
@@ -1117,8 +1118,8 @@ namespace ProjectFluidEditor
             switch(CurrentEditorMode) {
                 case EditorMode.TileType:
                     // Holding Ctrl places a plain geometry tile at the target position instead of
-                    // the brush.
-                    if(KeyboardState.IsKeyDown(MXInput.Keys.LeftControl) || KeyboardState.IsKeyDown(MXInput.Keys.RightControl)) {
+                    // the brush; the Ctrl of the Ctrl+V paste shortcut does not.
+                    if((KeyboardState.IsKeyDown(MXInput.Keys.LeftControl) || KeyboardState.IsKeyDown(MXInput.Keys.RightControl)) && !KeyboardState.IsKeyDown(MXInput.Keys.V)) {
                         return ProjectFluid.TileLibrary.Create(TileType.SolidBlock, x, y, z, 0);
                     }
                     if(CurrentBrush.Brush is Tile) {

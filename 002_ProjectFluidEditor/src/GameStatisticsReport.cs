@@ -94,12 +94,9 @@ namespace ProjectFluidEditor
                 }
                 feedback.Feedback_StdDev.Difficulty = (float)Math.Sqrt(feedback.Feedback_StdDev.Difficulty / levelReport.Value.Count);
                 feedback.Feedback_StdDev.Fun = (float)Math.Sqrt(feedback.Feedback_StdDev.Fun / levelReport.Value.Count);
-                // A level with no detailed statistics from any tester yields a null entry in the
-                // result, so callers must expect nulls in the list.
+                // A level with no detailed statistics from any tester keeps DStats null.
                 if (statistics.Count > 0)
                     feedback.DStats = new DetailedStatisticsReport(statistics);
-                else
-                    feedback = null;
                 feedbacks.Add(feedback);
             }
             // Sorts by LevelPackIndex via CompareTo, which reads the other entry's index.

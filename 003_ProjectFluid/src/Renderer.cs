@@ -1043,6 +1043,10 @@ namespace ProjectFluid
 			RenderTarget2D blur0 = SemanticTargetCache["TempHalf_0"];
 			RenderTarget2D blur1 = SemanticTargetCache["TempHalf_1"];
 
+			// The coefficients are otherwise only made by the bloom pass, which may be off.
+			if (coeffs_gauss_blur_x1 == null)
+				UpdateGaussCoeffs();
+
 			SetRenderTarget(blur0);
 			DrawFullscreenQuad("TechniqueBlit", input, false);
 

@@ -812,7 +812,7 @@ namespace ProjectFluidEditor.GUI
             this.toolBar_PasteTile.Size = new System.Drawing.Size(61, 22);
             this.toolBar_PasteTile.Text = "Paste Tile";
             this.toolBar_PasteTile.ToolTipText = "Pastes tile in clipboard (Ctrl+V)";
-            this.toolBar_PasteTile.Click += new System.EventHandler(this.setCloneTile);
+            this.toolBar_PasteTile.Click += (sender, e) => this.PasteTile();
             // toolStripButtonCopyMoveAreas
             this.toolStripButtonCopyMoveAreas.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
             this.toolStripButtonCopyMoveAreas.Image = ((System.Drawing.Image)(resources.GetObject("toolStripButtonCopyMoveAreas.Image")));

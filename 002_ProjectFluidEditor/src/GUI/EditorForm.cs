@@ -329,7 +329,7 @@ namespace ProjectFluidEditor.GUI
 
             // This is called after construction because it reads EditorManager state that may not
             // exist while the form is being built.
-            toolStripTextBoxFpsHandbrake.Text = EditorManager.SceneDisplayDelay.ToString();
+            toolStripTextBoxFpsHandbrake.TextBox.Text = EditorManager.SceneDisplayDelay.ToString();
         }
 
         public void OnLevelChanging()

@@ -516,10 +516,10 @@ namespace ProjectFluidEditor.GUI
             {
                 try
                 {
-                    // Image.FromFile keeps the file locked while the image lives, so the picture
-                    // is copied into a new Bitmap and the original disposed; without this,
-                    // deleting or overwriting the preview file would fail while the form is open.
-                    Image tmp = Image.FromFile( lpPreviewPath );
+                    // The file is read through a managed stream (libgdiplus would take the
+                    // backslash path as one file name), and an image keeps its stream while it
+                    // lives, so the picture is copied into a new Bitmap and the original disposed.
+                    Image tmp = Image.FromStream( new MemoryStream( File.ReadAllBytes( lpPreviewPath ) ) );
                     pbGamePreview.Image = new Bitmap( tmp );
                     tmp.Dispose();
                 }
@@ -533,7 +533,7 @@ namespace ProjectFluidEditor.GUI
             {
                 try
                 {
-                    Image tmp = Image.FromFile( wsPreviewPath );
+                    Image tmp = Image.FromStream( new MemoryStream( File.ReadAllBytes( wsPreviewPath ) ) );
                     pbWorkshopPreview.Image = new Bitmap( tmp );
                     tmp.Dispose();
                 }
@@ -556,7 +556,8 @@ namespace ProjectFluidEditor.GUI
                 {
                     // Saving happens before the picture box is updated, so a failed save leaves
                     // the old preview shown and the file unchanged.
-                    previewForm.LoadedImage.Save( lpPreviewPath, ImageFormat.Png );
+                    using( FileStream file = File.Create( lpPreviewPath ) )
+                        previewForm.LoadedImage.Save( file, ImageFormat.Png );
                     // The picture box gets its own copy because LoadedImage is disposed on the
                     // next line.
                     pbGamePreview.Image = new Bitmap( previewForm.LoadedImage );
@@ -587,7 +588,8 @@ namespace ProjectFluidEditor.GUI
             {
                 try
                 {
-                    previewForm.LoadedImage.Save( wsPreviewPath, ImageFormat.Png );
+                    using( FileStream file = File.Create( wsPreviewPath ) )
+                        previewForm.LoadedImage.Save( file, ImageFormat.Png );
                     pbWorkshopPreview.Image = new Bitmap( previewForm.LoadedImage );
                     previewForm.LoadedImage.Dispose();
                 }

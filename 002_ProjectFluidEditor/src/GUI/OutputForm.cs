@@ -361,9 +361,10 @@ namespace ProjectFluidEditor.GUI
             //Initialize all TextBoxes
             toolStripComboBox_ShowSceneMode.SelectedIndex = 2;   // Default: Show & Auto-Update
 
-            // Assigning Text raises TextChanged, so this already sets SceneDisplayDelay; 1.0f
-            // formats as "1", which Convert.ToInt32 accepts.
-            toolStripTextBox_SceneUpdSleep.Text = 1.0f.ToString();
+            // Assigning the hosted box's Text raises TextChanged, so this already sets
+            // SceneDisplayDelay; 1.0f formats as "1", which Convert.ToInt32 accepts. (Mono's
+            // ToolStripTextBox.Text raises it first with the old, empty text.)
+            toolStripTextBox_SceneUpdSleep.TextBox.Text = 1.0f.ToString();
 
             // Polls game state every 100 ms on the UI thread, so settings changed outside this
             // toolbar show up here.
@@ -414,7 +415,7 @@ namespace ProjectFluidEditor.GUI
             // must be -1 to 4 or the setter throws.
             toolStripComboBoxSceneQuality.SelectedIndex = EditorManager.SceneQualityLevel;
             toolStripTextBox_SceneUpdSleep.Text = EditorManager.SceneDisplayDelay.ToString();
-            toolStripTextBox_SceneUpdFact.Text = EditorManager.TimeFactor.ToString();
+            toolStripTextBox_SceneUpdFact.TextBox.Text = EditorManager.TimeFactor.ToString();
 
         }
 

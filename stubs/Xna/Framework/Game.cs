@@ -118,6 +118,14 @@ namespace Microsoft.Xna.Framework
             }
             Initialize();
             form.Show();
+            // Mono raises VisibleChanged before it maps the window, so a host that hides the window
+            // there (as hosts of XNA's window do) leaves it mapped; shown and hidden again now, it
+            // stays hidden as XNA's window does.
+            if (!form.Visible)
+            {
+                form.Visible = true;
+                form.Visible = false;
+            }
 
             Stopwatch clock = Stopwatch.StartNew();
             TimeSpan last = TimeSpan.Zero;

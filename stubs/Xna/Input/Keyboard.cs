@@ -48,19 +48,19 @@ namespace Microsoft.Xna.Framework.Input
         }
 
         /// <summary>
-        /// Windows reports Shift, Control and Alt without side; the scan code (Shift) or the
-        /// extended-key bit (Control, Alt) tells the right-hand key.
+        /// Windows reports Shift, Control and Alt without side; the scan code tells the right-hand
+        /// Shift. Control and Alt count as the left-hand key: Mono sets the extended-key bit on the
+        /// key-downs made while such a key is held, not on its key-up, so the bit tells no side.
         /// </summary>
         private static Keys ToKey(Message m)
         {
             int code = (int)m.WParam.ToInt64();
             long lParam = m.LParam.ToInt64();
-            bool extended = (lParam & (1 << 24)) != 0;
             switch (code)
             {
                 case 16: return ((lParam >> 16) & 0xFF) == 0x36 ? Keys.RightShift : Keys.LeftShift;
-                case 17: return extended ? Keys.RightControl : Keys.LeftControl;
-                case 18: return extended ? Keys.RightAlt : Keys.LeftAlt;
+                case 17: return Keys.LeftControl;
+                case 18: return Keys.LeftAlt;
                 default: return (Keys)code;
             }
         }

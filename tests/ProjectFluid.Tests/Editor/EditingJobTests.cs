@@ -110,6 +110,46 @@ namespace ProjectFluid.Tests.Editor
         }
 
         [Fact]
+        public void TheToolbarPastesTheBrushOnTheSelectedTile()
+        {
+            Run(f =>
+            {
+                EditorLevel level = NewLevel("Toolbar", 6, 4, 6);
+                Brush(f, TileType.BouncyBlock);
+                Mouse(f, 2, 2, MouseButtons.Left);
+                Item<ToolStripButton>(f, "toolBar_PasteTile").PerformClick();
+                Assert.Equal(TileType.BouncyBlock, level.GetTile(2, 0, 2).Type);
+            });
+        }
+
+        [Fact]
+        public void CtrlVOverTheLevelPastesTheBrushAndCtrlIsLetGoAfterwards()
+        {
+            const int ControlL = 0xffe3, V = 'v', ControlHeld = 4;
+            Run(f =>
+            {
+                EditorLevel level = NewLevel("Keyed", 6, 4, 6);
+                Brush(f, TileType.BouncyBlock);
+                Mouse(f, 2, 2, MouseButtons.Left);
+                BitMapItemZoomPanel panel = Control<BitMapItemZoomPanel>(f, "levelEditorPanel");
+                panel.Focus();
+                Cursor.Position = panel.PointToScreen(new System.Drawing.Point(panel.Width / 2, panel.Height / 2));
+                WaitUntil(() => f.IsCursorOnLevelPanel, "the cursor to be over the level");
+
+                Key(f, ControlL, true, 0);
+                Key(f, V, true, ControlHeld);
+                WaitUntil(() => { EditorManager.UpdateScene(0.02f); return level.GetTile(2, 0, 2).Type != TileType.Empty; }, "the paste");
+                Key(f, V, false, ControlHeld);
+                Key(f, ControlL, false, ControlHeld);
+                WaitUntil(() => { EditorManager.UpdateScene(0.02f); return EditorManager.KeyboardState.GetPressedKeys().Length == 0; }, "the keys to be let go");
+                Assert.Equal(TileType.BouncyBlock, level.GetTile(2, 0, 2).Type);
+                // painting without Ctrl held paints the brush
+                Mouse(f, 3, 3, MouseButtons.Right);
+                Assert.Equal(TileType.BouncyBlock, level.GetTile(3, 0, 3).Type);
+            });
+        }
+
+        [Fact]
         public void LayersAreFilledAndCopiedUpAndDownGrowingTheLevel()
         {
             Run(f =>

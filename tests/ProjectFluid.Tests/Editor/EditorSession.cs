@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using ProjectFluid;
@@ -42,9 +43,12 @@ namespace ProjectFluid.Tests.Editor
             bool running = false;
             ExceptionDispatchInfo failure = null;
             Messages.Clear();
+            // the pointer off the windows: resting on the preview, it would take the controls
+            // from the editor's form and disable it
+            Cursor.Position = System.Drawing.Point.Empty;
             WriteSettings();
-            if (Directory.Exists(Path.Combine(Folder, "ProjectFluid_PCClient")))
-                Directory.Delete(Path.Combine(Folder, "ProjectFluid_PCClient"), true);
+            if (Directory.Exists(Path.Combine(Folder, "001_ProjectFluidPCClient")))
+                Directory.Delete(Path.Combine(Folder, "001_ProjectFluidPCClient"), true);
 
             List<string> seen = Main(f =>
             {
@@ -219,12 +223,12 @@ namespace ProjectFluid.Tests.Editor
         }
 
         /// <summary>
-        /// The editor exports to the client's build folders, given relative to the working folder;
-        /// run from five folders below the test folder, they land in it.
+        /// The editor exports to the launcher's build folders, given relative to the editor's
+        /// build folder it runs in; run from such a folder below the test folder, they land in it.
         /// </summary>
         public static void FromExportFolder(Action action)
         {
-            string deep = Path.Combine(Folder, "a", "b", "c", "d", "e");
+            string deep = Path.Combine(Folder, "002_ProjectFluidEditor", "bin", "Debug", "net48");
             Directory.CreateDirectory(deep);
             Environment.CurrentDirectory = deep;
             try
@@ -239,7 +243,7 @@ namespace ProjectFluid.Tests.Editor
 
         public static string ExportFolder(string build)
         {
-            return Path.Combine(Folder, "ProjectFluid_PCClient", "ProjectFluid_PCClient", "bin", "x86", build);
+            return Path.Combine(Folder, "001_ProjectFluidPCClient", "bin", build, "net48");
         }
 
         public static T Item<T>(Form f, string name) where T : ToolStripItem
@@ -321,6 +325,32 @@ namespace ProjectFluid.Tests.Editor
                 cell.HandleMouseDrag(1f, e, Control<QUARAREN.GUI.BitMapItemZoomPanel>(f, "levelEditorPanel"));
             else
                 cell.HandleMouseClick(1f, e, Control<QUARAREN.GUI.BitMapItemZoomPanel>(f, "levelEditorPanel"));
+        }
+
+        [DllImport("libX11")]
+        private static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+        [DllImport("libX11")]
+        private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, byte[] xevent);
+        [DllImport("libX11")]
+        private static extern int XFlush(IntPtr display);
+
+        /// <summary>
+        /// Presses or releases a key (an X keysym) as the X server reports it to the form's window;
+        /// modifiers is the X state mask (4: Control held).
+        /// </summary>
+        public static void Key(Form f, int keysym, bool down, uint modifiers)
+        {
+            IntPtr display = (IntPtr)typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("DisplayHandle", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            // an XKeyEvent: type, ..., display, window, ..., state, keycode, same_screen
+            byte[] e = new byte[192];
+            BitConverter.GetBytes(down ? 2 : 3).CopyTo(e, 0);
+            BitConverter.GetBytes(display.ToInt64()).CopyTo(e, 24);
+            BitConverter.GetBytes(f.Handle.ToInt64()).CopyTo(e, 32);
+            BitConverter.GetBytes(modifiers).CopyTo(e, 80);
+            BitConverter.GetBytes((uint)XKeysymToKeycode(display, (IntPtr)keysym)).CopyTo(e, 84);
+            BitConverter.GetBytes(1).CopyTo(e, 88);
+            XSendEvent(display, f.Handle, true, (IntPtr)(down ? 1 : 2), e);
+            XFlush(display);
         }
     }
 }

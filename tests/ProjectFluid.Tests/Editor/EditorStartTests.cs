@@ -47,9 +47,7 @@ namespace ProjectFluid.Tests.Editor
             try
             {
                 Assert.DoesNotContain("TIMEOUT", seen);
-                // Mono's ToolStripTextBox raises TextChanged once before its text is set, so the
-                // preview's number boxes see an empty text while being filled in.
-                Assert.Equal(new[] { "Really close Editor?" }, messages.Where(m => m != "No valid number entered"));
+                Assert.Equal(new[] { "Really close Editor?" }, messages);
                 Assert.True(bothWindowsShown);
                 Assert.Equal(pack, EditorManager.LevelpackMgr.LevelpackName);
                 Assert.True(File.Exists(packPath + "/LP_Info.txt"));

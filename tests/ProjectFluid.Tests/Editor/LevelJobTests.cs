@@ -92,12 +92,15 @@ namespace ProjectFluid.Tests.Editor
                 Assert.Equal(TileType.SolidBlock, imported.GetTile(2, 0, 3).Type);
                 Assert.True(File.Exists(EditorManager.LevelpackMgr.LevelpackPath + "/Levels/2.bin"));
 
-                // the first edit is saved in the background and shows in the preview
+                // the first edit is saved in the background, shows in the preview and is undone
                 Edit(() =>
                 {
                     imported.SetTile(TileLibrary.Create(TileType.SolidBlock, 4, 0, 4));
                     imported.RequestUpdateLevelDisplayAndSave();
                 });
+                WaitUntil(() => Item<ToolStripButton>(f, "toolBar_Undo").Enabled, "undo to become possible");
+                Item<ToolStripButton>(f, "toolBar_Undo").PerformClick();
+                Assert.Equal(TileType.Empty, imported.GetTile(4, 0, 4).Type);
                 File.Delete(source);
             }, dialog =>
             {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Xna.Framework;
 using ProjectFluid;
@@ -18,11 +17,6 @@ namespace ProjectFluid.Tests.Editor
     [Collection("Editor")]
     public class PackJobTests
     {
-        [DllImport("libc")]
-        private static extern int symlink(string target, string link);
-        [DllImport("libc")]
-        private static extern int unlink(string link);
-
         [Fact]
         public void ANewLevelPackIsSelectedAndTheFirstCanBeSelectedAgain()
         {
@@ -59,12 +53,11 @@ namespace ProjectFluid.Tests.Editor
         {
             string image = Path.Combine(Folder, "preview.png");
             new Bitmap(100, 60).Save(image);
+            Image shown = null;
             Run(f =>
             {
                 for (uint i = 1; i <= 3; i++)
                     NewLevel("Level " + i, 4, 4, 4);
-                // libgdiplus takes the form's backslash path as one file name beside the data folder
-                symlink(Path.Combine(DataFolder, "LevelPacks", "Renamed", "LP_Preview.png"), EditorManager.GetEditorLevelPacksPath() + "\\Renamed\\LP_Preview.png");
                 Item<ToolStripMenuItem>(f, "manageLevelpackToolStripMenuItem").PerformClick();
 
                 Assert.Equal("Renamed", EditorManager.LevelpackMgr.LevelpackName);
@@ -74,10 +67,19 @@ namespace ProjectFluid.Tests.Editor
                 Assert.Contains("3", File.ReadAllLines(EditorManager.LevelpackMgr.LevelpackPath + "/LP_Levels.txt"));
                 using (Image preview = Image.FromFile(Path.Combine(DataFolder, "LevelPacks", "Renamed", "LP_Preview.png")))
                     Assert.Equal(new Size(556, 334), preview.Size);
-                unlink(EditorManager.GetEditorLevelPacksPath() + "\\Renamed\\LP_Preview.png");
+
+                // the next time the pack is managed, the form shows the preview
+                Item<ToolStripMenuItem>(f, "manageLevelpackToolStripMenuItem").PerformClick();
+                Assert.Empty(Messages);
+                Assert.Equal(new Size(556, 334), shown.Size);
             }, dialog =>
             {
-                if (dialog is ManageLevelpackForm)
+                if (dialog is ManageLevelpackForm && EditorManager.LevelpackMgr.LevelpackName == "Renamed")
+                {
+                    shown = Control<PictureBox>(dialog, "pbGamePreview").Image;
+                    dialog.Close();
+                }
+                else if (dialog is ManageLevelpackForm)
                 {
                     Control<Button>(dialog, "btSetName").PerformClick();
                     Control<TextBox>(dialog, "tbDescription").Text = "A pack to play";

@@ -67,6 +67,37 @@ namespace ProjectFluid.Tests.Editor
             });
         }
 
+        [Fact]
+        public void ThePreviewDrawsTheLevelWithoutErrors()
+        {
+            Run(f =>
+            {
+                PlayableLevel("Drawn");
+                List<string> log = EditorManager.GetLogger().LoggingBoxStack;
+                int logged = log.Count;
+                for (int frame = 0; frame < 3; frame++)
+                    EditorManager.DisplayScene(0.02f);
+                Assert.Empty(log.Skip(logged).Where(line => line.Contains("[Exception]")));
+            });
+        }
+
+        [Fact]
+        public void HoveringThePreviewHandsItTheControls()
+        {
+            Run(f =>
+            {
+                PlayableLevel("Hovered");
+                OutputForm preview = Application.OpenForms.OfType<OutputForm>().Single();
+                Control surface = Control<Control>(preview, "xnaBox");
+                // the editor's window moved aside, the pointer goes to the preview
+                f.Left = preview.Right;
+                Cursor.Position = surface.PointToScreen(new System.Drawing.Point(surface.Width / 2, surface.Height / 2));
+                WaitUntil(() => !EditorManager.IsEditorEnabled, "the preview to take the controls");
+                Cursor.Position = preview.PointToScreen(new System.Drawing.Point(1, 1));
+                WaitUntil(() => EditorManager.IsEditorEnabled, "the editor to take them back");
+            });
+        }
+
         /// <summary>
         /// Runs the preview's game loop until the condition holds (or for a second without one).
         /// </summary>
@@ -129,6 +160,37 @@ namespace ProjectFluid.Tests.Editor
             GameStatisticsReport.LevelStatsReport level = (GameStatisticsReport.LevelStatsReport)shown;
             Assert.Equal(1u, level.LevelId);
             Assert.Equal(3, level.DStats.LevelFinishedStatistics.Deaths);
+        }
+
+        [Fact]
+        public void TheReportListsALevelRatedWithoutStatistics()
+        {
+            List<string> rows = null;
+            try
+            {
+                WriteFeedback("Anna", 1, "HARD", "GOOD", 1);
+                WriteFeedback("Ben", 2, "EASY", "OK", 0);
+                File.Delete(Directory.GetFiles(Path.Combine(Feedback, "Ben"), "Statistics.dstats", SearchOption.AllDirectories).Single());
+                Run(f =>
+                {
+                    NewLevel("Rated", 4, 4, 4);
+                    NewLevel("Unmeasured", 4, 4, 4);
+                    Item<ToolStripMenuItem>(f, "showStatsToolStripMenuItem").PerformClick();
+                }, dialog =>
+                {
+                    if (!(dialog is GameStatsReportForm))
+                        return false;
+                    rows = Control<ListBox>(dialog, "lbLevelFeedbacks").Items.Cast<string>().ToList();
+                    dialog.Close();
+                    return true;
+                });
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(Feedback), true);
+            }
+            Assert.Equal(2, rows.Count);
+            Assert.Contains(rows, row => row.StartsWith("Unmeasured ("));
         }
 
         [Fact]
