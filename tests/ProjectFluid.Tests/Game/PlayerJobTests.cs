@@ -277,9 +277,12 @@ namespace ProjectFluid.Tests.Game
                 run.Down(Keys.W);
                 yield return Until(() => PlayerAt.Z - water.Center.Z < 2.2f, "the player near the water");
                 run.Up(Keys.W);
-                // the aim down onto it
-                yield return Until(() => Steer(0, GameManager.Scene.LastPlayerLookDir.Y > Vector3.Normalize(water.Center - run.Player.EyePosition).Y ? 5 : -5,
-                    run.Player.HasDragableEntity()), "the water in the aim");
+                // the aim down onto it, by more pixels the farther off it is
+                yield return Until(() =>
+                {
+                    float off = (GameManager.Scene.LastPlayerLookDir.Y - Vector3.Normalize(water.Center - run.Player.EyePosition).Y) * 100;
+                    return Steer(0, (int)off + Math.Sign(off), run.Player.HasDragableEntity());
+                }, "the water in the aim");
                 before = water.Center.Z;
                 run.Down(Keys.H);
                 yield return Until(() => run.Player.HasDraggingEntity(), "the water dragged");
