@@ -10,7 +10,7 @@ using QUARAREN.IO;
 namespace ProjectFluid.Tests.Game
 {
     /// <summary>
-    /// Starts the game library once, the way the launcher does (PrepareGameManager and
+    /// Starts the game library the way the launcher does (PrepareGameManager and
     /// InitializeGameManager), on a game folder with the plainest data: GameConstants.bin and a
     /// level pack whose levels the tests write with the tile classes.
     /// </summary>
@@ -45,20 +45,27 @@ namespace ProjectFluid.Tests.Game
             RuntimeHelpers.RunClassConstructor(typeof(GameManager).TypeHandle);
             Environment.CurrentDirectory = cwd;
 
-            var game = new Microsoft.Xna.Framework.Game();
-            var graphics = new GraphicsDeviceManager(game);
+            game = new Microsoft.Xna.Framework.Game();
+            graphics = new GraphicsDeviceManager(game);
             graphics.ApplyChanges();
-            var logger = new ProjFluidLogger((Stream)null, 0, false);
+            logger = new ProjFluidLogger((Stream)null, 0, false);
             Input = new NoInput();
-            GameManager.PrepareGameManager(game, graphics, logger, Input, new Files(), false);
-            GameManager.InitializeGameManager(1f, 65, false, "Default", "test", "test", "test", new GameSettingsTable(), null, null);
         }
+
+        private static readonly Microsoft.Xna.Framework.Game game;
+        private static readonly GraphicsDeviceManager graphics;
+        private static readonly ProjFluidLogger logger;
 
         public static NoInput Input { get; private set; }
 
-        /// <summary> Makes sure the game is started </summary>
+        /// <summary>
+        /// Starts the game library anew on this folder: the game manager is static, and an earlier
+        /// test's game (the editor's, the launcher's) must not be what this test finds.
+        /// </summary>
         public static void Start()
         {
+            GameManager.PrepareGameManager(game, graphics, logger, Input, new Files(), false);
+            GameManager.InitializeGameManager(1f, 65, false, "Default", "test", "test", "test", new GameSettingsTable(), null, null);
         }
 
         private static LevelUpTile LevelUp(uint x, uint y, uint z, LevelUpTile.NextLevelMode mode)
