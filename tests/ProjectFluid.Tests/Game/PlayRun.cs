@@ -27,6 +27,15 @@ namespace ProjectFluid.Tests.Game
         public FluidGame Game { get; private set; }
         private readonly HashSet<Keys> held = new HashSet<Keys>();
 
+        /// <summary> Plays a copy of the shipped Default pack in the data folder, which a test may change </summary>
+        public void CopyPack()
+        {
+            PackDir = DataDir + "/Pack";
+            Directory.CreateDirectory(PackDir);
+            foreach (string f in Directory.GetFiles(GameDir + "/LevelPacks/Default"))
+                File.Copy(f, PackDir + "/" + Path.GetFileName(f));
+        }
+
         public string ProfileFile(string extension) { return DataDir + "/ProfileData/" + Profile + extension; }
         public string LevelStatsFile(uint level) { return DataDir + "/ProfileData/" + Profile + "_Level_Default_" + level + ".stats"; }
 

@@ -84,10 +84,7 @@ namespace ProjectFluid.Tests.Game
         public void ChooseLevelStartsOnlyUnlockedLevels()
         {
             // a pack of four levels: three are open at the start, the fourth is locked
-            run.PackDir = run.DataDir + "/Pack";
-            Directory.CreateDirectory(run.PackDir);
-            foreach (string f in Directory.GetFiles(GameDir + "/LevelPacks/Default"))
-                File.Copy(f, run.PackDir + "/" + Path.GetFileName(f));
+            run.CopyPack();
             File.Copy(run.PackDir + "/2.level", run.PackDir + "/3.level");
             File.Copy(run.PackDir + "/2.level", run.PackDir + "/4.level");
             using (var levels = FileStreamOperator.GetSaveStream(run.PackDir + "/LP_Levels.bin", null))

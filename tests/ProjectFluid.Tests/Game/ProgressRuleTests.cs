@@ -23,10 +23,7 @@ namespace ProjectFluid.Tests.Game
         [Fact]
         public void LevelsOpenInPackOrderThreeAheadOfTheFinishedOnes()
         {
-            run.PackDir = run.DataDir + "/Pack";
-            Directory.CreateDirectory(run.PackDir);
-            foreach (string f in Directory.GetFiles(GameDir + "/LevelPacks/Default"))
-                File.Copy(f, run.PackDir + "/" + Path.GetFileName(f));
+            run.CopyPack();
             for (uint i = 3; i <= 5; i++)
                 File.Copy(run.PackDir + "/2.level", run.PackDir + "/" + i + ".level");
             using (var levels = FileStreamOperator.GetSaveStream(run.PackDir + "/LP_Levels.bin", null))
@@ -154,10 +151,7 @@ namespace ProjectFluid.Tests.Game
         [Fact]
         public void APoolPullsAFluidSphereInAndSnapsIt()
         {
-            run.PackDir = run.DataDir + "/Pack";
-            Directory.CreateDirectory(run.PackDir);
-            foreach (string f in Directory.GetFiles(GameDir + "/LevelPacks/Default"))
-                File.Copy(f, run.PackDir + "/" + Path.GetFileName(f));
+            run.CopyPack();
             // a water sphere near the rim of a damped pool that is sunk into the floor
             GameRun.WriteLevel(run.PackDir + "/1.level", 1, new[] { Vector3.Zero, new Vector3(16, 1, 16) },
                 new PlayerTile(2, 1, 2, PlayerEntity.StartDir.Forward), new FluidPoolTile(6, 0, 6) { DampingFactor = 1f },
