@@ -879,6 +879,8 @@ namespace ProjectFluidEditor.GUI
                 // Copying past the top layer grows the level by just enough layers to hold the
                 // destination.
                 level.LayerCount = dest + 1;
+                // the resize was answered No or is at its limit: nothing is copied
+                if (dest >= level.LayerCount) return;
             }
             
             for (uint x = 0; x < level.Width; x++) {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -132,7 +133,8 @@ namespace QUARAREN.Net {
                         }
                     }
                     if (synchroniseSubDirs) {
-                        foreach (DirectoryInfo otherDir in directory.GetDirectories()) {
+                        // both sides walk their folders in name order, so each meets the folder of the same name
+                        foreach (DirectoryInfo otherDir in directory.GetDirectories().OrderBy(d => d.Name, StringComparer.Ordinal)) {
                             SynchroniseDirectoryAsMaster(otherDir, true, syncOptions, fileSelectOptions);
                         }
                     }
@@ -264,7 +266,8 @@ namespace QUARAREN.Net {
                         }
                     }
                     if (synchroniseSubDirs) {
-                        foreach (DirectoryInfo otherDir in directory.GetDirectories()) {
+                        // both sides walk their folders in name order, so each meets the folder of the same name
+                        foreach (DirectoryInfo otherDir in directory.GetDirectories().OrderBy(d => d.Name, StringComparer.Ordinal)) {
                             SynchroniseDirectoryAsSlave(otherDir, fileSelectOptions);
                         }
                     }

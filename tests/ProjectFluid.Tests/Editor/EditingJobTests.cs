@@ -174,6 +174,30 @@ namespace ProjectFluid.Tests.Editor
         }
 
         [Fact]
+        public void CopyLayerUpOnTheTopLayerAnsweredNoLeavesTheLevelAsItWas()
+        {
+            Run(f =>
+            {
+                EditorLevel level = NewLevel("Top", 6, 4, 6);
+                Brush(f, TileType.SolidBlock);
+                f.Layer = 3;
+                Item<ToolStripMenuItem>(f, "fillLayerToolStripMenuItem").PerformClick();
+                Item<ToolStripMenuItem>(f, "copyLayerUpToolStripMenuItem").PerformClick();
+                Assert.Equal(new uint[] { 6, 4, 6 }, new[] { level.Width, level.LayerCount, level.Depth });
+                Assert.Equal(36, Count(level, 3, TileType.SolidBlock));
+                Assert.Equal(new[] { "Do you really want to change the size to 6/5/6?" }, Messages);
+            }, dialog =>
+            {
+                string text;
+                if (!IsMessageBox(dialog, out text))
+                    return false;
+                Messages.Add(text);
+                dialog.DialogResult = DialogResult.No;
+                return true;
+            });
+        }
+
+        [Fact]
         public void AreasAreCopiedMovedClippedAndSet()
         {
             Run(f =>

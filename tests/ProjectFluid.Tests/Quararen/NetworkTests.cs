@@ -83,6 +83,29 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void SynchronisesEachFolderIntoTheFolderOfTheSameName()
+        {
+            // A tmpfs lists folders newest first, so the slave, which makes the master's folders in the
+            // order the master lists them, lists them in the other order.
+            using (var dir = new TempDir(Directory.Exists("/dev/shm") ? "/dev/shm" : null))
+            {
+                foreach (string name in new[] { "alpha", "beta", "gamma", "delta" })
+                    dir.File("master/" + name + "/deep/" + name + ".txt", name);
+                Directory.CreateDirectory(dir.Sub("slave"));
+                Socket a, b;
+                SocketPair(out a, out b);
+                var master = new NetworkStreamOperator(a, true, new Logger());
+                var slave = new NetworkStreamOperator(b, true, new Logger());
+                RunBothSides(() => master.SynchroniseDirectoryAsMaster(dir.Sub("master"), true,
+                                       NetworkStreamOperator.SynchroniseFileOptions.CopyThisSide, NetworkStreamOperator.FileSelectOptions.All),
+                             () => slave.SynchroniseDirectoryAsSlave(dir.Sub("slave")));
+                foreach (string name in new[] { "alpha", "beta", "gamma", "delta" })
+                    Assert.Equal(name, File.ReadAllText(dir.Sub("slave/" + name + "/deep/" + name + ".txt")));
+                a.Close(); b.Close();
+            }
+        }
+
+        [Fact]
         public void SlaveRefusesFolderNameThatEscapesTarget()
         {
             using (var dir = new TempDir())

@@ -8,9 +8,13 @@ namespace ProjectFluid.Tests.Quararen
     /// </summary>
     sealed class TempDir : IDisposable
     {
-        public readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "qtest_" + Guid.NewGuid().ToString("N"));
+        public readonly string Path;
 
-        public TempDir() { Directory.CreateDirectory(Path); }
+        public TempDir(string under = null)
+        {
+            Path = System.IO.Path.Combine(under ?? System.IO.Path.GetTempPath(), "qtest_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path);
+        }
 
         public string Sub(string name) { return System.IO.Path.Combine(Path, name); }
 
