@@ -67,18 +67,11 @@ namespace ProjectFluid.Tests.Quararen
                 dir.File("master/sub/two.txt", "2");
                 dir.File("master/sub/deep/three.txt", "3");
                 dir.File("slave/old.txt", "old");
-                Socket a, b;
-                SocketPair(out a, out b);
-                var master = new NetworkStreamOperator(a, true, new Logger());
-                var slave = new NetworkStreamOperator(b, true, new Logger());
-                RunBothSides(() => master.SynchroniseDirectoryAsMaster(dir.Sub("master"), true,
-                                       NetworkStreamOperator.SynchroniseFileOptions.CopyThisSide, NetworkStreamOperator.FileSelectOptions.All),
-                             () => slave.SynchroniseDirectoryAsSlave(dir.Sub("slave")));
+                Sync(dir);
                 Assert.Equal("1", File.ReadAllText(dir.Sub("slave/one.txt")));
                 Assert.Equal("2", File.ReadAllText(dir.Sub("slave/sub/two.txt")));
                 Assert.Equal("3", File.ReadAllText(dir.Sub("slave/sub/deep/three.txt")));
                 Assert.False(File.Exists(dir.Sub("slave/old.txt")));
-                a.Close(); b.Close();
             }
         }
 
@@ -92,17 +85,25 @@ namespace ProjectFluid.Tests.Quararen
                 foreach (string name in new[] { "alpha", "beta", "gamma", "delta" })
                     dir.File("master/" + name + "/deep/" + name + ".txt", name);
                 Directory.CreateDirectory(dir.Sub("slave"));
-                Socket a, b;
-                SocketPair(out a, out b);
-                var master = new NetworkStreamOperator(a, true, new Logger());
-                var slave = new NetworkStreamOperator(b, true, new Logger());
-                RunBothSides(() => master.SynchroniseDirectoryAsMaster(dir.Sub("master"), true,
-                                       NetworkStreamOperator.SynchroniseFileOptions.CopyThisSide, NetworkStreamOperator.FileSelectOptions.All),
-                             () => slave.SynchroniseDirectoryAsSlave(dir.Sub("slave")));
+                Sync(dir);
                 foreach (string name in new[] { "alpha", "beta", "gamma", "delta" })
                     Assert.Equal(name, File.ReadAllText(dir.Sub("slave/" + name + "/deep/" + name + ".txt")));
-                a.Close(); b.Close();
             }
+        }
+
+        /// <summary>
+        /// Synchronises dir's "slave" folder with its "master" folder over a loopback socket pair.
+        /// </summary>
+        private static void Sync(TempDir dir)
+        {
+            Socket a, b;
+            SocketPair(out a, out b);
+            var master = new NetworkStreamOperator(a, true, new Logger());
+            var slave = new NetworkStreamOperator(b, true, new Logger());
+            RunBothSides(() => master.SynchroniseDirectoryAsMaster(dir.Sub("master"), true,
+                                   NetworkStreamOperator.SynchroniseFileOptions.CopyThisSide, NetworkStreamOperator.FileSelectOptions.All),
+                         () => slave.SynchroniseDirectoryAsSlave(dir.Sub("slave")));
+            a.Close(); b.Close();
         }
 
         [Fact]
