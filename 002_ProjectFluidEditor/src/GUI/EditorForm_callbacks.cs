@@ -835,7 +835,7 @@ namespace ProjectFluidEditor.GUI
                 e.Bounds.Y, e.Bounds.Width - (bitmapSideLen + 2), e.Bounds.Height);
                 // Draw the text in the Font (choosable) with a choosable Brush
                 e.Graphics.DrawString(pi.PaletteText,
-                new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular),
+                listFont,
                 new SolidBrush(Color.Black), textDrawLocation);
 
                 TileBitmapItem.DrawTileIconToGraphics(e.Graphics,
@@ -845,10 +845,15 @@ namespace ProjectFluidEditor.GUI
             else
             {
                 e.Graphics.DrawString(item.ToString(),
-                new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold),
+                listFontBold,
                 new SolidBrush(Color.Black), e.Bounds);
             }
         }
+
+        // The list fonts are made once: under Mono, fonts left to the finalizer corrupt
+        // libgdiplus's memory while the editor draws.
+        private static readonly Font listFont = new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular);
+        private static readonly Font listFontBold = new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold);
 
         /// <summary>
         /// The icon cache is kept by list index. It is rebuilt whenever the number of items
@@ -877,7 +882,7 @@ namespace ProjectFluidEditor.GUI
             e.Bounds.Y, e.Bounds.Width - (bitmapSideLen + 2), e.Bounds.Height);
             // Draw the text in the Font (choosable) with a choosable Brush
             e.Graphics.DrawString(item.ToString(),
-            new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular),
+            listFont,
             new SolidBrush(Color.Black), textDrawLocation);
 
             // An icon is built only the first time its row is drawn. If the build returns null, it
@@ -951,7 +956,7 @@ namespace ProjectFluidEditor.GUI
                     e.Bounds.Y, e.Bounds.Width - (bitmapSideLen + 2), e.Bounds.Height);
                 // Draw the text in the Font (choosable) with a choosable Brush
                 e.Graphics.DrawString(brush.ToString(),
-                new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular),
+                listFont,
                 new SolidBrush(Color.Black), textDrawLocation);
 
                 brush.DrawBrushPreview(e.Graphics,
@@ -961,7 +966,7 @@ namespace ProjectFluidEditor.GUI
             else
             {
                 e.Graphics.DrawString(item.ToString(),
-                new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold),
+                listFontBold,
                 new SolidBrush(Color.Black), e.Bounds);
             }
         }

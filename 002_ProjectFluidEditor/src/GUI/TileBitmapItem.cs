@@ -17,6 +17,11 @@ namespace ProjectFluidEditor.GUI
         /// mode.
         /// </summary>
         public static readonly Color Tile_Empty_Color_Semi = Color.FromArgb(160, Tile_Empty_Color);
+        // The label fonts are made once: under Mono, fonts left to the finalizer corrupt
+        // libgdiplus's memory while the editor draws.
+        private static readonly Font Tile_Label_Font_Bold = new Font("Arial", 8, FontStyle.Bold);
+        private static readonly Font Tile_Label_Font_Italic = new Font("Arial", 8, FontStyle.Italic);
+        private static readonly Font Tile_Path_Font = new Font("Arial", 9, FontStyle.Bold);
         private static readonly Color Tile_Acid_Color = Color.Yellow;
         private static readonly Color Tile_Water_Color = Color.Blue;
         private static readonly Color Tile_Lava_Color = Color.Red;
@@ -425,7 +430,7 @@ namespace ProjectFluidEditor.GUI
                     case TileType.Marker:
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Empty_Color), new Rectangle(location, size));
-                            graphics.DrawString(((MarkerTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 3));
+                            graphics.DrawString(((MarkerTile)tile).ID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 3));
                             break;
                         }
                     case TileType.Acid:
@@ -547,7 +552,7 @@ namespace ProjectFluidEditor.GUI
                             {
                                 graphics.FillEllipse(new SolidBrush(Tile_Current_Insulated_Color), new Rectangle(new Point(location.X + size.Width / 4, location.Y + size.Width / 4), new Size(size.Width / 2, size.Height / 2)));
                             }
-                            graphics.DrawString(((CurrentPipeBlockTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                            graphics.DrawString(((CurrentPipeBlockTile)tile).ID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
                             break;
                         }
                     case TileType.CurrentSource:
@@ -584,7 +589,7 @@ namespace ProjectFluidEditor.GUI
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Magic_Color), new Rectangle(location, size));
                             graphics.DrawEllipse(new Pen(Color.Black), new Rectangle(new Point(location.X + 1, location.Y + 1), new Size(size.Width - 2, size.Height - 2)));
-                            graphics.DrawString(((MagicTile)tile).Path.ToString(), new Font("Arial", 9, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                            graphics.DrawString(((MagicTile)tile).Path.ToString(), Tile_Path_Font, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
                             Color b = ((MagicTile)tile).MagicType == WorkerMagicEntity.MagicFluidType.PlayerMagic ? Color.HotPink : Color.Green;
                             graphics.FillEllipse(new SolidBrush(b), new Rectangle(new Point(location.X + size.Width / 2, location.Y + size.Width / 2), new Size(size.Width / 2, size.Height / 2)));
                             if (((MagicTile)tile).IsStartTile)
@@ -623,7 +628,7 @@ namespace ProjectFluidEditor.GUI
                             graphics.FillRectangle(new SolidBrush(Tile_Magic_Color), new Rectangle(location, size));
                             graphics.DrawLine(new Pen(Color.Black), new Point(location.X + size.Width / 2, location.Y), new Point(location.X, location.Y + size.Height));
                             graphics.DrawLine(new Pen(Color.Black), new Point(location.X + size.Width / 2, location.Y), new Point(location.X + size.Width, location.Y + size.Height));
-                            graphics.DrawString(((MagicSpawnTile)tile).Path.ToString(), new Font("Arial", 9, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                            graphics.DrawString(((MagicSpawnTile)tile).Path.ToString(), Tile_Path_Font, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
                             if (((MagicSpawnTile)tile).IsStartTile)
                             {
                                 graphics.DrawLine(new Pen(Color.Black), new Point(location.X + size.Width / 3, location.Y), new Point(location.X + size.Width / 3, location.Y + size.Height));
@@ -635,15 +640,15 @@ namespace ProjectFluidEditor.GUI
                         {
                             graphics.FillRectangle(new SolidBrush(Tile_Magic_Color), new Rectangle(location, size));
                             graphics.DrawRectangle(new Pen(Color.Black), new Rectangle(new Point(location.X + 1, location.Y + 1), new Size(size.Width - 2, size.Height - 2)));
-                            graphics.DrawString(((MagicHangoutTile)tile).Path.ToString(), new Font("Arial", 9, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
-                            graphics.DrawString(((MagicHangoutTile)tile).Index.ToString(), new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + size.Width / 2, location.Y + size.Height / 5));
-                            graphics.DrawString(((MagicHangoutTile)tile).BuildBlockID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
+                            graphics.DrawString(((MagicHangoutTile)tile).Path.ToString(), Tile_Path_Font, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                            graphics.DrawString(((MagicHangoutTile)tile).Index.ToString(), Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + size.Width / 2, location.Y + size.Height / 5));
+                            graphics.DrawString(((MagicHangoutTile)tile).BuildBlockID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
                             break;
                         }
                     case TileType.MagicBuildBlock:
                         {
                             graphics.FillRectangle(new HatchBrush(HatchStyle.LargeConfetti, Tile_SolidBlock_Color, Tile_Magic_Color), new Rectangle(location, size));
-                            graphics.DrawString(((MagicBuildBlockTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
+                            graphics.DrawString(((MagicBuildBlockTile)tile).ID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
                             break;
                         }
                     case TileType.Grass:
@@ -849,58 +854,58 @@ namespace ProjectFluidEditor.GUI
             {
                 case TileType.MovableBlock:
                     {
-                        graphics.DrawString(((MovableBlockTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
-                        graphics.DrawString(((MovableBlockTile)tile).TargetID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 3));
+                        graphics.DrawString(((MovableBlockTile)tile).ID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                        graphics.DrawString(((MovableBlockTile)tile).TargetID, Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 3));
                         break;
                     }
                 case TileType.MovableBlockTrigger:
                     {
-                        graphics.DrawString(((MovableBlockTriggerTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
-                        graphics.DrawString(((MovableBlockTriggerTile)tile).MovableBlockID0, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 3));
+                        graphics.DrawString(((MovableBlockTriggerTile)tile).ID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                        graphics.DrawString(((MovableBlockTriggerTile)tile).MovableBlockID0, Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 3));
                         break;
                     }
                 case TileType.AciditySensor:
                     {
-                        graphics.DrawString(((AciditySensorTile)tile).TargetID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
+                        graphics.DrawString(((AciditySensorTile)tile).TargetID, Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
                         break;
                     }
                 case TileType.WeightSensor:
                     {
-                        graphics.DrawString(((WeightSensorTile)tile).TargetID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
+                        graphics.DrawString(((WeightSensorTile)tile).TargetID, Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
                         break;
                     }
                 case TileType.TemperatureSensor:
                     {
-                        graphics.DrawString(((TemperatureSensorTile)tile).TargetID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
+                        graphics.DrawString(((TemperatureSensorTile)tile).TargetID, Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
                         break;
                     }
                 case TileType.Marker:
                     {
-                        graphics.DrawString(((MarkerTile)tile).MarkerIndex.ToString(), new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + size.Width / 4, location.Y + 1));
+                        graphics.DrawString(((MarkerTile)tile).MarkerIndex.ToString(), Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + size.Width / 4, location.Y + 1));
                         break;
                     }
                 case TileType.MagicBuildBlock:
                     {
-                        graphics.DrawString(((MagicBuildBlockTile)tile).BuildBlockIndex.ToString(), new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + size.Width / 4, location.Y + 1));
+                        graphics.DrawString(((MagicBuildBlockTile)tile).BuildBlockIndex.ToString(), Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + size.Width / 4, location.Y + 1));
                         break;
                     }
 
                 case TileType.AcidityTrigger:
                     {
-                        graphics.DrawString(((AcidityTriggerTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
-                        graphics.DrawString(((AcidityTriggerTile)tile).TargetPipeID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
+                        graphics.DrawString(((AcidityTriggerTile)tile).ID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                        graphics.DrawString(((AcidityTriggerTile)tile).TargetPipeID, Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 4));
                         break;
                     }
                 case TileType.WeightTrigger:
                     {
-                        graphics.DrawString(((WeightTriggerTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
-                        graphics.DrawString(((WeightTriggerTile)tile).TargetPipeID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
+                        graphics.DrawString(((WeightTriggerTile)tile).ID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                        graphics.DrawString(((WeightTriggerTile)tile).TargetPipeID, Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
                         break;
                     }
                 case TileType.TemperatureTrigger:
                     {
-                        graphics.DrawString(((TemperatureTriggerTile)tile).ID, new Font("Arial", 8, FontStyle.Bold), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
-                        graphics.DrawString(((TemperatureTriggerTile)tile).TargetPipeID, new Font("Arial", 8, FontStyle.Italic), new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
+                        graphics.DrawString(((TemperatureTriggerTile)tile).ID, Tile_Label_Font_Bold, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + 1));
+                        graphics.DrawString(((TemperatureTriggerTile)tile).TargetPipeID, Tile_Label_Font_Italic, new SolidBrush(Color.Black), new PointF(location.X + 1, location.Y + size.Height / 2));
                         break;
                     }
             }
