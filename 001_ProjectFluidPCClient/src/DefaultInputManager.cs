@@ -132,14 +132,18 @@ namespace ProjectFluid_PCClient
         }
         
         /// <summary>
-        /// When the game window is not active every value keeps what the last active frame left,
-        /// since nothing is reset before the early return.
+        /// When the game window is not active, movement, rotation and the key flags are cleared
+        /// before the early return.
         /// </summary>
         public void UpdateInput(float elapsedSeconds)
         {
             if (!GameManager.GetGame().IsActive)
             {
                 // Returning since the game should not react to inputs when not in focus.
+                playerMoveVec = Vector2.Zero;
+                playerRotateVec = Vector2.Zero;
+                _keyDownUseTimepad = _keyDownPlayerJump = _keyDownPlayerAction = _keyDown_FastReverse = _keyDownPlayerShoot = false;
+                _keyDownMenuDown = _keyDownMenuUp = _keyDownMenuLeft = _keyDownMenuRight = _keyDownMenuAccept = _keyDownMenuBreak = _keyDownPause = false;
                 return;
             }
 
