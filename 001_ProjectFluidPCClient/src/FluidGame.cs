@@ -257,9 +257,10 @@ namespace ProjectFluid_PCClient
                 }
 
                 double errorSmoothRate = 0.025;
-                // The error term is the time from the last update's end to the last present's end,
-                // folded in with weight exp(-0.025), about 0.975.
-                smoothedErrorTerm += ((smoothedErrorTerm - (lastPresentEndTimestamp - lastUpdateTimeTimestamp)) * Math.Exp(-errorSmoothRate));
+                // After a spin, the last update took the error term less the time from its end to
+                // the last present's end; that duration is folded in with weight exp(-0.025),
+                // about 0.975.
+                smoothedErrorTerm -= (lastPresentEndTimestamp - lastUpdateTimeTimestamp) * Math.Exp(-errorSmoothRate);
                 // Example: a present that took 0.008 s with a smoothed error of 0.002 s gives a
                 // 0.006 s spin; a negative value skips the spin.
                 updateThreadWaitTimeSeconds = (lastPresentEndTimestamp - lastPresentBeginTimestamp) - smoothedErrorTerm;
