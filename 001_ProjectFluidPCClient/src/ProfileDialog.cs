@@ -196,6 +196,9 @@ namespace ProjectFluid_PCClient
 
 		private void btProfileRename_Click(object sender, EventArgs e)
 		{
+			if (!profiles.Contains(SelectedProfile)) {
+				return;
+			}
 			EnterProfileName form = new EnterProfileName("Rename", "Please enter new name", SelectedProfile);
 			if (form.ShowDialog() == DialogResult.OK) {
 				// Check there is no profile with similar name, although profile id will be unique, the user
@@ -225,6 +228,9 @@ namespace ProjectFluid_PCClient
 
 		private void btProfileDelete_Click(object sender, EventArgs e)
 		{
+			if (!profiles.Contains(SelectedProfile)) {
+				return;
+			}
 			if (MessageBox.Show("Really delete profile " + SelectedProfile + "?",
 					"Delete profile", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) ==
 			    	DialogResult.Yes) {
@@ -247,6 +253,9 @@ namespace ProjectFluid_PCClient
 
 		private void btProfileReset_Click(object sender, EventArgs e)
 		{
+			if (!profiles.Contains(SelectedProfile)) {
+				return;
+			}
 			if (MessageBox.Show("Really reset profile " + SelectedProfile + "?",
 			    	"Reset profile", MessageBoxButtons.YesNo, MessageBoxIcon.Warning)
 			    	== DialogResult.Yes) {
