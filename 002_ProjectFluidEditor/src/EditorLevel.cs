@@ -615,10 +615,14 @@ namespace ProjectFluidEditor
             catch (Exception e)
             {
                 EditorManager.GetLogger().LogInformation("Unable to load file: " + this.ToString() + ", creating new one with default contents:" + e.Message);
-                MessageboxHelper.ShowEditorWarnMessage("Unable to read existing level-file.\r\nOverwrite file?", System.Windows.Forms.MessageBoxButtons.YesNo);
+                bool overwrite = MessageboxHelper.ShowEditorWarnMessage("Unable to read existing level-file.\r\nOverwrite file?", System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes;
+                tiles = null;
                 ResizeLevel(GameConstants.MinLevelWidth, GameConstants.MinLevelDepth, GameConstants.MinLevelLayerCount, true);
 
-                Save(true);
+                if (overwrite)
+                {
+                    Save(true);
+                }
             }
 
 
@@ -1537,6 +1541,7 @@ namespace ProjectFluidEditor
             catch (Exception e)
             {
                 EditorManager.GetLogger().LogException("EditorLevel", "_LoadFromBinary", e);
+                throw;
             }
             finally
             {
@@ -1741,19 +1746,13 @@ namespace ProjectFluidEditor
                     Tile TMP = Tile.CreateFromStream(loadStream, version, false);
                     try
                     {
-                        // A tile whose coordinates fall outside the grid ends the load here. The
-                        // remaining tiles and trailing fields are not read.
+                        // A tile whose coordinates fall outside the grid is skipped. The
+                        // remaining tiles and trailing fields are still read.
                         tiles[TMP.X, TMP.Y, TMP.Z] = TMP;
                     }
                     catch (Exception)
                     {
-                        if (updateLevelDisplay)
-                        {
-                            UpdateLevelDisplay(showErrors);
-
-                            editForm.UpdateLevelDisplay (updateAllTiles);
-                        }
-                        return;
+                        GameManager.Logger.LogWarning(this.ToString(), "_LoadFromStream", "Skipped tile outside the level bounds");
                     }
                     --count;
                 }
