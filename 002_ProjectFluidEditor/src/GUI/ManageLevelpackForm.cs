@@ -432,12 +432,13 @@ namespace ProjectFluidEditor.GUI
         {
             InitializeComponent();
 
-            // This check runs inside the constructor, so Close() does not stop the remaining lines
-            // from running; the code below still reads LevelpackMgr afterwards.
+            // This check runs inside the constructor, where Close() has no effect, so the form
+            // closes itself once it loads and the code below is skipped.
             if(!EditorManager.LevelpackMgr.LevelpackLoaded || EditorManager.LevelpackMgr.LevelpackName == null )
             {
                 MessageboxHelper.ShowEditorErrorMessage( "No levelpack active loaded", MessageBoxButtons.OK );
-                Close();
+                Load += ( sender, e ) => Close();
+                return;
             }
             Text = "Manage Levelpack \"" + EditorManager.LevelpackMgr.LevelpackName + "\"";
             tbName.Text = EditorManager.LevelpackMgr.LevelpackName;
