@@ -201,15 +201,21 @@ namespace ProjectFluidEditor.GUI
                 if (rb_W_L.Checked)
                 {
                     int newval = (int)level.Width + val;
-                    // Every dimension is clamped to at least 4. The tile shift below still uses
-                    // the raw amount, not the clamped change.
-                    level.Width = (uint)(newval > 4 ? newval : 4);
-                    // The size is set first, so the move range covers the whole new grid. Example:
+                    // Every dimension is clamped to at least 4 and to the level maximum. The tile
+                    // shift below uses the clamped change.
+                    uint newWidth = Math.Min(GameConstants.MaxLevelWidth, (uint)(newval > 4 ? newval : 4));
+                    int delta = (int)newWidth - (int)level.Width;
+                    // When growing, the size is set first, so the move range covers the whole new grid;
+                    // when shrinking, tiles move before the cut. Example:
                     // Width 10 and +3 gives 13, and tiles move 3 along +X so the new columns open
                     // at X 0 to 2.
+                    if (delta > 0)
+                        level.Width = newWidth;
                     level.MoveTiles(new Integer3(0, 0, 0),
                                     new Integer3((int)(level.Width) - 1, (int)(level.LayerCount) - 1, (int)(level.Depth) - 1),
-                                    new Integer3(val, 0, 0));
+                                    new Integer3(delta, 0, 0));
+                    if (delta <= 0)
+                        level.Width = newWidth;
                     level.RequestUpdateLevelDisplayAndSave();
                 }
                 else if (rb_W_R.Checked)
@@ -222,11 +228,16 @@ namespace ProjectFluidEditor.GUI
                 else if (rb_H_B.Checked)
                 {
                     int newval = (int)level.LayerCount + val;
-                    level.LayerCount = (uint)(newval > 4 ? newval : 4);
-                    // Shifting by val along Y puts the added or removed layers at the bottom.
+                    uint newCount = Math.Min(GameConstants.MaxLevelLayerCount, (uint)(newval > 4 ? newval : 4));
+                    int delta = (int)newCount - (int)level.LayerCount;
+                    if (delta > 0)
+                        level.LayerCount = newCount;
+                    // Shifting along Y puts the added or removed layers at the bottom.
                     level.MoveTiles(new Integer3(0, 0, 0),
                                     new Integer3((int)(level.Width) - 1, (int)(level.LayerCount) - 1, (int)(level.Depth) - 1),
-                                    new Integer3(0, val, 0));
+                                    new Integer3(0, delta, 0));
+                    if (delta <= 0)
+                        level.LayerCount = newCount;
                     level.RequestUpdateLevelDisplayAndSave();
                 }
                 else if (rb_H_A.Checked)
@@ -242,11 +253,16 @@ namespace ProjectFluidEditor.GUI
                 else if (rb_D_F.Checked)
                 {
                     int newval = (int)level.Depth + val;
-                    level.Depth = (uint)(newval > 4 ? newval : 4);
-                    // Shifting by val along Z adds or removes depth at the front, the low Z side.
+                    uint newDepth = Math.Min(GameConstants.MaxLevelDepth, (uint)(newval > 4 ? newval : 4));
+                    int delta = (int)newDepth - (int)level.Depth;
+                    if (delta > 0)
+                        level.Depth = newDepth;
+                    // Shifting along Z adds or removes depth at the front, the low Z side.
                     level.MoveTiles(new Integer3(0, 0, 0),
                                     new Integer3((int)(level.Width) - 1, (int)(level.LayerCount) - 1, (int)(level.Depth) - 1),
-                                    new Integer3(0, 0, val));
+                                    new Integer3(0, 0, delta));
+                    if (delta <= 0)
+                        level.Depth = newDepth;
                     level.RequestUpdateLevelDisplayAndSave();
                 }
 
