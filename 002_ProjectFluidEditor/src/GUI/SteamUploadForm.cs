@@ -63,17 +63,17 @@ namespace ProjectFluidEditor.GUI
         {
             // The title, description and notes limits here only block typing. Paste skips
             // KeyPress, so the length checks in btPublish_Click are still needed.
-            e.Handled = tbItemTitle.Text.Length >= 128;
+            e.Handled = !Char.IsControl(e.KeyChar) && tbItemTitle.Text.Length - tbItemTitle.SelectionLength >= 128;
         }
 
         private void tbItemDescription_KeyPress(object sender, KeyPressEventArgs e)
         {
-            e.Handled = tbItemDescription.Text.Length >= 8000;
+            e.Handled = !Char.IsControl(e.KeyChar) && tbItemDescription.Text.Length - tbItemDescription.SelectionLength >= 8000;
         }
 
         private void tbChangeNotes_KeyPress(object sender, KeyPressEventArgs e)
         {
-            e.Handled = tbChangeNotes.Text.Length >= 2000;
+            e.Handled = !Char.IsControl(e.KeyChar) && tbChangeNotes.Text.Length - tbChangeNotes.SelectionLength >= 2000;
         }
 
         private void btPublish_Click(object sender, EventArgs e)
