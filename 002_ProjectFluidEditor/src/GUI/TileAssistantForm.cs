@@ -349,7 +349,7 @@ namespace ProjectFluidEditor.GUI
                         // Example: counter 0, increment 2, base 10 for MarkerIndex. After three
                         // placements the counter is 6 and MarkerIndex becomes 16. The counter is
                         // clamped by the NumericUpDown range of -1000 to 1000.
-                        autoincrControlsCounter[i].Value += autoincrControlsIncr[i].Value;
+                        autoincrControlsCounter[i].Value = Math.Max(autoincrControlsCounter[i].Minimum, Math.Min(autoincrControlsCounter[i].Maximum, autoincrControlsCounter[i].Value + autoincrControlsIncr[i].Value));
                         incrPerformed = true;
                     }
                 }
