@@ -119,9 +119,9 @@ namespace ProjectFluidEditor.GUI {
                 for (int x = 0; x < xl;x++) {
                     for (int y = 0; y < yl; y++) {
                         for (int z = 0; z < zl; z++) {
-                            // Each element moves from [z, y, x] to [x, y, z]. The middle index
-                            // stays where it is.
-                            newArr[x, y, z] = EditorManager.TileClipboard[z, y, x];
+                            // Each element moves from [z, y, xl - 1 - x] to [x, y, z]. The middle
+                            // index stays where it is.
+                            newArr[x, y, z] = EditorManager.TileClipboard[z, y, xl - 1 - x];
                         }
                     }
                 }
