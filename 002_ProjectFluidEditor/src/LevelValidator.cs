@@ -122,8 +122,14 @@ namespace ProjectFluidEditor
             if(history.Contains(index))
                 return true;
             // The cell must be recorded before visiting neighbours, or two adjacent empty cells
-            // would recurse into each other forever.
+            // would queue each other forever.
             history.Add(index);
+            Stack< uint[] > pending = new Stack< uint[] >();
+            pending.Push(new uint[] { x, y, z });
+            while(pending.Count > 0)
+            {
+            uint[] cell = pending.Pop();
+            x = cell[0]; y = cell[1]; z = cell[2];
 
             // Any visited cell on the outer shell means the empty region reaches the border. This
             // test must come before the neighbour reads so that x - 1 and x + 1 stay inside the
@@ -133,13 +139,22 @@ namespace ProjectFluidEditor
 
             // Only empty neighbours continue the flood fill. The first path that reaches the
             // border returns false right away, skipping the remaining neighbours.
-            if(level.GetTile(x - 1, y    , z    ).IsEmpty && !CheckClosure(x - 1, y    , z    , history)) return false;
-            if(level.GetTile(x + 1, y    , z    ).IsEmpty && !CheckClosure(x + 1, y    , z    , history)) return false;
-            if(level.GetTile(x    , y - 1, z    ).IsEmpty && !CheckClosure(x    , y - 1, z    , history)) return false;
-            if(level.GetTile(x    , y + 1, z    ).IsEmpty && !CheckClosure(x    , y + 1, z    , history)) return false;
-            if(level.GetTile(x    , y    , z - 1).IsEmpty && !CheckClosure(x    , y    , z - 1, history)) return false;
-            if(level.GetTile(x    , y    , z + 1).IsEmpty && !CheckClosure(x    , y    , z + 1, history)) return false;
+            PushIfEmpty(x - 1, y    , z    , history, pending);
+            PushIfEmpty(x + 1, y    , z    , history, pending);
+            PushIfEmpty(x    , y - 1, z    , history, pending);
+            PushIfEmpty(x    , y + 1, z    , history, pending);
+            PushIfEmpty(x    , y    , z - 1, history, pending);
+            PushIfEmpty(x    , y    , z + 1, history, pending);
+            }
             return true;
+        }
+
+        private void PushIfEmpty(uint x, uint y, uint z, HashSet< uint > history, Stack< uint[] > pending)
+        {
+            EditorLevel level = this.Level;
+            uint index = x + y * level.Width + z * level.Width * level.LayerCount;
+            if(level.GetTile(x, y, z).IsEmpty && history.Add(index))
+                pending.Push(new uint[] { x, y, z });
         }
         #endregion Function
     }
