@@ -72,7 +72,7 @@ namespace ProjectFluidEditor
         /// </summary>
         public bool TryLoadLevelpack(string packToLoad)
         {
-            if (packToLoad == LevelpackName)
+            if (packToLoad == LevelpackName && LevelpackLoaded)
                 return true;
             string packPath = EditorManager.LevelDataPath + "\\LevelPacks\\" + packToLoad;
             if (!Directory.Exists(packPath))
