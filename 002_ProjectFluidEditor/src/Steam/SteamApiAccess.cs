@@ -87,7 +87,7 @@ namespace ProjectFluidEditor.Steam
             var apiCall = SteamUGC.CreateItem(new AppId_t(GameAppId), EWorkshopFileType.k_EWorkshopFileTypeFirst);
             var createItemResultDel = new CallResult<CreateItemResult_t>.APIDispatchDelegate((param, bIOFailure) =>
             {
-                if (!bIOFailure)
+                if (!bIOFailure && param.m_eResult == EResult.k_EResultOK)
                 {
                     if (param.m_bUserNeedsToAcceptWorkshopLegalAgreement)
                     {
@@ -99,7 +99,7 @@ namespace ProjectFluidEditor.Steam
                 }
                 else
                 {
-                    logger.LogError("SteamApiAccess", "CreateWorkshopLevelpack", "Failed to create workshop item: bIO failure, " + param.m_eResult);
+                    logger.LogError("SteamApiAccess", "CreateWorkshopLevelpack", "Failed to create workshop item: bIO failure " + bIOFailure + ", " + param.m_eResult);
                     MessageboxHelper.ShowEditorErrorMessage("Failed to create workshop item: " + param.m_eResult, MessageBoxButtons.OK);
                 }
             });
@@ -171,7 +171,7 @@ namespace ProjectFluidEditor.Steam
             var apiCall = SteamUGC.SubmitItemUpdate(updateHandle, changeNote);
             var createItemResultDel = new CallResult<SubmitItemUpdateResult_t>.APIDispatchDelegate((param, bIOFailure) =>
             {
-                if (!bIOFailure)
+                if (!bIOFailure && param.m_eResult == EResult.k_EResultOK)
                 {
                     if (param.m_bUserNeedsToAcceptWorkshopLegalAgreement)
                     {
@@ -183,7 +183,7 @@ namespace ProjectFluidEditor.Steam
                 }
                 else
                 {
-                    logger.LogError("SteamApiAccess", "UpdateWorkshopLevelpack","Failed to upload item: bIO failure, " + param.m_eResult);
+                    logger.LogError("SteamApiAccess", "UpdateWorkshopLevelpack","Failed to upload item: bIO failure " + bIOFailure + ", " + param.m_eResult);
                     MessageboxHelper.ShowEditorErrorMessage("Failed to upload workshop item: " + param.m_eResult, MessageBoxButtons.OK);
                 }
             });
