@@ -202,6 +202,7 @@ namespace ProjectFluid
             switch (Action)
             {
                 case AttractionEvent.CallMagic:
+                    StartMagicAttraction();
                     break;
                 case AttractionEvent.PushAchievement:
                     // PushAchievement needs an id set through the constructor; -1 is the default
