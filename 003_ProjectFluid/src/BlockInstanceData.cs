@@ -5,10 +5,10 @@ using Microsoft.Xna.Framework.Graphics;
 namespace ProjectFluid
 {
     /// <summary>
-    /// Two HalfVector4 fields of 8 bytes each fill 16 bytes; the declared Size pads the stride to
-    /// 32.
+    /// Two HalfVector4 fields of 8 bytes each fill 16 bytes; the declared Size keeps the stride at
+    /// 16.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential, Size = 32, Pack = 4)]
+    [StructLayout(LayoutKind.Sequential, Size = 16, Pack = 4)]
     public struct BlockInstanceData
     {
         public Microsoft.Xna.Framework.Graphics.PackedVector.HalfVector4 WorldPosition;

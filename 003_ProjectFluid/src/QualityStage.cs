@@ -36,9 +36,10 @@ namespace ProjectFluid
 
 
     /// <summary>
-    /// An 8-byte HalfVector4 plus a 16-byte Vector4 make 24 bytes, padded to a 32-byte stride.
+    /// An 8-byte HalfVector4 plus a 16-byte Vector4 make 24 bytes, the stride the instance
+    /// declaration reads.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential, Size = 32, Pack = 4)]
+    [StructLayout(LayoutKind.Sequential, Size = 24, Pack = 4)]
     public struct BillboardInstanceData
     {
         public Microsoft.Xna.Framework.Graphics.PackedVector.HalfVector4 ViewPos;
