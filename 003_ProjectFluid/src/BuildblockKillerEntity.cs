@@ -80,9 +80,9 @@ namespace ProjectFluid
 			// The center is offset by half a block on every axis from the tile position.
 			_center = pos + new Vector3(GameConstants.HalfBlockSize * 1);
 			this.entityParameters = entityParameters;
-			// The largest area dimension is the search radius, so the sphere query covers the
+			// The length of the area diagonal is the search radius, so the sphere query covers the
 			// whole box before the exact box test.
-			areaSize = (float)Math.Max(entityParameters.AreaSize.X, Math.Max(entityParameters.AreaSize.Y, entityParameters.AreaSize.Z));
+			areaSize = entityParameters.AreaSize.ToVector3().Length();
 			// The box starts at the shifted center and extends by AreaSize, so it reaches only in
 			// the positive direction from the center.
 			boundingBox = new BoundingBox(_center, _center + entityParameters.AreaSize.ToVector3());
