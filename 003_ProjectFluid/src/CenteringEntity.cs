@@ -96,9 +96,8 @@ namespace ProjectFluid
             // decides which found entities are affected.
             this.areaSize = Math.Max(entityParameters.AreaSize.X, Math.Max(entityParameters.AreaSize.Y, entityParameters.AreaSize.Z));
 
-            // The box starts at the centre and extends by AreaSize in the positive directions
-            // only.
-            this.boundingBox = new BoundingBox(this._center, _center + entityParameters.AreaSize.ToVector3());
+            // The box is centred on the centre and is AreaSize wide on each axis.
+            this.boundingBox = new BoundingBox(this._center - entityParameters.AreaSize.ToVector3() * 0.5f, _center + entityParameters.AreaSize.ToVector3() * 0.5f);
         }
         #endregion
 
