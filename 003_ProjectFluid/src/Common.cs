@@ -276,11 +276,10 @@ namespace ProjectFluid
             // If L*L - 4*Q*c is negative (e.g. Q < 0 with C below 100), Math.Sqrt returns NaN and
             // the range becomes NaN.
             float disc = (float)Math.Sqrt(m - n) / divisor;
-            float slope = -AttenuationLinear;
-            // Takes the larger of the two reciprocal roots as the radius. Example with defaults
-            // C=0, L=1, Q=0: c=-100, disc=1, slope=-1, so the terms are 1/|0| and 1/|-2|; the
-            // first is +infinity in float math and becomes the range.
-            float radiusSqrt = Math.Max(1.0f / Math.Abs(slope + disc), 1.0f / Math.Abs(slope - disc));
+            float slope = -AttenuationLinear / divisor;
+            // Takes the larger of the two roots as the radius; with Q = 0 the equation is linear,
+            // so d = -c/L. Example with defaults C=0, L=1, Q=0: c=-100, so the range is 100.
+            float radiusSqrt = AttenuationQuadratic == 0.0f ? -c / AttenuationLinear : Math.Max(slope + disc, slope - disc);
             range = (float)radiusSqrt;
         }
 
