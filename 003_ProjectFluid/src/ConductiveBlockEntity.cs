@@ -303,7 +303,9 @@ namespace ProjectFluid
 
 
             // Stages are reset every frame, so the charged stage drops out as soon as the block
-            // loses charge; this also overrides the NoDraw zero set in the constructor.
+            // loses charge; a NoDraw block keeps the zero set in the constructor.
+            if (NoDraw)
+                return;
             ActiveRenderStages = Renderer.RENDER_STAGE_CONDUCTIVE_BLOCKS | Renderer.RENDER_STAGE_DEFERRED;
             if (conductiveComp.IsCharged)
             {
