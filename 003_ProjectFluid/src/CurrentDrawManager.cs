@@ -299,8 +299,7 @@ namespace ProjectFluid
 
             EffectParameters.SetupStandardEffectParameters_NoWorld(this.effect);
 
-            this.effect.CurrentTechnique =
-                effect.Techniques[this.IsHighQuality() ? "Technique_Normal_DepthAware" : "Technique_Normal"];
+            this.SetTechnique();
 
             ThreadSafeRandom rand = GameManager.rand;
 
