@@ -448,7 +448,7 @@ namespace ProjectFluid
             }
 
             #region For loading back & forth between the levels and debugging reasons (Gamepad only!)
-            if (gamepadDebugActive && gpState.IsButtonDown(Buttons.DPadDown))
+            if (gamepadDebugActive && gpState.IsButtonDown(Buttons.DPadDown) && !gpState.IsButtonDown(GPad_Button_Config_Quality))
             {
                 if (!was_Key_LTrigger)
                 {
@@ -472,7 +472,7 @@ namespace ProjectFluid
                 was_Key_LTrigger = false;
             }
 
-            if (gamepadDebugActive && gpState.IsButtonDown(Buttons.DPadUp))
+            if (gamepadDebugActive && gpState.IsButtonDown(Buttons.DPadUp) && !gpState.IsButtonDown(GPad_Button_Config_Quality))
             {
                 if (!was_Key_RTrigger)
                 {
