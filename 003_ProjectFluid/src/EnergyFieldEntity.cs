@@ -77,7 +77,7 @@ public class EnergyFieldEntity: OrientedEntity {
 		moveSpeed = .2f;
 		// A rotated size can have negative components, so pos + size is not always the larger
 		// corner here.
-		boundingBox = new BoundingBox(pos, pos + size);
+		boundingBox = new BoundingBox(Vector3.Min(pos, pos + size), Vector3.Max(pos, pos + size));
 		ActiveRenderStages = GestaltGraphicsExpansion.RENDERSTAGE_BEHIND_GLASS;
 		distortionDirection = GeoUtils.RandomVec2();
 		bodyComp = new StaticBodyComp(this, pos, new BoxShape(JitterConvert.Convert(size)), GameConstants.MATERIAL_BLOCK_SURFACE);

@@ -99,6 +99,16 @@ namespace Microsoft.Xna.Framework
             return (value1 - value2).LengthSquared();
         }
 
+        public static Vector3 Min(Vector3 value1, Vector3 value2)
+        {
+            return new Vector3(Math.Min(value1.X, value2.X), Math.Min(value1.Y, value2.Y), Math.Min(value1.Z, value2.Z));
+        }
+
+        public static Vector3 Max(Vector3 value1, Vector3 value2)
+        {
+            return new Vector3(Math.Max(value1.X, value2.X), Math.Max(value1.Y, value2.Y), Math.Max(value1.Z, value2.Z));
+        }
+
         public static Vector3 Lerp(Vector3 value1, Vector3 value2, float amount)
         {
             return value1 + (value2 - value1) * amount;
