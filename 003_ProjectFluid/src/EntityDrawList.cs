@@ -110,13 +110,13 @@ namespace ProjectFluid
                 // rangeBegin stopped on the first entry with a different order, or -1, so step
                 // forward onto the run's start.
                 rangeBegin++;
-                // After drawing a run, i is not moved past it. Every entry of the run is drawn
-                // again on each later step of i within the run, so a run of n entities is drawn n
-                // + (n-1) + … + 1 times.
+                // After drawing a run, i is moved onto the run's start, so the next step of i
+                // leaves the run and each entry is drawn once.
                 for (int j = rangeBegin; j <= i; j++)
                 {
                     list[j].Draw(this.elapsedSeconds, stage, list, j);
                 }
+                i = rangeBegin;
             }
         }
 
