@@ -459,6 +459,10 @@ namespace ProjectFluid {
 				IsDeveloperLevel = true;
 				LevelStatsMgr = new LevelStatisticsManager(lastBestStatistics, bestPossibleStats, true, isSpecialLevel);
 			}
+			else if (streamVersion < 109) {
+				var bestPossibleStats = new LevelBestPossibleStatistics(Index, new HashSet<string>(),0,0,0,0, 0, new HashSet<int>(), new HashSet<int>());
+				LevelStatsMgr = new LevelStatisticsManager(lastBestStatistics, bestPossibleStats, IsDeveloperLevel, isSpecialLevel);
+			}
 
 			GravySpotMgr =  new GravySpotManager(this, GameManager.Logger);
 			EntropySpotMgr = new EntropySpotManager(this, GameManager.Logger);
@@ -961,13 +965,13 @@ namespace ProjectFluid {
 								allEntitiesSet.Remove(entity);
 								if (allEntitiesAlwaysVisible.Contains(entity)) //editor only
 									allEntitiesAlwaysVisible.Remove(entity); //editor only
-								if (!entity.IsStatic) allDynEntitiesSet.Remove(entity);
+								if (!entity.IsStatic || entity.IsConductive) allDynEntitiesSet.Remove(entity);
 								OrientedEntity orientedEntity = entity as OrientedEntity;
 								if (orientedEntity != null && orientedEntity.BlockID != -1) {
 									Debug.Assert(blockEntitiesByBlockID.ContainsKey(orientedEntity.BlockID));
 									blockEntitiesByBlockID.Remove(orientedEntity.BlockID);
 								}
-								if (entity.IsStatic) {
+								if (entity.IsStatic && !entity.IsConductive) {
 									if (Vector3.Distance(entity.BoundingBox.Min, entity.BoundingBox.Max) > 5) {
 										entsToRemBigStatic.Add(entity);
 									}
@@ -1882,12 +1886,13 @@ namespace ProjectFluid {
 					&& timeSinceLavashot2 <= ACHIEVMENT_FIREWORKS_TRIGGER_TIME
 					&& timeSinceLavashot3 <= ACHIEVMENT_FIREWORKS_TRIGGER_TIME
 					&& timeSinceDeath >= ACHIEVMENT_FIREWORKS_TRIGGER_TIME
-					&& timeMinLavashot >= ACHIEVMENT_FIREWORKS_SURVIVE_TIME) {
+					&& timeMinLavashot >= ACHIEVMENT_FIREWORKS_SURVIVE_TIME
+					&& GameManager.GameStatsMgr != null) {
 				GameManager.GameStatsMgr.OnFireworksAchievement();
 			}
 
 			bool runReverse = GameManager.InputManager.KeyDown_UseTimepad;
-			if (runReverse && CurrentPlayer.HealthController.DeathSignaled) {//death
+			if (runReverse && CurrentPlayer != null && CurrentPlayer.HealthController.DeathSignaled) {//death
 				timeForwardTime = MinForwardTime;
 			}
 			if (!runReverse && wasRunningReverse && timeReverseTime <= TimereverseMinTime) {
