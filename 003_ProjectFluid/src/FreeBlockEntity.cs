@@ -183,7 +183,7 @@ namespace ProjectFluid
             // start.
             if (scene.TimeReverse && wasBodyEverActive && scene.IsPointInScene(Position))
             {
-                body.Position = JitterConvert.Convert(Position);
+                body.Position = JitterConvert.Convert(Position + new Vector3(scale * 0.5f));
             }
             else
             {
@@ -211,8 +211,8 @@ namespace ProjectFluid
         }
 
         /// <summary>
-        /// posToSet goes to the body as is, while _pos gets the same value; startPos adds half a
-        /// scale to it.
+        /// posToSet is the minimum corner and goes to _pos; the body and startPos get the centre,
+        /// half a scale higher.
         /// </summary>
         public void SetBodyPosVelActivate(Vector3 posToSet, Vector3 velToSet)
         {
@@ -221,7 +221,7 @@ namespace ProjectFluid
             bodyStartVelocity = velToSet;
             if (body != null)
             {
-                body.Position = JitterConvert.Convert(posToSet);
+                body.Position = startPos;
                 body.LinearVelocity = JitterConvert.Convert(velToSet);
                 body.IsActive = true;
             }
@@ -444,9 +444,12 @@ namespace ProjectFluid
                         if (customWakeUpMoveDir == null)
                         {
                             // This keeps the direction of the current motion and sets only its
-                            // magnitude, wakeupVelocity. With zero velocity, the direction after
-                            // Normalize is not defined.
-                            body.LinearVelocity = lastVel = JVector.Normalize(body.LinearVelocity) * wakeupVelocity;
+                            // magnitude, wakeupVelocity. With zero velocity there is no direction,
+                            // so the velocity stays zero.
+                            if (body.LinearVelocity != JVector.Zero)
+                            {
+                                body.LinearVelocity = lastVel = JVector.Normalize(body.LinearVelocity) * wakeupVelocity;
+                            }
                         }
                         else
                         {
