@@ -223,6 +223,19 @@ namespace ProjectFluid
 
         static bool isUpdatingScene;
         static bool isDrawingScene;
+        static readonly object sceneUpdateLock = new object();
+
+        // Checks the pause flag and marks the update as running in one step, so a scene
+        // change cannot slip in between.
+        private static bool BeginSceneUpdate()
+        {
+            lock (sceneUpdateLock)
+            {
+                if (gamePaused) return false;
+                isUpdatingScene = true;
+                return true;
+            }
+        }
 
         public static CurrentDrawManager CurrentDrawManager;
         public static MagicChainManager MagicChainManager;
@@ -1001,7 +1014,7 @@ namespace ProjectFluid
             Logger.LogStripLine();
 
             // make sure not to render or update during scene change (pause game)
-            gamePaused = true;
+            lock (sceneUpdateLock) { gamePaused = true; }
 
             // wait until game stops updating scene
             while (isUpdatingScene)
@@ -1048,6 +1061,10 @@ namespace ProjectFluid
                     Sorted.Clear();
 
                     // create new scene-scope content manager
+                    ReCreateSceneContentManager();
+                }
+                if (_sceneContentManager == null)
+                {
                     ReCreateSceneContentManager();
                 }
 
@@ -1197,7 +1214,7 @@ namespace ProjectFluid
 
 
             // run update loop if player is there and game is not paused
-            if (Scene != null && Scene.CurrentPlayer != null && !gamePaused)
+            if (Scene != null && Scene.CurrentPlayer != null && BeginSceneUpdate())
             {
                 // signal that scene is being updated
                 isUpdatingScene = true;
@@ -1217,6 +1234,7 @@ namespace ProjectFluid
 
                     // update all scene non-static entities draw order and add some variable effects (for example alpha sine wave)
                     // (ET entities and moved entities added from previous frame)
+                    bool cullForNewScene = firstFrameForScene;
                     List<Entity> entitiesToUpdate = firstFrameForScene ?
                         Scene.AllSceneEntities : Scene.GetAllEntitiesToUpdate();
                     Scene.UpdateScene(elapsedSeconds, entitiesToUpdate, firstFrameForScene);
@@ -1226,7 +1244,7 @@ namespace ProjectFluid
                     Scene.Update();
 
                     // update visible entities - the result of culling - only if necessary
-                    if (FrameIndex % SystemSettings.CullUpdateFrequency == 0)
+                    if (FrameIndex % SystemSettings.CullUpdateFrequency == 0 || cullForNewScene)
                     {
                         // frustum cull visible entities from full entity list
                         // (regular check)
