@@ -34,8 +34,8 @@ namespace ProjectFluid
             base.Orientation = GeoUtils.DirectionMatrix(_Dir);
             scale = Vector3.TransformNormal(scale, base.Orientation);
             // The box spans pos to pos plus the rotated scale, so a rotation can flip an axis
-            // negative; the corners are not sorted into min and max.
-            this.boundingBox = new BoundingBox(pos, pos + scale);
+            // negative; the corners are sorted into min and max.
+            this.boundingBox = new BoundingBox(Vector3.Min(pos, pos + scale), Vector3.Max(pos, pos + scale));
             // 0x102 enables stage 2 (border) and stage 0x100 (refracting quad); stage 1 is also
             // refused in OnBeginDraw.
             base.ActiveRenderStages = 0x102;
@@ -74,7 +74,10 @@ namespace ProjectFluid
         {
             if (stage == 2)
             {
-                this.effectMesh.DrawGeometry(stage, pass);
+                if (this.effectMesh != null)
+                {
+                    this.effectMesh.DrawGeometry(stage, pass);
+                }
             }
             else
             {
@@ -92,7 +95,7 @@ namespace ProjectFluid
             defaultEffect.Parameters["W"].SetValue(this.Transform);
             EffectPass currentTechniquePass = defaultEffect.CurrentTechnique.Passes[0];
             currentTechniquePass.Apply();
-            // Shadows use only the border mesh, which needs effectMesh to be non-null.
+            // Shadows use only the border mesh, so gates without one cast none.
             this.DrawGeometry(2, currentTechniquePass);
         }
 
