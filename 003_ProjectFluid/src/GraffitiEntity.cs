@@ -267,9 +267,9 @@ namespace ProjectFluid
             // These need to be loaded upon object creation directly.
             DrawOrder = DRAWORDER;
             TextureIndex = _TextureIndex;
-            // Always true at this point, so stage 2048 is chosen unless Additive is set, in which
-            // case stage 4 is used.
-            isDecalLike = true;
+            // Taken from the lookup table for this slot; stage 2048 is chosen for decal-like slots
+            // unless Additive is set, otherwise stage 4 is used.
+            isDecalLike = isDecalLikeLUT[TextureIndex % textureTable.Length];
 
             ActiveRenderStages = (isDecalLike && !_Additive) ? 2048 : 4;
             // TextureIndex must be assigned before this call, because LoadTexture reads it.
@@ -328,6 +328,11 @@ namespace ProjectFluid
             }
 
             var device = GameManager.GraphicsDevice;
+
+            if(verts == null)
+            {
+                CreateMesh();
+            }
 
             device.SetVertexBuffer(verts);
             device.Indices = indices;
