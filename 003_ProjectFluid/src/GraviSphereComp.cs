@@ -41,7 +41,7 @@ namespace ProjectFluid
                 case 1:
                     return 0x15;
             }
-            return 0x111;
+            return 0x117;
         }
 
         public void Initialize()
