@@ -413,7 +413,8 @@ namespace ProjectFluid
                     GameManager.SoundManager.QuickStartGeneral3DCue(SoundManager.GeneralSound.TilterEnter, Position, Forward, Up, 1, 0, false);
                     break;
                 case TiltMode.Tilting:
-                    GameManager.Scene.Undo.Record(new UndoDelegate(() => Undo_EnterFinished(transitionStart)));
+                    Vector3 enterStart = transitionStart;
+                    GameManager.Scene.Undo.Record(new UndoDelegate(() => Undo_EnterFinished(enterStart)));
                     playerStaticPos = TiltCenter;
                     transitionToTiltTimer = -1;
                     scenePlayer.StartTiltingGravity(this);
@@ -478,7 +479,7 @@ namespace ProjectFluid
             OverlayManager overlays = GameManager.OverlayManager;
             TextOverlay hint = overlays.Get("tilt_hint") as TextOverlay;
 
-            if (GameManager.Scene.CurrentPlayer.HealthController.DeathSignaled)
+            if (GameManager.Scene.CurrentPlayer != null && GameManager.Scene.CurrentPlayer.HealthController.DeathSignaled)
             {
                 ClearOverlays();
             }
