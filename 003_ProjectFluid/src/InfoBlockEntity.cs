@@ -596,12 +596,13 @@ namespace ProjectFluid
             currentPlayer = null;
             HideOverlays();
             currentlyShowingEntity = null;
-            // Disposes the starting sound without creating a new one, unlike UpdateState, which
-            // swaps in a fresh emitter after stopping it.
+            // Like UpdateState, swaps in a fresh emitter after stopping and disposing the
+            // starting sound.
             if (monitorStartingSound.IsStarted)
             {
                 monitorStartingSound.Stop(true);
                 monitorStartingSound.Dispose();
+                monitorStartingSound = startSound();
             }
         }
 
