@@ -224,10 +224,10 @@ namespace ProjectFluid
         /// </summary>
         private void ResetCache()
         {
-            // Disposing needs vb to be non-null, so growth must not run before the first Dispatch
-            // has created the buffer.
+            // vb may already be null, before the first Dispatch or after a lost device, and is
+            // then left as it is.
             Cache = null;
-            vb.Dispose();
+            if (vb != null) vb.Dispose();
             vb = null;
         }
         #endregion
