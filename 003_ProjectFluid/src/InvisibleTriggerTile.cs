@@ -230,6 +230,7 @@ namespace ProjectFluid
 
             this.TAPlayMusic = toClone.TAPlayMusic;
             this.TAPlayMusicArgs = toClone.TAPlayMusicArgs;
+            this.TAStopMusic = toClone.TAStopMusic;
             this.TAGetGravgun = toClone.TAGetGravgun;
             this.TACanShootWithGravGun = toClone.TACanShootWithGravGun;
             this.TAMagicStartConstraint = toClone.TAMagicStartConstraint;
