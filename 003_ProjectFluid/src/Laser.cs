@@ -209,8 +209,8 @@ namespace ProjectFluid
 
         public void Draw(float dt)
         {
-            // Nothing is drawn until fadeinTTL reaches zero or below.
-            if (shot_ == null || fadeinTTL > 0)
+            // Nothing is drawn without a current shot.
+            if (shot_ == null)
                 return;
 
             time_ += dt;
@@ -275,8 +275,7 @@ namespace ProjectFluid
             db.Normalize();
             db *= thickness;
             
-            // Only reached while fadeinTTL equals exactly zero, because Draw returns while it is
-            // positive.
+            // While the fade-in runs, the far end grows from the weapon anchor toward the shot.
             if (fadeinTTL >= 0)
                 centerB = Vector3.Lerp(centerA, centerB, 1.0f - fadeinTTL / START_TIME);
 
