@@ -390,6 +390,16 @@ namespace ProjectFluid
                 GameManager.ParticleManager.RemoveSpot(this.sparkEmitter, 0f);
             }
 
+            if (this.sound_Roll != null && this.sound_Roll.IsStarted)
+            {
+                this.sound_Roll.Stop(false);
+            }
+
+            if (this.sound_Lava != null && this.sound_Lava.IsStarted)
+            {
+                this.sound_Lava.Stop(false);
+            }
+
             base.DisposeEntity();
         }
 
