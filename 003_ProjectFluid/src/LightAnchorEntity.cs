@@ -170,9 +170,9 @@ public class LightAnchorEntity: OrientedEntity {
 			spot.Direction = direction;
 		}
 
-		// The amplitude decays geometrically per frame. The default factor of 1 leaves it
+		// The amplitude decays geometrically per second. The default factor of 1 leaves it
 		// unchanged, and a factor below 1 makes it fade.
-		DisturbanceAmount *= (float)Math.Pow(DisturbanceGeometricChange, 1.0 / deltaSecs);
+		DisturbanceAmount *= (float)Math.Pow(DisturbanceGeometricChange, deltaSecs);
 	}
 
 	protected override Effect OnBeginDraw(int stage)
