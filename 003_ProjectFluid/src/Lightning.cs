@@ -112,9 +112,9 @@ namespace ProjectFluid
 			System.Diagnostics.Debug.Assert(used != null);
 			System.Diagnostics.Debug.Assert(segment_start < segment_count && segment_start > 0);
 
-			// Step length recomputed as length raised to segment_start + 1, which is not the
+			// Step length recomputed from length with the same
 			// geometric 0.75 decay Generate used.
-			float l = (float)Math.Pow(length, segment_start + 1);
+			float l = (float)(length * Math.Pow(0.75, segment_start - 1));
 			Vector3 v = segments[segment_start] - segments[segment_start - 1];
 			v.Normalize();
 
