@@ -17,8 +17,8 @@ namespace ProjectFluid
         {
             // Start values are read at construction, so the fade runs from the fog as it was when
             // the effect was created.
-            StartDensity = GameManager.Renderer.VolumetricFogDensity;
-            StartColor = GameManager.Renderer.FogColor;
+            StartDensity = GameManager.Scene.VolumetricFogDensity;
+            StartColor = GameManager.Scene.FogColor;
             TargetDensity = _TargetDensity;
             TargetColor = _TargetColor;
             Time = OriginalTime = _Time;
