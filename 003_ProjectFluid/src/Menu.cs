@@ -134,6 +134,7 @@ namespace ProjectFluid
         private readonly System.Windows.Forms.Form baseForm;
 
         private readonly Dictionary<string, Texture2D> textTextures = new Dictionary<string, Texture2D>(16);
+        private readonly Dictionary<string, Texture2D> levelPreviews = new Dictionary<string, Texture2D>();
         #endregion
 
         /// <summary>
@@ -605,6 +606,8 @@ namespace ProjectFluid
                             this.NextState(MenuState.MAIN);
                             break;
                         case MenuState.KEYBINDINGS:
+                            this.putKey = false;
+                            this.putKeyIndex = -1;
                             this.NextState(MenuState.OPTIONS);
                             break;
                         case MenuState.OPTIONS:
@@ -633,7 +636,7 @@ namespace ProjectFluid
                             break;
                     }
                 }
-                else if (this.GameStateManager.MenuInputManager.ConsumeAccept() || (mouseClicked && this.mouseCurrentlyOverBB && (this.hoverAccept || (!this.hoverBack || this.hoverLevelPreview))))
+                else if (this.GameStateManager.MenuInputManager.ConsumeAccept() || (mouseClicked && this.mouseCurrentlyOverBB && (this.hoverAccept || this.hoverLevelPreview || (!this.hoverBack && !this.hoverArrowLeft && !this.hoverArrowRight))))
                 {
                     var oldMenuState = MenuState;
                     switch (MenuState)
@@ -913,17 +916,25 @@ namespace ProjectFluid
 
         private Texture2D GetLevelPreviewTexture(int index)
         {
-            // Preview images are looked up as "<level index>.png" in the level pack folder. A new
-            // texture is created from the file on each call, and the missing-preview texture is
-            // used when no file exists.
+            // Preview images are looked up as "<level index>.png" in the level pack folder. A
+            // texture is created from the file once and cached by path, and the missing-preview
+            // texture is used when no file exists.
             uint levelIndex = GameManager.LevelPackMgr.LevelIndices[index];
             string previewPath = GameManager.FileStreamProvider.GetLevelPackFolderPath() + "\\" + levelIndex + ".png";
+
+            Texture2D cached;
+            if (this.levelPreviews.TryGetValue(previewPath, out cached))
+            {
+                return cached;
+            }
 
             if (File.Exists(previewPath))
             {
                 using (var stream = new FileStream(previewPath, FileMode.Open, FileAccess.Read))
                 {
-                    return Texture2D.FromStream(GameManager.GraphicsDevice, stream);
+                    cached = Texture2D.FromStream(GameManager.GraphicsDevice, stream);
+                    this.levelPreviews[previewPath] = cached;
+                    return cached;
                 }
             }
 
