@@ -377,6 +377,10 @@ namespace ProjectFluid
                     Debug.Assert(MediaPlayer.State == MediaState.Playing);
                     GameManager.Logger.LogInformation("now playing: " + queue[index].Name);
                 }
+                else if (MediaPlayer.State == MediaState.Playing)
+                {
+                    MediaPlayer.Stop();
+                }
             }
         }
 
@@ -519,17 +523,12 @@ namespace ProjectFluid
                 return;
             }
 
-            // Swaps the first and last entries so the song that just played, at index 0, goes to
-            // the end and is not repeated right away.
-            int first = currentPlayListOrder[0];
-
-            currentPlayListOrder[0] = currentPlayListOrder[currentPlayListOrder.Length - 1];
-            currentPlayListOrder[currentPlayListOrder.Length - 1] = first;
-
-            for (int i = 1; i < currentPlayListOrder.Length - 1; i++)
+            // The song that just played sits in the last slot and stays at the end, so it is
+            // not repeated right away.
+            for (int i = 0; i < currentPlayListOrder.Length - 1; i++)
             {
                 int tmp = currentPlayListOrder[i];
-                // The upper bound is exclusive, so the last slot stays fixed while the middle
+                // The upper bound is exclusive, so the last slot stays fixed while the other
                 // entries are shuffled.
                 int swapIndex = QUARAREN.Helper.Random.Next(i, currentPlayListOrder.Length - 1);
                 currentPlayListOrder[i] = currentPlayListOrder[swapIndex];

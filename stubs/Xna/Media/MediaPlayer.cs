@@ -2,7 +2,7 @@
 namespace Microsoft.Xna.Framework.Media
 {
     /// <summary>
-    /// Plays nothing; State is Playing once a song is played.
+    /// Plays nothing; State is Playing once a song is played, until it is stopped.
     /// </summary>
     public static class MediaPlayer
     {
@@ -17,6 +17,11 @@ namespace Microsoft.Xna.Framework.Media
         public static void Play(Song song)
         {
             State = MediaState.Playing;
+        }
+
+        public static void Stop()
+        {
+            State = MediaState.Stopped;
         }
     }
 
