@@ -39,10 +39,10 @@ namespace ProjectFluid
             get 
             { 
                 var bb = this.BoundingBox;
-                // Adds half of the box extent to the placement point, so Center equals the real
-                // middle only when Position is at the box's minimum corner. WeaponSpawnEntity
+                // Adds half of the box extent to the box's minimum corner, so Center is the real
+                // middle even when Position is elsewhere. WeaponSpawnEntity
                 // moves Position one block away from its box minimum.
-                return this.Position + (bb.Max - bb.Min) * 0.5f;
+                return bb.Min + (bb.Max - bb.Min) * 0.5f;
             }
         }
 
