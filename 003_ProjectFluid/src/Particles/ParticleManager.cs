@@ -248,7 +248,7 @@ namespace ProjectFluid.Particles
         /// <summary>
         /// Queues a timed effect and adds its spot right away, always bypassing the per-frame add
         /// cap (AddSpot is called with true whatever enforceAdd says). With enforcePlay a null spot
-        /// still gets a job; the add is then skipped, but Update later reaches job.Spot on that
+        /// still gets a job; the add is then skipped, and Update skips disposing emitters for that
         /// null.
         /// </summary>
         public void QuickPlayParticles(ParticleSpot spotToPlay, float duration, bool enforceAdd, float fadeOutDur = 0.0f, bool enforcePlay=false)
@@ -377,7 +377,8 @@ namespace ProjectFluid.Particles
                     particleJobs.Remove(job);
                     // Emitters are disposed only after RemoveSpot; a spot given a fade-out time
                     // stays in its drawer and the fading list for that fade.
-                    job.Spot.DisposeEmitters();
+                    if (job.Spot != null)
+                        job.Spot.DisposeEmitters();
                     i--;
                 }   
             }
