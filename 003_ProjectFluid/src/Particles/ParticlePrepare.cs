@@ -223,10 +223,10 @@ namespace ProjectFluid.Particles
         {
             if (Children != null)
             {
-                // Next(1, TotalChildren) excludes TotalChildren, so the largest value is
-                // TotalChildren minus 1. If every child is pruned, TotalChildren is 0 and this
+                // Next(1, TotalChildren + 1) excludes its upper bound, so the largest value is
+                // TotalChildren. If every child is pruned, TotalChildren is 0 and this
                 // call can throw.
-                int rand = random.Next(1, TotalChildren);
+                int rand = random.Next(1, TotalChildren + 1);
 
                 for (int i = ChildrenChanches.Length - 1; i >= 0; i--)
                 {
