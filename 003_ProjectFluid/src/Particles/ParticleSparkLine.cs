@@ -102,9 +102,10 @@ namespace ProjectFluid.Particles
         {
             get
             {
-                // Point1 is used as given but Point2 is offset by Position, so the box is only
-                // right when the two points are in matching spaces.
-                return new BoundingBox(emitter.Point1, Position + emitter.Point2);
+                // Both points are offset by Position and ordered per axis into min and max corners.
+                Vector3 p1 = Position + emitter.Point1;
+                Vector3 p2 = Position + emitter.Point2;
+                return new BoundingBox(Vector3.Min(p1, p2), Vector3.Max(p1, p2));
             }
         }
     }
