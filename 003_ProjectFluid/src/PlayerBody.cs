@@ -264,9 +264,9 @@ namespace ProjectFluid
             }
             else
             {
-                // Otherwise the volume tracks the horizontal speed, so the sound fades rather than
-                // cutting off.
-                sound_Walk.Volume = walkingVolume;
+                // Otherwise the volume fades out over about one second, and never exceeds the
+                // horizontal speed, so the sound fades rather than cutting off.
+                sound_Walk.Volume = Math.Max(0f, Math.Min(walkingVolume, sound_Walk.Volume - deltaSecs));
             }
 
             PlayerBodyController.Update(deltaSecs, collBuffer, collCount);
@@ -329,12 +329,11 @@ namespace ProjectFluid
                         // this gives about 0.021.
                         float power = 0.01f * (deltaSecs * 125f);
                         float non_power = 1f - power;
-                        // Blends the velocity toward the absolute components of the anchor
-                        // direction; the signs are dropped, so every axis is nudged positive.
+                        // Blends the velocity toward the anchor direction, keeping its signs.
                         LinearVelocity = new Jitter.LinearMath.JVector(
-                            LinearVelocity.X * non_power + power * Math.Abs(moveAnchoringBodyN.X),
-                            LinearVelocity.Y * non_power + power * Math.Abs(moveAnchoringBodyN.Y),
-                            LinearVelocity.Z * non_power + power * Math.Abs(moveAnchoringBodyN.Z));
+                            LinearVelocity.X * non_power + power * moveAnchoringBodyN.X,
+                            LinearVelocity.Y * non_power + power * moveAnchoringBodyN.Y,
+                            LinearVelocity.Z * non_power + power * moveAnchoringBodyN.Z);
                     }
                 }
             }
