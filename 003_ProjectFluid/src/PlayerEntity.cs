@@ -567,9 +567,9 @@ namespace ProjectFluid
             }
             else
             {
-                // Only creates a stub when RemainingCoolDownTime is below zero. The caller clamps
-                // it to at least 0, so this runs only when a value is restored on rewind.
-                if (RemainingCoolDownTime >= 0f) return;
+                // Only creates a stub once RemainingCoolDownTime has run out; the caller clamps
+                // it to at least 0.
+                if (RemainingCoolDownTime > 0f) return;
                 if (shotStub == null)
                 {
                     shotStub = new ShotStubEntity(this, scene, 0.093f, 0.5f);
