@@ -318,12 +318,6 @@ namespace ProjectFluid
                     GameManager.GameStatsMgr.OnBurstBubbleAchievement();
                 }
             }
-            
-            if (kind != null)
-            {
-                GameManager.GameStatsMgr.OnBurstBubbleAchievement();
-            }
-
             // A null kind keeps the cause stored by the last InflictDamage call.
             if (kind != null)
                 deathKind = kind.Value;
