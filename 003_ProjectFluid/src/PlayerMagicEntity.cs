@@ -845,7 +845,7 @@ namespace ProjectFluid
 
 
             // update dist for sound
-            float dist = Vector3.Distance(this.Position, this.scene.CurrentPlayer.Position);
+            float dist = this.scene.CurrentPlayer != null ? Vector3.Distance(this.Position, this.scene.CurrentPlayer.Position) : float.MaxValue;
             sound_Nervous.Pitch = -0.5f + nervosity * 0.5f + this.ExtraSoundPitch + this.randomPitch - (scale - PINK_MAGIC_SCALE) + sizePitchAddon;
             if (!IsCarryingPlayer && GameManager.Scene.Index != 35)
             {
