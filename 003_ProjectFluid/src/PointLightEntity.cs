@@ -98,11 +98,11 @@ namespace ProjectFluid
                 // used here.
                 float b = 2 * _Attenuation.Z;
                 float a = ((float)Math.Sqrt(_Attenuation.Y * _Attenuation.Y - 4 * _Attenuation.Z * c)) / b;
-                float r0 = Math.Abs(-_Attenuation.Y + a);
-                float r1 = Math.Abs(-_Attenuation.Y - a); // The other answer
+                float r0 = -_Attenuation.Y / b + a;
+                float r1 = -_Attenuation.Y / b - a; // The other answer
 
-                // A root near zero is skipped so the nonzero one becomes the range; otherwise the
-                // larger magnitude is taken.
+                // A root near zero or below is skipped so the positive one becomes the range;
+                // otherwise the larger one is taken.
                 if (r0 < 1E-05f) return r1;
                 else
                     if (r1 < 1E-05f) return r0;
