@@ -590,8 +590,8 @@ namespace ProjectFluid
 			instancedDrawCallCounter = drawCallCounter = lightPassCounter = 0;
 			sorted = _sorted;
 
-			// With LockGfx set, targets are only ensured on the first frame after a reset.
-			// Settings changes that dispose targets then leave the caches empty.
+			// With LockGfx set, targets are only ensured on the first frame after a reset or after
+			// DisposeTargets, which marks the next frame as such a first frame.
 			if (!LockGfx || firstFrameAfterReset)
 			{
 				EnsureStandardTargets();
@@ -691,7 +691,7 @@ namespace ProjectFluid
 			if (PostProcessingEnabled)
 			{
 				RenderTarget2D refract = null;
-				if (draw_refract_post || postprocess_on)
+				if (draw_refract_post || postprocess_on || AdjustBrightness)
 				{
 					refract = (RenderTarget2D)(SemanticTargetCache["RefractionSourceLDR"]);
 					// This aliases RefractionSource to the LDR target, so that DrawRtRefractPost
@@ -1281,6 +1281,7 @@ namespace ProjectFluid
 			if (smaa != null)
 			{
 				smaa.Dispose();
+				smaa = null;
 			}
 		}
 
@@ -1792,6 +1793,7 @@ namespace ProjectFluid
 			TargetCache.Clear();
 			SemanticTargetCache.Clear();
 			BloomStickTarget = null;
+			firstFrameAfterReset = true;
 		}
 
 		protected void EnsureStandardTargets()
@@ -2034,10 +2036,13 @@ namespace ProjectFluid
 					SemanticTargetCache["SSAOBlurred"] = TargetCache["TempFull_LDR3"];
 				}
 
-				// These two copies are created on every rebuild and are not placed in TargetCache,
-				// so DisposeTargets does not reach them.
-				SemanticTargetCache["RefractionSourceCopy"] = CreateTarget(1, TargetCache["AlbedoG"].Format, false);
-				SemanticTargetCache["AlbedoGCopy"] = CreateTarget(1, TargetCache["AlbedoG"].Format, false);
+				// These two copies are kept in TargetCache, so DisposeTargets reaches them.
+				if (!TargetCache.ContainsKey("RefractionSourceCopy"))
+					TargetCache["RefractionSourceCopy"] = CreateTarget(1, TargetCache["AlbedoG"].Format, false);
+				if (!TargetCache.ContainsKey("AlbedoGCopy"))
+					TargetCache["AlbedoGCopy"] = CreateTarget(1, TargetCache["AlbedoG"].Format, false);
+				SemanticTargetCache["RefractionSourceCopy"] = TargetCache["RefractionSourceCopy"];
+				SemanticTargetCache["AlbedoGCopy"] = TargetCache["AlbedoGCopy"];
 			}
 			else // necessary minimal targets
 			{
