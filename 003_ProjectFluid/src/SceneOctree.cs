@@ -1189,7 +1189,8 @@ namespace ProjectFluid
             {
                 // starte Sammelprozess
 
-                this.GetAllEntities(this.entities);
+                List<Entity> gathered = new List<Entity>();
+                this.GetAllEntities(gathered);
 
                 foreach (SceneOctree child in this.children)
                 {
@@ -1197,6 +1198,15 @@ namespace ProjectFluid
                 }
 
                 this.children = null;
+                this.entities = new List<Entity>(MaxEntityCount * 2);
+                for (int i = 0; i < gathered.Count; i++)
+                {
+                    if (!this.entities.Contains(gathered[i]))
+                    {
+                        this.entities.Add(gathered[i]);
+                        gathered[i].AddContainingOctree(this);
+                    }
+                }
             }
         }
 
