@@ -94,11 +94,10 @@ namespace ProjectFluid
         //exclusive
         public bool Contains(int x, int y, int z)
         {
-            // Cells on the boundary count as outside. A zone only one cell wide along an axis
-            // contains nothing.
-            return x > this.Min.X && x < this.Max.X &&
-                y > this.Min.Y && y < this.Max.Y &&
-                z > this.Min.Z && z < this.Max.Z;
+            // Min is inclusive and Max exclusive, matching Dim and Area.
+            return x >= this.Min.X && x < this.Max.X &&
+                y >= this.Min.Y && y < this.Max.Y &&
+                z >= this.Min.Z && z < this.Max.Z;
         }
 
         public override string ToString()
