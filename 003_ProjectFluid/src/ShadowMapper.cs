@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Graphics.PackedVector;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 
@@ -131,8 +132,8 @@ namespace ProjectFluid
 
 
             graphicsDevice.SetRenderTarget(rt);
-            // Only depth is cleared here, and the colour target keeps its old contents.
-            graphicsDevice.Clear( ClearOptions.DepthBuffer, Color.White, 1, 0 );
+            // Colour and depth are both cleared here, so no old contents remain.
+            graphicsDevice.Clear( ClearOptions.Target | ClearOptions.DepthBuffer, Color.White, 1, 0 );
 
             graphicsDevice.DepthStencilState = DepthStencilState.Default;
             graphicsDevice.BlendState = BlendState.Opaque;
@@ -197,6 +198,14 @@ namespace ProjectFluid
                 // The RT will have mipmaps, but the texture will only have been initialized with base resolution
                 int width = (int)Math.Max( ( rt.Width / Math.Pow( 2, i ) ), 1 );
                 int height = (int)Math.Max( ( rt.Height / Math.Pow( 2, i ) ), 1 );
+
+                if ( format == SurfaceFormat.HalfVector2 )
+                {
+                    HalfVector2[] HalfBuffer = new HalfVector2[width * height];
+                    rt.GetData<HalfVector2>( i, null, HalfBuffer, 0, HalfBuffer.Length );
+                    ShadowMap.SetData<HalfVector2>( i, null, HalfBuffer, 0, HalfBuffer.Length );
+                    continue;
+                }
 
                 Vector2[] ShadowMapBuffer = GetScratchBuffer( width, height );
                 rt.GetData<Vector2>( i, null, ShadowMapBuffer, 0, ShadowMapBuffer.Length );
