@@ -694,6 +694,7 @@ namespace ProjectFluid
             fadeNonAcceptingTime1 = 0;
             fadeNonAcceptingTime2 = 0;
             onNonAcceptTime = 0;
+            IsOnNonAccepting = false;
             contourTTL = CONTOUR_TTL;
             moveModeWaitTTL = TIME_UNTIL_MOVEMODE;
             // The anchored box spans the full field radius from the start, so octree queries
