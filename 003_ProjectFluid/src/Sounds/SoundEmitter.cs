@@ -87,7 +87,15 @@ namespace ProjectFluid.Sounds
                 this.DisposeWhenFinished = disposeWhenFinished;
                 
 
-                // A fresh cue is taken from the bank; the previous cue is not disposed here.
+                // A fresh cue is taken from the bank; the previous cue is stopped and disposed first.
+                if (cue != null)
+                {
+                    if (cue.IsPlaying)
+                    {
+                        cue.Stop(AudioStopOptions.Immediate);
+                    }
+                    cue.Dispose();
+                }
                 cue = this.soundBank.GetCue(soundName);
 
                 emitter.Velocity = Vector3.Zero;
