@@ -58,9 +58,9 @@ namespace ProjectFluid
             }
             else
             {
-                // Maps elapsed time to a segment index and fraction. Example: N = 4, duration = 2,
+                // Maps elapsed time to a segment index and fraction. Example: looping with N = 4, duration = 2,
                 // time = 0.75 gives dt = 1.5, so segment 1 at t = 0.5.
-                float dt = time * N / duration;
+                float dt = time * (loop ? N : N - 1) / duration;
                 int index = (int)Math.Floor(dt);
                 // Without loop, the animation ends once the index reaches the last point and snaps
                 // to it.
