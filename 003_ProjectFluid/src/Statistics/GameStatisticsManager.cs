@@ -135,6 +135,11 @@ namespace ProjectFluid.Statistics
             {
                 statEvtHandler.OnLevelFinished();
 
+                if (GameManager.LevelPackMgr == null)
+                {
+                    return;
+                }
+
                 // Filled nowhere below; the capacity only sizes it.
                 List<LevelPlayStatistics> levStats = new List<LevelPlayStatistics>(GameManager.LevelPackMgr.LevelIndices.Count);
 
