@@ -219,7 +219,7 @@ namespace ProjectFluid
                 }
                 else if (first >= currentTime)
                 {
-                    frame2Index = lastFrameIndex;
+                    frame2Index = frame1Index;
                     frame2Weight = 0.0f;
                 }
                 else
