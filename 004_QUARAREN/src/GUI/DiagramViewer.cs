@@ -168,6 +168,7 @@ namespace QUARAREN.GUI
 			foreach (Label l in xScaleLabels)
 			{
 				Controls.Remove(l);
+				l.Dispose();
 			}
 			xScaleLabels.Clear();
 
@@ -282,6 +283,7 @@ namespace QUARAREN.GUI
 					brushToUse = new SolidBrush(DiagramColor2);
 				}
 
+				lock (dPoints)
 				if (dPoints.Count > 1)
 				{
 					// Sorting by the point's own ordering comes before mapping, so lines, the
@@ -419,7 +421,7 @@ namespace QUARAREN.GUI
 							pointsOnDiag[j] =
 								new PointF(
 									((dPoints[j].Point.X - currMinX) / (currMaxX - currMinX)) * pb_Diagram.Width,		//X-Position
-									pb_Diagram.Height - (1 + ((dPoints[j].Point.Y - minY) / (maxY - minY) * (pb_Diagram.Height - 2)))	//Y-Position
+									pb_Diagram.Height / 2f	//Y-Position
 								);
 
 							dPoints[j].PointOnDiagram = pointsOnDiag[j];
@@ -494,7 +496,7 @@ namespace QUARAREN.GUI
 						e.Graphics.FillEllipse(new SolidBrush(PosPoint_Color), posInfoPoint.PointOnDiagram.X - (DiagramThickness * 3), posInfoPoint.PointOnDiagram.Y - (DiagramThickness * 3), DiagramThickness * 6, DiagramThickness * 6);
 					}
 				}
-				else //DiagramPoints.Count <= 1
+				else if (i == 0) //DiagramPoints.Count <= 1
 				{
 					lb_Min.Text = "0";
 					lb_Max.Text = "0";
@@ -551,25 +553,29 @@ namespace QUARAREN.GUI
 				throw new Exception("TODO Implement properly");
 			}
 
-			dPointLists[diagramIndex].Add(new DiagramPoint(new PointF(pointXindex, value)));
+			lock (dPointLists[diagramIndex])
+				dPointLists[diagramIndex].Add(new DiagramPoint(new PointF(pointXindex, value)));
 
 			RefreshDiagram();
 		}
 
 		public void AddPoint(Point pointToAdd, int diagramIndex = 0)
 		{
-			dPointLists[diagramIndex].Add(new DiagramPoint(pointToAdd));
+			lock (dPointLists[diagramIndex])
+				dPointLists[diagramIndex].Add(new DiagramPoint(pointToAdd));
 			RefreshDiagram();
 		}
 
 		public void AddPoint(PointF pointToAdd, int diagramIndex = 0)
 		{
-			dPointLists[diagramIndex].Add(new DiagramPoint(pointToAdd));
+			lock (dPointLists[diagramIndex])
+				dPointLists[diagramIndex].Add(new DiagramPoint(pointToAdd));
 			RefreshDiagram();
 		}
 
 		public void AddPoints(IEnumerable<Point> pointsToAdd, int diagramIndex = 0)
 		{
+			lock (dPointLists[diagramIndex])
 			foreach (Point p in pointsToAdd)
 			{
 				dPointLists[diagramIndex].Add(new DiagramPoint(p));
@@ -580,6 +586,7 @@ namespace QUARAREN.GUI
 
 		public void AddPoints(IEnumerable<PointF> pointsToAdd, int diagramIndex = 0)
 		{
+			lock (dPointLists[diagramIndex])
 			foreach (PointF p in pointsToAdd)
 			{
 				dPointLists[diagramIndex].Add(new DiagramPoint(p));
@@ -592,7 +599,8 @@ namespace QUARAREN.GUI
 		{
 			for (int i = 0; i < dPointLists.Length; i++)
 			{
-				dPointLists[i].Clear();
+				lock (dPointLists[i])
+					dPointLists[i].Clear();
 			}
 
 			RefreshAll();
