@@ -412,7 +412,7 @@ namespace QUARAREN.IO
                         if (Directory.Exists(GetRestorePath(targetDirectory, temp0001)))
                             existent = true;
                     foreach (string temp0002 in Files)
-                        if (Directory.Exists(GetRestorePath(targetDirectory, temp0002)))
+                        if (File.Exists(GetRestorePath(targetDirectory, temp0002)))
                             existent = true;
                     // The overwrite question is asked before anything is written, so declining
                     // leaves the target untouched.
@@ -472,7 +472,7 @@ namespace QUARAREN.IO
                             temp0001.Substring(this.rootDir.Length)))
                             existent = true;
                     foreach (string temp0002 in Files)
-                        if (Directory.Exists(targetDirectory + @"\" +
+                        if (File.Exists(targetDirectory + @"\" +
                             temp0002.Substring(this.rootDir.Length)))
                             existent = true;
                     // The nested showDialogs check repeats the outer one, so declining always
