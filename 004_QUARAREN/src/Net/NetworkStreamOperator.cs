@@ -486,7 +486,12 @@ namespace QUARAREN.Net {
                 if (length > 0) {
                     byte[] recievedBytes = new byte[length];
                     if (!readCollectedBytes) {
-                        baseSocket.Receive(recievedBytes, length, SocketFlags.None);
+                        int received = 0;
+                        while (received < length) {
+                            int count = baseSocket.Receive(recievedBytes, received, length - received, SocketFlags.None);
+                            if (count == 0) break;
+                            received += count;
+                        }
                         if (encoder != null) return encoder.Encode(recievedBytes);
                     } else {
                         for (int i = 0; i < length; i++) {
@@ -543,6 +548,7 @@ namespace QUARAREN.Net {
                     else
                         readingAsync = false;
                 } else {
+                    asyncBuffer = null;
                     readingAsync = false;
                 }
             } catch (Exception exception) {
