@@ -199,7 +199,8 @@ namespace QUARAREN.IO
                     s = new DeflateStream(out1, CompressionMode.Decompress);
                     header = new byte[originalLength];
 
-                    s.Read(header, 0, header.Length);
+                    int read = 0, n;
+                    while (read < header.Length && (n = s.Read(header, read, header.Length - read)) > 0) read += n;
                     s.Close();
 
                     s = new FileStream(filePath, FileMode.Create, FileAccess.Write);
@@ -253,7 +254,8 @@ namespace QUARAREN.IO
                     s = new DeflateStream(out1, CompressionMode.Decompress);
                     header = new byte[originalLength];
 
-                    s.Read(header, 0, header.Length);
+                    int read = 0, n;
+                    while (read < header.Length && (n = s.Read(header, read, header.Length - read)) > 0) read += n;
                     s.Close();
 
                     s = new FileStream(targetPath, FileMode.Create, FileAccess.Write);
@@ -299,6 +301,7 @@ namespace QUARAREN.IO
                 int checkSize = b.Length;
                 s.Read(b, 0, b.Length);
                 s.Close();
+                if (b.Length < 4) throw new IOException("Datei zu kurz");
                 s = new FileStream(filePath, FileMode.Create, FileAccess.Write);
                 s.WriteByte(1);
                 s.WriteByte(134);
@@ -435,6 +438,7 @@ namespace QUARAREN.IO
                 int checkSize = b.Length;
                 s.Read(b, 0, b.Length);
                 s.Close();
+                if (b.Length < 4) throw new IOException("Datei zu kurz");
                 s = new FileStream(filePath, FileMode.Create, FileAccess.Write);
                 s.WriteByte(2);
                 s.WriteByte(134);
