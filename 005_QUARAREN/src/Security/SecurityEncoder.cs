@@ -31,7 +31,14 @@ namespace QUARAREN.Security
         public byte[] ReadFromStream(Stream stream, int length)
         {
             byte[] bytes = new byte[length];
-            stream.Read(bytes, 0, length);
+            int read = 0;
+            while (read < length)
+            {
+                int n = stream.Read(bytes, read, length - read);
+                if (n <= 0)
+                    break;
+                read += n;
+            }
             // Reading applies the same Encode as writing, since this class has no separate decode
             // step.
             return Encode(bytes);
