@@ -126,7 +126,16 @@ namespace QUARAREN
 			if (encoder != null) return encoder.ReadFromStream(stream, length);
 			byte[] result = new byte[length];
 
-			stream.Read(result, 0, length);
+			int offset = 0;
+			while (offset < length)
+			{
+				int read = stream.Read(result, offset, length - offset);
+				if (read <= 0)
+				{
+					break;
+				}
+				offset += read;
+			}
 			return result;
 		}
 
