@@ -162,7 +162,7 @@ namespace ProjectFluid_PCClient
                 else
                 {
                     //file not found - new user , default-settings
-                    _options = new OptionsTable { Width = 0, Height = 0, Windowed = false, NoVSync = false, NoSound = false, Quality = QualityLevel.High };
+                    _options = _options ?? new OptionsTable { Width = 0, Height = 0, Windowed = false, NoVSync = false, NoSound = false, Quality = QualityLevel.High };
                 }
             }
             catch (Exception ex)
