@@ -205,5 +205,15 @@ namespace ProjectFluid.Tests.Launcher
             Assert.Empty(Directory.GetFiles(DataDir + "/ProfileData"));
             Assert.Equal("Create Profile", Main(true)[0]);
         }
+
+        [Fact]
+        public void WithNoProfileLeftDeleteRenameAndResetDoNothing()
+        {
+            var seen = Main(true, EnterName("P"), Press("btProfiles"), Press("btProfileDelete"), Answer(DialogResult.Yes),
+                f => { Click(f, "btProfileDelete"); Click(f, "btProfileRename"); Click(f, "btProfileReset"); Click(f, "buttonOk"); },
+                Press("btExit"));
+
+            Assert.Equal(new[] { "Create Profile", "Launcher", "Profiles", "Delete profile", "Profiles", "Launcher" }, seen);
+        }
     }
 }
