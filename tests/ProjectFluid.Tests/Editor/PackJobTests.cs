@@ -49,6 +49,23 @@ namespace ProjectFluid.Tests.Editor
         }
 
         [Fact]
+        public void APackThatFailedToLoadFailsAgainWhenSelectedAgain()
+        {
+            Run(f =>
+            {
+                string broken = EditorManager.GetEditorLevelPacksPath() + "/Broken";
+                Directory.CreateDirectory(broken);
+                File.WriteAllText(broken + "/LP_Info.txt", "");
+                File.WriteAllText(broken + "/LP_InfoBlockTexts.txt", "");
+                File.WriteAllText(broken + "/LP_Levels.txt", "not a level");
+
+                for (int i = 0; i < 2; i++)
+                    DropDown(f, "mapPackToolStripMenuItem").Single(p => p.Text == "Broken").PerformClick();
+                Assert.Equal(2, Messages.Count(m => m == "Failed to select levelpack"));
+            });
+        }
+
+        [Fact]
         public void ManageRenamesDescribesOrdersAndPreviewsThePack()
         {
             string image = Path.Combine(Folder, "preview.png");
