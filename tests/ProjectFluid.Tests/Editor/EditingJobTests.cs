@@ -241,6 +241,37 @@ namespace ProjectFluid.Tests.Editor
         }
 
         [Fact]
+        public void TheClipboardTurnsClockwiseAsTheLevelIsShown()
+        {
+            Run(f =>
+            {
+                EditorLevel level = NewLevel("Turned", 8, 4, 8);
+                Brush(f, TileType.SolidBlock);
+                Mouse(f, 0, 0, MouseButtons.Right);
+
+                Item<ToolStripButton>(f, "toolStripButtonCopyMoveAreas").PerformClick();
+                Form areas = Application.OpenForms.OfType<TileOperationForm>().Single();
+                // an area 3 wide and 2 deep with the block in its top left corner
+                Control<NumericUpDown>(areas, "nud_ToX").Value = 2;
+                Control<NumericUpDown>(areas, "nud_ToZ").Value = 1;
+                Control<RadioButton>(areas, "rbToClipbord").Checked = true;
+                Control<Button>(areas, "bt_Go").PerformClick();
+                Control<Button>(areas, "btRotate90Clockwise").PerformClick();
+                Assert.Equal("2x1x3", Control<Label>(areas, "lbClipboard").Text);
+
+                // turned, the corner is the top right one
+                Control<NumericUpDown>(areas, "nud_FromX").Value = 4;
+                Control<NumericUpDown>(areas, "nud_ToX").Value = 5;
+                Control<NumericUpDown>(areas, "nud_FromZ").Value = 4;
+                Control<NumericUpDown>(areas, "nud_ToZ").Value = 6;
+                Control<RadioButton>(areas, "rbFromClipbord").Checked = true;
+                Control<Button>(areas, "bt_Go").PerformClick();
+                Assert.Equal(TileType.SolidBlock, level.GetTile(5, 0, 4).Type);
+                Assert.Equal(2, Count(level, 0, TileType.SolidBlock));
+            });
+        }
+
+        [Fact]
         public void TheLevelSizeChangesOnTheChosenSide()
         {
             Run(f =>
@@ -260,6 +291,31 @@ namespace ProjectFluid.Tests.Editor
                     return false;
                 Control<RadioButton>(dialog, "rb_W_L").Checked = true;
                 Control<NumericUpDown>(dialog, "nud_Amnt").Value = 2;
+                Control<Button>(dialog, "bt_Go").PerformClick();
+                return true;
+            });
+        }
+
+        [Fact]
+        public void ShrinkingOnTheLeftCutsOnlyTheLeftColumns()
+        {
+            Run(f =>
+            {
+                EditorLevel level = NewLevel("Shrunk", 6, 4, 6);
+                Brush(f, TileType.SolidBlock);
+                Mouse(f, 2, 0, MouseButtons.Right);
+                Mouse(f, 5, 0, MouseButtons.Right);
+                Item<ToolStripMenuItem>(f, "setSizeToolStripMenuItem").PerformClick();
+
+                Assert.Equal(new uint[] { 4, 4, 6 }, new[] { level.Width, level.LayerCount, level.Depth });
+                Assert.Equal(TileType.SolidBlock, level.GetTile(0, 0, 0).Type);
+                Assert.Equal(TileType.SolidBlock, level.GetTile(3, 0, 0).Type);
+            }, dialog =>
+            {
+                if (!(dialog is SetLevelSizeForm))
+                    return false;
+                Control<RadioButton>(dialog, "rb_W_L").Checked = true;
+                Control<NumericUpDown>(dialog, "nud_Amnt").Value = -2;
                 Control<Button>(dialog, "bt_Go").PerformClick();
                 return true;
             });
