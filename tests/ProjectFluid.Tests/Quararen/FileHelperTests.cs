@@ -66,6 +66,19 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void EncodingAFileShorterThanFourBytesKeepsIt()
+        {
+            using (var dir = new TempDir())
+            {
+                string path = dir.Sub("short.bin");
+                File.WriteAllBytes(path, new byte[] { 7, 8 });
+                Assert.Throws<IOException>(() => FileHelper.EncodeFile(path, SecurityLevel.Low));
+                Assert.Throws<IOException>(() => FileHelper.EncodeFile(path, SecurityLevel.Low, Encoding.UTF8.GetBytes("pw")));
+                Assert.Equal(new byte[] { 7, 8 }, File.ReadAllBytes(path));
+            }
+        }
+
+        [Fact]
         public void WrongPasswordIsRefusedAndFileKept()
         {
             using (var dir = new TempDir())

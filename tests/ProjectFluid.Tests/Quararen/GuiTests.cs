@@ -59,6 +59,22 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void DiagramViewerShowsYLimitsOfASeriesBesideEmptyOnes()
+        {
+            using (var viewer = new DiagramViewer())
+            {
+                viewer.AddPoint(new PointF(0, 1), 0);
+                viewer.AddPoint(new PointF(1, 5), 0);
+                Control diagram = viewer.Controls.Find("pb_Diagram", true)[0];
+                using (var bitmap = new Bitmap(diagram.Width, diagram.Height))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    Raise(diagram, "OnPaint", new PaintEventArgs(g, diagram.ClientRectangle));
+                Assert.Equal(1f.ToString("0.0"), viewer.Controls.Find("lb_Min", true)[0].Text);
+                Assert.Equal(5f.ToString("0.0"), viewer.Controls.Find("lb_Max", true)[0].Text);
+            }
+        }
+
+        [Fact]
         public void BitMapItemZoomPanelKeepsZoomInItsGivenRange()
         {
             using (var panel = new BitMapItemZoomPanel("Level", 0.5f, 4f))

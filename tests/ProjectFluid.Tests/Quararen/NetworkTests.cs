@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using QUARAREN;
 using QUARAREN.Net;
@@ -123,6 +124,25 @@ namespace ProjectFluid.Tests.Quararen
                 Assert.False(Directory.Exists(dir.Sub("x")));
                 a.Close(); b.Close();
             }
+        }
+
+        [Fact]
+        public void ReadsAnArrayThatArrivesInTwoParts()
+        {
+            Socket a, b;
+            SocketPair(out a, out b);
+            var ms = new MemoryStream();
+            new StreamOperator(ms, true, null).Write(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+            byte[] wire = ms.ToArray();
+            a.Send(wire, 0, 8, SocketFlags.None); // array length and the first half
+            Assert.True(SpinWait.SpinUntil(() => b.Available == 8, 60000));
+            var receiver = new NetworkStreamOperator(b, true, new Logger());
+            Task<byte[]> read = Task.Run(() => receiver.ReadBytes());
+            Assert.True(SpinWait.SpinUntil(() => b.Available == 0, 60000));
+            a.Send(wire, 8, wire.Length - 8, SocketFlags.None);
+            Assert.True(read.Wait(60000), "read timed out");
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, read.Result);
+            a.Close(); b.Close();
         }
 
         [Fact]
