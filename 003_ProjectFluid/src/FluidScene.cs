@@ -9,7 +9,6 @@ using Jitter.LinearMath;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using MathHelper = System.Math;
 using System.Diagnostics;
 using ProjectFluid.Statistics;
 using ProjectFluid.Sounds;
@@ -1496,7 +1495,7 @@ namespace ProjectFluid {
 					Jitter.Collision.Shapes.Shape shape;
 					if (minVec.X != maxVec.X) {
 						shape = new CylinderShape(maxVec.X - minVec.X + GameConstants.BlockSize, GameConstants.PIPE_RADIUS);
-						orientMat = JMatrix.CreateRotationZ((float)(MathHelper.PI / 2));
+						orientMat = JMatrix.CreateRotationZ((float)(Math.PI / 2));
 					}
 					else if (minVec.Y != maxVec.Y) {
 						shape = new CylinderShape(maxVec.Y - minVec.Y + GameConstants.BlockSize, GameConstants.PIPE_RADIUS);
@@ -1504,7 +1503,7 @@ namespace ProjectFluid {
 					}
 					else {
 						shape = new CylinderShape(maxVec.Z - minVec.Z + GameConstants.BlockSize, GameConstants.PIPE_RADIUS);
-						orientMat = JMatrix.CreateRotationX((float)(MathHelper.PI / 2));
+						orientMat = JMatrix.CreateRotationX((float)(Math.PI / 2));
 					}
 
 					var bb = new BatchedPipeBodyParent();
@@ -1728,7 +1727,7 @@ namespace ProjectFluid {
 		public void UpdatePhysics(float deltaSecs) {
 			Debug.Assert(initialized && !disposed);
 
-			float physicsDeltaSecs = MathHelper.Min(deltaSecs, 1 / 60f) * TimeFactor * GameManager.PhysicsTimeFactorConfig * GameManager.AdditionalTimeFactor;
+			float physicsDeltaSecs = Math.Min(deltaSecs, 1 / 60f) * TimeFactor * GameManager.PhysicsTimeFactorConfig * GameManager.AdditionalTimeFactor;
 
 			if (CurrentPlayer != null) {
 				try {
@@ -1880,7 +1879,7 @@ namespace ProjectFluid {
 			timeSinceLavashot3 += deltaSecs;
 			timeSinceDeath += deltaSecs;
 
-			float timeMinLavashot = MathHelper.Min(timeSinceLavashot1, MathHelper.Min(timeSinceLavashot2, timeSinceLavashot3));
+			float timeMinLavashot = Math.Min(timeSinceLavashot1, Math.Min(timeSinceLavashot2, timeSinceLavashot3));
 
 			if(timeSinceLavashot1 <= ACHIEVMENT_FIREWORKS_TRIGGER_TIME
 					&& timeSinceLavashot2 <= ACHIEVMENT_FIREWORKS_TRIGGER_TIME

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Audio;
 using ProjectFluid.Particles;
 using ProjectFluid.Sounds;
 using Jitter.LinearMath;
-using JitterVector3 = Jitter.LinearMath.JVector;
 using Jitter.Dynamics;
 using Jitter.Collision.Shapes;
 using System.Diagnostics;

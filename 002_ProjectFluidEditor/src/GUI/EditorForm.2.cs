@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework;
 using QUARAREN.GUI;
 using System.Drawing;
 
-using WF_StringBuilder = System.Text.StringBuilder;
 using QUARAREN.Security;
 using ProjectFluid.Statistics;
 using OverlayPoint = ProjectFluid.LevelStatsOverlay.OverlayPoint;
