@@ -90,7 +90,7 @@ namespace ProjectFluid
         {
             // Stage 2 is the shaded pass and 8192 the depth pre-pass; any other stage returns
             // null.
-            if (stage == 2)
+            if (stage == Renderer.RS_NORMAL)
             {
                 int technique;
                 // Key packs quality into the high 16 bits; flags are tangents 2, instanced 1,
@@ -116,7 +116,7 @@ namespace ProjectFluid
 
                 return effect;
             }
-            else if (stage == 8192)
+            else if (stage == Renderer.RS_ZPRE_NEWAGE)
             {
                 // Instanced depth pass picks its technique based on which instancer is used.
                 effect.CurrentTechnique = effect.Techniques[
@@ -142,7 +142,7 @@ namespace ProjectFluid
         /// </summary>
         public Effect OnBeginDraw(int stage, ref Matrix transform)    
         {
-            if (stage == 2)
+            if (stage == Renderer.RS_NORMAL)
             {
                 int technique = (GameManager.GameGraphics.BlockQualityLevel << 16);
                 if (GameManager.SystemSettings.IncludeTangentsInVB)
@@ -155,7 +155,7 @@ namespace ProjectFluid
 
                 return effect;
             }
-            else if (stage == 8192)
+            else if (stage == Renderer.RS_ZPRE_NEWAGE)
             {
                 effect.CurrentTechnique = effect.Techniques["Technique_ZPre"];
                 EffectParameters.SetupStandardEffectParameters(effect, ref transform);

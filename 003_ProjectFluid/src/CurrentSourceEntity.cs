@@ -37,7 +37,7 @@ namespace ProjectFluid
             // Uses the already lowered position, so the box covers one cube of edge length Scale
             // from there.
             this.boundingBox = new BoundingBox(this._pos, this._pos + (new Vector3(1f, 1f, 1f) * base.Scale));
-            base.ActiveRenderStages = 2;
+            base.ActiveRenderStages = Renderer.RS_NORMAL;
             this.effectMesh = new EffectMeshComp(this, "current_source", 0, 0);
             this.ColorMap = GameManager.TextureManager.LoadNoAsync<Texture2D>("current_source_tex", null);
             this.NormalMap = GameManager.TextureManager.LoadNoAsync<Texture2D>("current_source_tex_NM", null);
@@ -90,11 +90,11 @@ namespace ProjectFluid
         protected override Effect OnBeginDraw(int stage)
         {
             Effect effect = base.effect;
-            if (stage == 1)
+            if (stage == Renderer.RS_ZPRE)
             {
                 return null;
             }
-            if (stage == 2)
+            if (stage == Renderer.RS_NORMAL)
             {
                 string str = BlockTextureLibrary.BlockTechniques[GameManager.GameGraphics.BlockQualityLevel];
                 effect.CurrentTechnique = effect.Techniques[str + (GameManager.SystemSettings.IncludeTangentsInVB ? "_TanIn" : "")];

@@ -404,7 +404,7 @@ namespace ProjectFluid
 
             // Value 3 is the default stage set; only entities that override Draw need to change
             // it.
-            this.ActiveRenderStages = 3;
+            this.ActiveRenderStages = Renderer.RS_ZPRE | Renderer.RS_NORMAL;
 
             this.scene = scene;
             this.ID = id;

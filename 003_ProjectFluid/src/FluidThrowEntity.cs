@@ -520,25 +520,25 @@ namespace ProjectFluid
                 {
                     // LOW
                     case 0:
-                        ActiveRenderStages = 32;
+                        ActiveRenderStages = Renderer.RS_EMISSIVE;
                         break;
                     // MEDIUM
                     case 1:
-                        ActiveRenderStages = 4096;
+                        ActiveRenderStages = Renderer.RS_ALPHA_BLEND_POST_FOG;
                         break;
                     // HIGH, ULTRA
                     default:
-                        ActiveRenderStages = 4161;
+                        ActiveRenderStages = Renderer.RS_ZPRE | Renderer.RS_NORMAL_NOALBEDO | Renderer.RS_ALPHA_BLEND_POST_FOG;
                         break;
                 }
                 if (creatingTile.ThrowType == FluidThrowType.Acid || creatingTile.ThrowType == FluidThrowType.Water)
                 {
-                    ActiveRenderStages |= 1024;
+                    ActiveRenderStages |= Renderer.RS_REFRACT_POST_AB;
                 }
                 else
                 {
                     // Stone and Lava are always bright, so they always have to be drawn as extra
-                    ActiveRenderStages |= 8;
+                    ActiveRenderStages |= Renderer.RS_REFRACT;
                 }
                 #region sound
                 float preThrowFrac = 0f;
@@ -773,7 +773,7 @@ namespace ProjectFluid
 
         protected override Effect OnBeginDraw(int stage)
         {
-            if (stage == 16)
+            if (stage == Renderer.RS_LIGHTING)
             {
                 DeferredLighting lighting = GameManager.Renderer.Lighting;
                 float intensity = CurrentLightIntensity;
@@ -810,13 +810,13 @@ namespace ProjectFluid
 
         private Effect OnBeginDraw_High(int stage)
         {
-            if (stage == 1)
+            if (stage == Renderer.RS_ZPRE)
             {
                 // Stage 1 is skipped; only the transparent outer sphere is drawn, in stages 8 and
                 // 1024.
                 return null; // only draw the transparent outer walls
             }
-            else if (stage == 8 || stage == 1024)
+            else if (stage == Renderer.RS_REFRACT || stage == Renderer.RS_REFRACT_POST_AB)
             {
                 // Draw normally but mix refracted color with internal color
                 RenderTarget2D scene = GameManager.Renderer.SemanticTargetCache["RefractionSource"];

@@ -38,7 +38,7 @@ namespace ProjectFluid
             this.boundingBox = new BoundingBox(Vector3.Min(pos, pos + scale), Vector3.Max(pos, pos + scale));
             // 0x102 enables stage 2 (border) and stage 0x100 (refracting quad); stage 1 is also
             // refused in OnBeginDraw.
-            base.ActiveRenderStages = 0x102;
+            base.ActiveRenderStages = Renderer.RS_NORMAL | Renderer.RS_REFRACT_POST;
             this.bumpEffect = GameManager.EffectManager.Get("SolidBumpEffect");
             this.Dir = _Dir;
             this.distortionDirection = GeoUtils.RandomVec2();
@@ -72,7 +72,7 @@ namespace ProjectFluid
 
         protected override void DrawGeometry(int stage, EffectPass pass)
         {
-            if (stage == 2)
+            if (stage == Renderer.RS_NORMAL)
             {
                 if (this.effectMesh != null)
                 {
@@ -96,17 +96,17 @@ namespace ProjectFluid
             EffectPass currentTechniquePass = defaultEffect.CurrentTechnique.Passes[0];
             currentTechniquePass.Apply();
             // Shadows use only the border mesh, so gates without one cast none.
-            this.DrawGeometry(2, currentTechniquePass);
+            this.DrawGeometry(Renderer.RS_NORMAL, currentTechniquePass);
         }
 
         protected override Effect OnBeginDraw(int stage)
         {
             Effect effect = base.effect;
-            if (stage == 1)
+            if (stage == Renderer.RS_ZPRE)
             {
                 return null;
             }
-            if (stage == 2)
+            if (stage == Renderer.RS_NORMAL)
             {
                 effect = this.bumpEffect;
                 // BlockQualityLevel indexes the three technique names, so it must stay in 0 to 2.
@@ -117,7 +117,7 @@ namespace ProjectFluid
                 EffectParameters.SetupStandardEffectParameters(effect, this.EffectMeshTransform);
                 return effect;
             }
-            if (stage == 0x100)
+            if (stage == Renderer.RS_REFRACT_POST)
             {
                 RenderTarget2D target = GameManager.Renderer.SemanticTargetCache["RefractionSource"];
                 effect.Parameters["SCENETEX"].SetValue(target);

@@ -271,7 +271,7 @@ namespace ProjectFluid
             // unless Additive is set, otherwise stage 4 is used.
             isDecalLike = isDecalLikeLUT[TextureIndex % textureTable.Length];
 
-            ActiveRenderStages = (isDecalLike && !_Additive) ? 2048 : 4;
+            ActiveRenderStages = (isDecalLike && !_Additive) ? Renderer.RS_DECAL : Renderer.RS_ALPHA_BLEND;
             // TextureIndex must be assigned before this call, because LoadTexture reads it.
             LoadTexture();
 
@@ -385,7 +385,7 @@ namespace ProjectFluid
 
             string altTechnique;
             // Stage 2048 only runs for non-additive entities, as set up in the constructor.
-            if(stage == 2048)
+            if(stage == Renderer.RS_DECAL)
             {
                 Debug.Assert(!Additive);
                 altTechnique = "Technique_Decal";

@@ -137,7 +137,7 @@ namespace ProjectFluid
             this.boundingBox = new BoundingBox(cpos - szdiv2 * _Scale * 1.05f, cpos + new Vector3(szdiv2.X, 1, szdiv2.Z) * _Scale * 1.05f);
             this.center = this._pos;
 
-            this.ActiveRenderStages =(2) | (8192);
+            this.ActiveRenderStages = Renderer.RS_NORMAL | Renderer.RS_ZPRE_NEWAGE;
             this.RotationSpeed = 0.3f;
             initialHeight = pos.Y;
             initialScale = this.Scale = _Scale;
@@ -228,7 +228,7 @@ namespace ProjectFluid
             effect.Parameters["LVP"].SetValue(lightViewProjection);
             EffectPass pass = effect.CurrentTechnique.Passes[0];
             pass.Apply();
-            DrawGeometry(2, pass);
+            DrawGeometry(Renderer.RS_NORMAL, pass);
         }
 
         protected override void DrawGeometry(int stage, EffectPass pass)
@@ -444,7 +444,7 @@ namespace ProjectFluid
 
             // Batch membership is decided only in the depth-prepass stage (8192), and later stages
             // reuse it. Add returning false also falls back to individual drawing.
-            if (stage == 8192)
+            if (stage == Renderer.RS_ZPRE_NEWAGE)
                 this.isInInstancerThisFrame = !needsfluidpositions && this.Instancer.Add(this);
             
             if (!this.isInInstancerThisFrame)
@@ -464,7 +464,7 @@ namespace ProjectFluid
             if (isLastEntity || (nextEntity = ents[whoami + 1]).DrawOrder != this.DrawOrder)
             {
                 if (lastDispatchEntity != null)
-                    lastDispatchEntity.DrawInstancedGeometry(stage, stage != 8192);
+                    lastDispatchEntity.DrawInstancedGeometry(stage, stage != Renderer.RS_ZPRE_NEWAGE);
             }
         }
 
@@ -546,7 +546,7 @@ namespace ProjectFluid
             int stringhash = 0;
 
             // The burn technique is never chosen in the depth prepass.
-            if (stage != 8192 && burnProgress > 0.0f)
+            if (stage != Renderer.RS_ZPRE_NEWAGE && burnProgress > 0.0f)
             {
                 stringhash |= 0b1;
                 effect.Parameters["BURN_FACTOR"].SetValue(burnProgress);
@@ -558,7 +558,7 @@ namespace ProjectFluid
                 this.effect.Parameters["CLOSE_FLUID_POSITIONS"].SetValue(this.closeFluidPositions);
                 stringhash |= 0b100;
             }
-            if (stage == 8192)
+            if (stage == Renderer.RS_ZPRE_NEWAGE)
                 stringhash |= 0b1000;
 
             effect.CurrentTechnique = effect.Techniques[GrassEntity.GetCachedTechnique(stringhash)];
@@ -570,7 +570,7 @@ namespace ProjectFluid
         }
         protected Effect OnBeginDrawInstanced(int stage)
         {
-            if (stage == 8192)
+            if (stage == Renderer.RS_ZPRE_NEWAGE)
                 effect.CurrentTechnique = effect.Techniques["Technique_Instanced_ZPre"];
             else
                 effect.CurrentTechnique = effect.Techniques["Technique_Instanced"];

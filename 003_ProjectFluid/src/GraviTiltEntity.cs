@@ -170,7 +170,7 @@ namespace ProjectFluid
 
             // Bit mask of render stages 2, 8 and 8192 (2 + 8 + 8192 = 8202), the stages handled in
             // OnBeginDraw.
-            ActiveRenderStages = 8202;
+            ActiveRenderStages = Renderer.RS_NORMAL | Renderer.RS_REFRACT | Renderer.RS_ZPRE_NEWAGE;
             Scale = _Scale;
             // Cube of half-size _Scale around TiltCenter, so it also encloses the sphere used for
             // the body.
@@ -601,21 +601,21 @@ namespace ProjectFluid
             Effect fx = effect;
 
             // Stage 1 draws nothing; returning null skips the draw.
-            if (stage == 1)
+            if (stage == Renderer.RS_ZPRE)
                 return null;
 
-            if (stage == 2)
+            if (stage == Renderer.RS_NORMAL)
             {
                 string technique = BlockTextureLibrary.BlockTechniques[GameManager.GameGraphics.BlockQualityLevel];
                 fx.CurrentTechnique = fx.Techniques[technique + (instanced ? "_Instanced" : "") + (GameManager.SystemSettings.IncludeTangentsInVB ? "_TanIn" : "")];
                 fx.Parameters["COLORTEX"].SetValue(GameManager.TextureManager.GetSetTexture<Texture2D>(ref borderColorMap, borderColorMapName));
                 fx.Parameters["NORMALSTEX"].SetValue(GameManager.TextureManager.GetSetTexture<Texture2D>(ref borderNormalMap, borderNormalMapName));
             }
-            else if (stage == 8192)
+            else if (stage == Renderer.RS_ZPRE_NEWAGE)
             {
                 fx.CurrentTechnique = fx.Techniques["Technique_ZPre"];
             }
-            else if (stage == 8)
+            else if (stage == Renderer.RS_REFRACT)
             {
                 // The glass sphere is hidden while the player is inside it, where the full-screen
                 // overlay is used instead.
@@ -644,16 +644,16 @@ namespace ProjectFluid
 
         protected override void DrawGeometry(int stage, EffectPass pass)
         {
-            if (stage == 2 || stage == 8192)
+            if (stage == Renderer.RS_NORMAL || stage == Renderer.RS_ZPRE_NEWAGE)
                 effectMesh.DrawGeometry(stage, pass);
-            else if (stage == 8)
+            else if (stage == Renderer.RS_REFRACT)
                 sphereMesh.DrawGeometry(stage, pass);
         }
 
         protected override void OnEndDraw(int stage)
         {
             base.OnEndDraw(stage);
-            if (stage == 8)
+            if (stage == Renderer.RS_REFRACT)
                 Debug.Assert(ds != null);
         }
     }

@@ -473,27 +473,27 @@ namespace ProjectFluid
             {
                 case 0:
                 case 1:
-                    this.ActiveRenderStages = 1 + 2;
+                    this.ActiveRenderStages = Renderer.RS_ZPRE | Renderer.RS_NORMAL;
 
-                    this.lastInstancedStage = 2;
+                    this.lastInstancedStage = Renderer.RS_NORMAL;
                     break;
                 default:
-                    this.ActiveRenderStages = 1 + 2 + 32;
+                    this.ActiveRenderStages = Renderer.RS_ZPRE | Renderer.RS_NORMAL | Renderer.RS_EMISSIVE;
 
-                    this.lastInstancedStage = 32;
+                    this.lastInstancedStage = Renderer.RS_EMISSIVE;
                     if (factor > REFRACTION_TRESHOLD && lastDistanceSqr < LOD2_DISTANCE_SQR)
                     {
-                        this.ActiveRenderStages |= 1024;
+                        this.ActiveRenderStages |= Renderer.RS_REFRACT_POST_AB;
                     }
                     break;
             }
 
-            this.ActiveRenderStages |= 8208;
+            this.ActiveRenderStages |= Renderer.RS_LIGHTING | Renderer.RS_ZPRE_NEWAGE;
 
             // Without SSAO, stage 2 is dropped for hot blobs.
             if (GameManager.Renderer.SSAOQualityLevel == 0 && factor > 0.9f)
             {
-                this.ActiveRenderStages &= ~2;
+                this.ActiveRenderStages &= ~Renderer.RS_NORMAL;
             }
 
             // Light is drawn for light holders within LOD2, or for any blob within LOD1 at fluid
@@ -636,7 +636,7 @@ namespace ProjectFluid
 
         protected override void DrawGeometry(int stage, EffectPass pass)
         {
-            if (stage == 1024)//billboard rendering
+            if (stage == Renderer.RS_REFRACT_POST_AB)//billboard rendering
             {
                 var bb = GameManager.Renderer.Billboard;
 
@@ -655,13 +655,13 @@ namespace ProjectFluid
         public override void Draw(float deltaSec, int stage, List<Entity> ents, int whoami)
         {
             // Lighting (stage 16), or a missing instancer, falls back to per-entity drawing.
-            bool useDefaultPipeline = stage == 16 ||
-                stage == 1024 && this.HeatInstancer == null ||
+            bool useDefaultPipeline = stage == Renderer.RS_LIGHTING ||
+                stage == Renderer.RS_REFRACT_POST_AB && this.HeatInstancer == null ||
                 this.Instancer == null;
 
             if (useDefaultPipeline)
             {
-                if (stage == 1024)
+                if (stage == Renderer.RS_REFRACT_POST_AB)
                 {
                     this.isFirstRefractive =
                         whoami == 0 || (ents[whoami - 1].DrawOrder != DRAWORDER);
@@ -669,7 +669,7 @@ namespace ProjectFluid
 
                 base.Draw(deltaSec, stage, ents, whoami);
             }
-            else if (stage == 1024)
+            else if (stage == Renderer.RS_REFRACT_POST_AB)
             {
                 if (!this.inHeatInstancer)
                 {
@@ -791,21 +791,21 @@ namespace ProjectFluid
         {
             Effect effect = this.effect;
             int fqlevel = GameManager.GameGraphics.FluidQualityLevel;
-            if (stage == 1)
+            if (stage == Renderer.RS_ZPRE)
             {
                 return base.OnBeginDraw(stage);
             }
-            if (stage == 2)
+            if (stage == Renderer.RS_NORMAL)
             {
                 effect = stoneEffect;
                 effect.CurrentTechnique = effect.Techniques[instanced ? "TechniqueColor_Instanced" : "TechniqueColor"];
             }
-            else if (stage == (1 << 13))
+            else if (stage == Renderer.RS_ZPRE_NEWAGE)
             {
                 effect = stoneEffect;
                 effect.CurrentTechnique = effect.Techniques[instanced ? "TechniqueColor_Instanced_ZPre" : "TechniqueColor_ZPre"];
             }
-            else if (stage == 32)
+            else if (stage == Renderer.RS_EMISSIVE)
             {
                 if (!instanced)
                 {
@@ -850,7 +850,7 @@ namespace ProjectFluid
 
                 effect.CurrentTechnique = this.effect.Techniques[tech];
             }
-            else if (stage == 1024)
+            else if (stage == Renderer.RS_REFRACT_POST_AB)
             {
                 effect = heatEffect;
                 int instanceVariation = 0;
@@ -883,7 +883,7 @@ namespace ProjectFluid
                 }
                 effect.Parameters["SCENETEX"].SetValue(t);
             }
-            else if (stage == 16)
+            else if (stage == Renderer.RS_LIGHTING)
             {
                 System.Diagnostics.Debug.Assert(!instanced);
                 var lighting = GameManager.Renderer.Lighting;

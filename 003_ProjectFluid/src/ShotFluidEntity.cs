@@ -572,7 +572,7 @@ namespace ProjectFluid
                     {
                         contourTTL -= deltaSecs;
                         if (contourTTL < 0)
-                            ActiveRenderStages &= ~(1 << 2);
+                            ActiveRenderStages &= ~Renderer.RS_ALPHA_BLEND;
 
                         //check if in range of colliding fluids. if so, die and create smoke and display some line maybe
                         CheckKillerCollision();
@@ -760,12 +760,12 @@ namespace ProjectFluid
                 {
                     // Render stage bits: 1 draws the shadow mask, 4 the contours, 16 the light and
                     // 256 the refractive color; higher fluid quality turns on more of them.
-                    case 0: ActiveRenderStages = 1; break;
-                    case 1: ActiveRenderStages = 1 | 16 | 4; break;
-                    default: ActiveRenderStages = 1 | 16 | 4 | 256; break;
+                    case 0: ActiveRenderStages = Renderer.RS_ZPRE; break;
+                    case 1: ActiveRenderStages = Renderer.RS_ZPRE | Renderer.RS_LIGHTING | Renderer.RS_ALPHA_BLEND; break;
+                    default: ActiveRenderStages = Renderer.RS_ZPRE | Renderer.RS_LIGHTING | Renderer.RS_ALPHA_BLEND | Renderer.RS_REFRACT_POST; break;
                 }
                 if (GameManager.Renderer.SSAOQualityLevel == 0)
-                    ActiveRenderStages &= ~(1 << 1);
+                    ActiveRenderStages &= ~Renderer.RS_NORMAL;
                 if (Anchored)
                 {
                     sound_Anch.SetOrientation(0f, Position, -flightDir, Vector3.Up);
@@ -886,15 +886,15 @@ namespace ProjectFluid
             int fluidQualityLevel = GameManager.GameGraphics.FluidQualityLevel;
             
             // Draw shadow mask
-            if (stage == 1)
+            if (stage == Renderer.RS_ZPRE)
                 return base.OnBeginDraw(stage);
             // Draw DepthG texture and CampToFragDir map
-            else if (stage == 2)
+            else if (stage == Renderer.RS_NORMAL)
             {
                 eff.CurrentTechnique = eff.Techniques["TechniqueFillNorDepth"];
             }
             //DEPTHG based CONTOUR DRAWING
-            else if (stage == 4)
+            else if (stage == Renderer.RS_ALPHA_BLEND)
             {
                 var depthTarg = GameManager.Renderer.SemanticTargetCache["DepthG"];
                 eff.Parameters["DEPTHG_TEX"].SetValue(depthTarg);
@@ -904,7 +904,7 @@ namespace ProjectFluid
             else
             {
                 Texture2D depthTarg;
-                if (stage == 256)
+                if (stage == Renderer.RS_REFRACT_POST)
                 {
                     //CENTER_UV is used to render the shot. it consists of its centerUV and a distance information (.Z)
                     if (!instanced)
@@ -933,7 +933,7 @@ namespace ProjectFluid
                         eff.Parameters["DEPTHG_TEX"].SetValue(depthTarg);
                     }
                 }
-                else if (stage == 16)
+                else if (stage == Renderer.RS_LIGHTING)
                 {
                     DeferredLighting lighting = GameManager.Renderer.Lighting;
                     // draw non-moved grav shots as dark light spots

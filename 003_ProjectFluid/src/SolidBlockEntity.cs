@@ -113,7 +113,7 @@ namespace ProjectFluid
             Scale = _Scale ?? Vector3.One;
             // The box spans one block size per axis, times Scale, starting at pos.
             boundingBox = new BoundingBox(pos, pos + (new Vector3(GameConstants.BlockSize) * Scale));
-            ActiveRenderStages = 8192 | 2 | (AcceptShot ? 128 : 0);
+            ActiveRenderStages = Renderer.RS_ZPRE_NEWAGE | Renderer.RS_NORMAL | (AcceptShot ? Renderer.RS_ALPHA_ADD : 0);
 
             if (DefaultInstancer == null)
                 DefaultInstancer = new BlockInstancer[31];
@@ -191,7 +191,7 @@ namespace ProjectFluid
         public override void Draw(float deltaSec, int stage, List<Entity> ents, int whoami)
         {
             // NEW: Instancing applies here
-            if (!(stage == 2 || stage == 128 || stage == 8192) || Instancer == null)
+            if (!(stage == Renderer.RS_NORMAL || stage == Renderer.RS_ALPHA_ADD || stage == Renderer.RS_ZPRE_NEWAGE) || Instancer == null)
             {
                 base.Draw(deltaSec, stage, ents, whoami); // Do nothing special on this frame
                 return;
@@ -199,7 +199,7 @@ namespace ProjectFluid
 
             // Only the z-prepass (8192) fills the instancer, so it must run before stages 2 and
             // 128 in a frame, and those later stages reuse the order it built.
-            if (stage == 8192)
+            if (stage == Renderer.RS_ZPRE_NEWAGE)
             {
                 if (solidBlockInstanceCount == 0)
                 {
@@ -227,12 +227,12 @@ namespace ProjectFluid
             if (!isLast)
             {
                 nextEntity = ents[whoami + 1];
-                if (stage != 8192)
+                if (stage != Renderer.RS_ZPRE_NEWAGE)
                 {
                     // Stages 2 and 128 close a batch when the draw order (the texture) changes;
                     // stage 2 also closes it when the LOD changes, since LOD picks the technique.
                     isLast = nextEntity.DrawOrder != DrawOrder;
-                    if (!isLast && stage == 2)
+                    if (!isLast && stage == Renderer.RS_NORMAL)
                         isLast = ((SolidBlockEntity)nextEntity).BlockLod != BlockLod;
                 }
                 else
@@ -245,7 +245,7 @@ namespace ProjectFluid
 
             if (isLast)
             {
-                if (stage == 8192)
+                if (stage == Renderer.RS_ZPRE_NEWAGE)
                 {
                     // The effect is set up from the last entity added, so every instance in the
                     // batch shares that entity's technique and textures.
@@ -265,7 +265,7 @@ namespace ProjectFluid
                         if ((totalSolidBlockInstanceCount + solidBlockInstanceCount <= Instancer.GetCount()))
                         {
                             // Should only extract the cutout instances for 128 (saves on calls. 0 is the primary bound index)
-                            Instancer.Dispatch(cube_verts, cube_indices, false, true, -1, -1, -1, -1, -1, stage == 128 ? acceptShotInstanceOffset : totalSolidBlockInstanceCount, solidBlockInstanceCount);
+                            Instancer.Dispatch(cube_verts, cube_indices, false, true, -1, -1, -1, -1, -1, stage == Renderer.RS_ALPHA_ADD ? acceptShotInstanceOffset : totalSolidBlockInstanceCount, solidBlockInstanceCount);
                         }
                         else
                         {
@@ -274,7 +274,7 @@ namespace ProjectFluid
                         }
 
                         // Get the first offset
-                        if (stage == 2 && lastDispatchEntity.AcceptShot && acceptShotInstanceOffset == -1)
+                        if (stage == Renderer.RS_NORMAL && lastDispatchEntity.AcceptShot && acceptShotInstanceOffset == -1)
                         {
                             acceptShotInstanceOffset = totalSolidBlockInstanceCount;
                         }
@@ -340,7 +340,7 @@ namespace ProjectFluid
 
         protected virtual Effect OnBeginDraw(int stage, bool instanced)
         {
-            if (stage == 128) // AcceptGraviShot
+            if (stage == Renderer.RS_ALPHA_ADD) // AcceptGraviShot
             {
                 effect.CurrentTechnique = effect.Techniques[(instanced ? "Technique_Instanced_HighlightGraviShotAcceptorBlock" : "Technique_HighlightGraviShotAcceptorBlock") +
                     (GameManager.PCQualityLevel < 3 ? "_Low" : "")];
@@ -362,7 +362,7 @@ namespace ProjectFluid
                 }
                 return effect;
             }
-            else if (stage == 2)
+            else if (stage == Renderer.RS_NORMAL)
             {
                 // Distant blocks (LOD 0) always use Technique_Low, whatever the quality setting.
                 int stringhash = (BlockLod > 0 ? GameManager.GameGraphics.BlockQualityLevel : 0) << 16;
@@ -401,7 +401,7 @@ namespace ProjectFluid
 
                 return effect;
             }
-            else if (stage == 8192)
+            else if (stage == Renderer.RS_ZPRE_NEWAGE)
             {
                 effect.CurrentTechnique = effect.Techniques[instanced ? "Technique_ZPre_Instanced" : "Technique_ZPre"];
                 
