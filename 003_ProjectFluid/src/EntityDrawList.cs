@@ -26,8 +26,8 @@ namespace ProjectFluid
         /// </summary>
         public EntityDrawList()
         {
-            this.ents = new List<Entity>[15];
-            this.extra = new List<ICustomDrawable>[15];
+            this.ents = new List<Entity>[Renderer.NUM_RENDER_STAGES];
+            this.extra = new List<ICustomDrawable>[Renderer.NUM_RENDER_STAGES];
             for (int i = 0; i < this.ents.Length; i++)
             {
                 this.ents[i] = new List<Entity>();
