@@ -185,7 +185,7 @@ namespace ProjectFluid
             get
             {
                 // Rotates the border mesh a quarter turn about X to stand it up against the plane.
-                Matrix mat = Matrix.CreateRotationX(1.5707964f);
+                Matrix mat = Matrix.CreateRotationX(MathHelper.PiOver2);
                 mat *= base.Orientation;
                 Vector3 position = base.Position;
                 mat.M41 = position.X;

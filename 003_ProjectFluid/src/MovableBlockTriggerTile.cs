@@ -74,7 +74,7 @@ namespace ProjectFluid
             short[] convertedTargetIDs = new short[TargetIDs == null ? 0 : TargetIDs.Length];
             for (int i = 0; i < convertedTargetIDs.Length; i++)
             {
-                if (TargetIDs[i] > 32767) throw new Exception("TargetID must be " + ((short)32767) + " or less");
+                if (TargetIDs[i] > short.MaxValue) throw new Exception("TargetID must be " + short.MaxValue + " or less");
                 convertedTargetIDs[i] = (short)TargetIDs[i];
             }
             return new List<Entity>(new Entity[] { new MovableBlockTriggerEntity(Position, scene, blockID, convertedTargetIDs, TriggerTransitionTime) });
