@@ -116,7 +116,7 @@ namespace ProjectFluid
             center = pos + dim * .5f;
             // Only the post-GBuffer stage is active, and Draw asserts that this is the stage it
             // gets.
-            ActiveRenderStages = (int)RenderStages.PostGBuffer;
+            ActiveRenderStages = RenderStages.PostGBuffer;
         }
 
         public override void DrawToShadowMap(ref Matrix lightViewProjection, Effect defaultEffect) { }
@@ -161,7 +161,7 @@ namespace ProjectFluid
         {
             base.Draw(deltaSec, stage, ents, whoami);
             // Attraction time is accumulated here in Draw with the draw delta, not in UpdateState.
-            Debug.Assert(stage == (int)RenderStages.PostGBuffer);
+            Debug.Assert(stage == RenderStages.PostGBuffer);
 
             // IGNORE dT AFTER SCENE REVERSE - SUPER UGLY MODE
             if (scene.TimeReverse)

@@ -174,11 +174,11 @@ namespace ProjectFluid
             glassEffect = GameManager.EffectManager.Get("CurrentPipe");
 
             if (NoDraw)
-                ActiveRenderStages = lastInstancedStage = (int)RenderStage.NONE;
+                ActiveRenderStages = lastInstancedStage = RenderStage.NONE;
             else
             {
-                ActiveRenderStages = (int)RenderStage.RENDERSTATE_ZPREPARE | (int)RenderStage.SHADOWMAP_GEOMETRY | (int)RenderStage.SHADOWMAP_REFRACTION | (int)RenderStage.TRANSPARENCY;
-                lastInstancedStage = (int)RenderStage.TRANSPARENCY;
+                ActiveRenderStages = RenderStage.RENDERSTATE_ZPREPARE | RenderStage.SHADOWMAP_GEOMETRY | RenderStage.SHADOWMAP_REFRACTION | RenderStage.TRANSPARENCY;
+                lastInstancedStage = RenderStage.TRANSPARENCY;
             }
 
             // A mirrored orientation has a negative determinant; the flag records that handedness.
@@ -398,8 +398,8 @@ namespace ProjectFluid
             defaultEffect.Parameters["W"].SetValue(Transform);
             var pass = defaultEffect.CurrentTechnique.Passes[0];
             pass.Apply();
-            DrawGeometry((int)RenderStage.SHADOWMAP_GEOMETRY, pass);
-            DrawGeometry((int)RenderStage.TRANSPARENCY, pass);
+            DrawGeometry(RenderStage.SHADOWMAP_GEOMETRY, pass);
+            DrawGeometry(RenderStage.TRANSPARENCY, pass);
         }
 
         protected override Effect OnBeginDraw(int stage)
@@ -410,7 +410,7 @@ namespace ProjectFluid
         public override void Draw(float deltaSec, int stage, List<Entity> ents, int whoami)
         {
             // The refraction stage draws the current lines itself and is never instanced.
-            if (stage == (int)RenderStage.SHADOWMAP_REFRACTION || instancer == null)
+            if (stage == RenderStage.SHADOWMAP_REFRACTION || instancer == null)
                 base.Draw(deltaSec, stage, ents, whoami);
             else
             {
@@ -458,9 +458,9 @@ namespace ProjectFluid
         protected virtual Effect OnBeginDraw(int stage, bool instanced)
         {
             var eff = effect;
-            if (stage == (int)RenderStage.RENDERSTATE_COLOR)
+            if (stage == RenderStage.RENDERSTATE_COLOR)
                 return null;
-            else if (stage == (int)RenderStage.SHADOWMAP_GEOMETRY)
+            else if (stage == RenderStage.SHADOWMAP_GEOMETRY)
             {
                 // Quality level must be between 0 and 2 to index BlockTechniques.
                 int hash = GameManager.GameGraphics.BlockQualityLevel << 16;
@@ -472,9 +472,9 @@ namespace ProjectFluid
                 eff.Parameters["COLORTEX"].SetValue(borderColorMap);
                 eff.Parameters["NORMALSTEX"].SetValue(borderNormalMap);
             }
-            else if (stage == (int)RenderStage.RENDERSTATE_ZPREPARE)
+            else if (stage == RenderStage.RENDERSTATE_ZPREPARE)
                 eff.CurrentTechnique = eff.Techniques["Technique_ZPre"];
-            else if (stage == (int)RenderStage.SHADOWMAP_REFRACTION)
+            else if (stage == RenderStage.SHADOWMAP_REFRACTION)
             {
                 if (DrawCharged)
                 {
@@ -496,7 +496,7 @@ namespace ProjectFluid
                 // queued on the draw manager instead.
                 return null;
             }
-            else if (stage == (int)RenderStage.TRANSPARENCY)
+            else if (stage == RenderStage.TRANSPARENCY)
             {
                 eff = glassEffect;
                 var rend = GameManager.Renderer;
@@ -534,9 +534,9 @@ namespace ProjectFluid
             if (effect == null)
                 return;
             effect.CurrentTechnique.Passes[0].Apply();
-            if (stage == (int)RenderStage.TRANSPARENCY)
+            if (stage == RenderStage.TRANSPARENCY)
                 effectMeshGlass.DispatchToInstancer(instancer, stage, clear);
-            else if (stage == (int)RenderStage.SHADOWMAP_GEOMETRY || stage == (int)RenderStage.RENDERSTATE_ZPREPARE)
+            else if (stage == RenderStage.SHADOWMAP_GEOMETRY || stage == RenderStage.RENDERSTATE_ZPREPARE)
             {
                 GameManager.Renderer.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
                 effectMesh.DispatchToInstancer(instancer, stage, clear);
@@ -545,9 +545,9 @@ namespace ProjectFluid
 
         protected override void DrawGeometry(int stage, EffectPass pass)
         {
-            if (stage == (int)RenderStage.TRANSPARENCY)
+            if (stage == RenderStage.TRANSPARENCY)
                 effectMeshGlass.DrawGeometry(stage, pass);
-            else if (stage == (int)RenderStage.SHADOWMAP_GEOMETRY || stage == (int)RenderStage.RENDERSTATE_ZPREPARE)
+            else if (stage == RenderStage.SHADOWMAP_GEOMETRY || stage == RenderStage.RENDERSTATE_ZPREPARE)
             {
                 GameManager.Renderer.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
                 effectMesh.DrawGeometry(stage, pass);

@@ -25,7 +25,7 @@ namespace ProjectFluid
             : base(pos, scene, null, 1.0f)
         {
             boundingBox = new BoundingBox(pos, pos + Size);
-            ActiveRenderStages = (int)RenderStage.NONE;
+            ActiveRenderStages = RenderStage.NONE;
         }
 
         public override void PrePhysics(float deltaSec)

@@ -23,7 +23,7 @@ namespace ProjectFluid
             : base(pos, scene, null, 1f)
         {
             boundingBox = new BoundingBox(pos, pos + new Vector3(GameConstants.BlockSize));
-            ActiveRenderStages = (int)RenderStage.NONE;
+            ActiveRenderStages = RenderStage.NONE;
         }
 
         public override void InitializeEntity()

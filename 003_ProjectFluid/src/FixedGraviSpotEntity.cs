@@ -27,7 +27,7 @@ namespace ProjectFluid
         {
             SpotCenter = pos + new Vector3(GameConstants.HalfBlockSize) + localPos;
             boundingBox = new BoundingBox(SpotCenter - new Vector3(scale), SpotCenter + new Vector3(scale));
-            ActiveRenderStages = (int)RenderStage.NONE;
+            ActiveRenderStages = RenderStage.NONE;
             gravySpot = new GravySpot(SpotCenter, scale, GameConstants.GRAVYSHOT_GRAVITY_FORCE * forceMultiplier,
                 EntityType.All, null, dampingFactor);
             scene.GravySpotMgr.AddSpot(gravySpot);

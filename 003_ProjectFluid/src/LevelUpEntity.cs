@@ -38,7 +38,7 @@ namespace ProjectFluid
             CustomNextLevelIndex = customNextLevelIndex;
             center = pos + new Vector3(GameConstants.HalfBlockSize);
             boundingBox = new BoundingBox(center - new Vector3(range), center + new Vector3(range));
-            ActiveRenderStages = (int)RenderStage.NONE;
+            ActiveRenderStages = RenderStage.NONE;
         }
 
         /// <summary>

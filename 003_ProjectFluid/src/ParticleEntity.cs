@@ -50,7 +50,7 @@ namespace ProjectFluid
             this.progressionPower = progressionPower;
             this.smoothFading = smoothFading;
             boundingBox = new BoundingBox(pos, pos + new Vector3(GameConstants.BlockSize));
-            ActiveRenderStages = (int)RenderStage.NONE;
+            ActiveRenderStages = RenderStage.NONE;
         }
 
         public override void InitializeEntity()

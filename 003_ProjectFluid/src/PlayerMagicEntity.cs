@@ -272,7 +272,7 @@ namespace ProjectFluid
         {
             // The magic does not render until UpdateVisualization sets its render stages.
             this.DrawOrder = DRAWORDER;
-            this.ActiveRenderStages = (int)EntityDrawStages.None;
+            this.ActiveRenderStages = EntityDrawStages.None;
             // Path is still 0 here because it is readonly and is assigned only on the next line.
             Debug.Assert(Path == 0);
             Path = _Path;
@@ -829,19 +829,19 @@ namespace ProjectFluid
             switch (GameManager.GameGraphics.FluidQualityLevel)
             {
                 case 0:
-                    this.ActiveRenderStages = (int)EntityDrawStages.DrawDeferredGeometry;
+                    this.ActiveRenderStages = EntityDrawStages.DrawDeferredGeometry;
                     break;
                 case 1:
-                    this.ActiveRenderStages = (int)EntityDrawStages.DrawDeferredForwardGeometry;
+                    this.ActiveRenderStages = EntityDrawStages.DrawDeferredForwardGeometry;
                     break;
                 default:
-                    this.ActiveRenderStages = (int)EntityDrawStages.DrawDeferredForwardGeometry |
-                        (int)EntityDrawStages.DrawAfterHud |
-                        (int)EntityDrawStages.DrawRefr |
-                        (int)EntityDrawStages.DrawForwardRenderer;
+                    this.ActiveRenderStages = EntityDrawStages.DrawDeferredForwardGeometry |
+                        EntityDrawStages.DrawAfterHud |
+                        EntityDrawStages.DrawRefr |
+                        EntityDrawStages.DrawForwardRenderer;
                     break;
             }
-            this.ActiveRenderStages |= (int)EntityDrawStages.DrawDeferredLighting;
+            this.ActiveRenderStages |= EntityDrawStages.DrawDeferredLighting;
 
 
             // update dist for sound
@@ -1235,7 +1235,7 @@ namespace ProjectFluid
         /// we changed the effect for magics
         protected override Effect OnBeginDraw(int stage)
         {
-            if (stage == (int)EntityDrawStages.DrawDeferredLighting)
+            if (stage == EntityDrawStages.DrawDeferredLighting)
             {
                 DeferredLighting li = GameManager.Renderer.Lighting;
                 float intensity = this.CurrentLightIntensity;
@@ -1264,13 +1264,13 @@ namespace ProjectFluid
         /// return the effect used for drawing - in the high fluid quality path
         private Effect OnBeginDraw_High(int stage)
         {
-            if (stage == (int)EntityDrawStages.DrawForwardRenderer)
+            if (stage == EntityDrawStages.DrawForwardRenderer)
             {
                 // we dont need this
                 return null;
             }
             Vector3 oldDiffuse;
-            if (stage == (int)EntityDrawStages.DrawDeferredForwardGeometry)
+            if (stage == EntityDrawStages.DrawDeferredForwardGeometry)
             {
                 Vector3 col = LIGHTNING_COLOR;
                 LightningManager lightningMan = GameManager.CurrentDrawManager.LightningManager;
@@ -1324,7 +1324,7 @@ namespace ProjectFluid
             // refraction phase
             // can use the same technique as gelso fluids do
             // we've got additional fadeout though
-            else if (stage == (int)EntityDrawStages.DrawRefr)
+            else if (stage == EntityDrawStages.DrawRefr)
             {
                 RenderTarget2D refrBuffer = GameManager.Renderer.SemanticTargetCache["RefractionSource"];
                 // Above 0.995 alpha the ball counts as opaque and uses the technique without alpha

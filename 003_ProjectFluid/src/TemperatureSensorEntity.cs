@@ -40,7 +40,7 @@ namespace ProjectFluid
             PrefetchTextures();
 
             TargetID = _TargetID;
-            rangeSq = (float)Math.Pow((double)(_Scale * 0.5F), 2);
+            rangeSq = (float)Math.Pow(_Scale * 0.5F, 2);
             poolCenter = Center + new Vector3(0F, scale * 0.5F, 0F);
         }
 

@@ -164,8 +164,8 @@ namespace ProjectFluid
             this.TargetPipeID = _TargetPipeID;
 
             this.ActiveRenderStages = 0 |
-                                      (int)GameStageEnum.DefaultDepth |
-                                      (int)GameStageEnum.DefaultGBuffer;
+                                      GameStageEnum.DefaultDepth |
+                                      GameStageEnum.DefaultGBuffer;
         }
 
         protected void PrefetchTextures()
@@ -186,7 +186,7 @@ namespace ProjectFluid
             defaultEffect.Parameters["W"].SetValue(this.Transform);
             EffectPass currentPass = defaultEffect.CurrentTechnique.Passes[0];
             currentPass.Apply();
-            this.DrawGeometry((int)GameStageEnum.DefaultGBuffer, currentPass);
+            this.DrawGeometry(GameStageEnum.DefaultGBuffer, currentPass);
         }
 
         /// <summary>
@@ -288,11 +288,11 @@ namespace ProjectFluid
         {
             Effect currentEffect = this.effect;
 
-            if (stage == (int)GameStageEnum.LightBuffer)
+            if (stage == GameStageEnum.LightBuffer)
             {
                 return null;
             }
-            else if (stage == (int)GameStageEnum.DefaultGBuffer)
+            else if (stage == GameStageEnum.DefaultGBuffer)
             {
                 // BlockQualityLevel must be 0 to 2; levels 1 and 2 share the medium technique.
                 string blockFix = BlockTechniques[GameManager.GameGraphics.BlockQualityLevel];
@@ -308,11 +308,11 @@ namespace ProjectFluid
                 currentEffect.Parameters["NORMALSTEX"].SetValue(GameManager.TextureManager.GetSetTexture<Texture2D>(ref this.borderNormalMap, borderNormalMapName));
 
             }
-            else if (stage == (int)GameStageEnum.DefaultDepth)
+            else if (stage == GameStageEnum.DefaultDepth)
             {
                 currentEffect.CurrentTechnique = currentEffect.Techniques[instanced ? "Technique_ZPre_Instanced" : "Technique_ZPre"];
             }
-            else if (stage == (int)GameStageEnum.TranslucentForwardLit)
+            else if (stage == GameStageEnum.TranslucentForwardLit)
             {
                 // Without a glass effect, nothing is drawn in the translucent stage.
                 currentEffect = glassEffect;

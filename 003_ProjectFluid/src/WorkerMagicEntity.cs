@@ -308,12 +308,12 @@ namespace ProjectFluid
                 ActiveRenderStages = 0;
                 return;
             }
-            ActiveRenderStages = (int)EntityDrawStages.DrawDeferredLighting | (int)EntityDrawStages.DrawDeferredForwardGeometry;
+            ActiveRenderStages = EntityDrawStages.DrawDeferredLighting | EntityDrawStages.DrawDeferredForwardGeometry;
         }
 
         protected override Effect OnBeginDraw(int stage)
         {
-            if (stage == (int)EntityDrawStages.DrawDeferredLighting)
+            if (stage == EntityDrawStages.DrawDeferredLighting)
             {
                 GameManager.Renderer.Lighting.EffectLights.Set(this, LIGHT_RANGE, LIGHT_ATTENUATION, LIGHT_COLOR, LIGHT_INTENSITY * alpha, true);
                 return null;
