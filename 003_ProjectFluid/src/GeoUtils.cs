@@ -458,8 +458,7 @@ namespace ProjectFluid
                     {
                         Vector3 axis = Vector3.Cross(source, target);
                         axis.Normalize();
-                        Matrix rotation = Matrix.CreateFromAxisAngle(axis, angle);
-                        return rotation;
+                        return Matrix.CreateFromAxisAngle(axis, angle);
                     }
 
                 }

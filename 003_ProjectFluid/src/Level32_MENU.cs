@@ -11,8 +11,7 @@ namespace ProjectFluid
     {
         public static Level32_MENU Create()
         {
-            Level32_MENU lc = new Level32_MENU();
-            return lc;
+            return new Level32_MENU();
             
         }
 

@@ -14,8 +14,7 @@ namespace ProjectFluid
 
         public static Level82_TILT3 Create()
         {
-            Level82_TILT3 level = new Level82_TILT3();
-            return level;
+            return new Level82_TILT3();
         }
 
 		public Level82_TILT3() : base()

@@ -99,8 +99,7 @@ namespace ProjectFluid
             });
 
             // Body config
-            PlayerBody playerBody = new PlayerBody(playerHeight, playerWidth, parent, shape);
-            return playerBody;
+            return new PlayerBody(playerHeight, playerWidth, parent, shape);
         }
 
         private PlayerBody(float playerHeight, float playerWidth, PlayerEntity parent, Shape bodyShape)

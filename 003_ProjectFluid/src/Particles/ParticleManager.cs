@@ -50,135 +50,118 @@ namespace ProjectFluid.Particles
         {
             emittersCreatedThisFrame++;
 
-            ParticleSteamSpot s = new ParticleSteamSpot(pos, force, zones);
-            return s;
+            return new ParticleSteamSpot(pos, force, zones);
         }
 
         public ParticleDustSpot CreateDustSpot(Vector3 pos, float force, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleDustSpot s = new ParticleDustSpot(pos, force, zones);
-            return s;
+            return new ParticleDustSpot(pos, force, zones);
         }
 
         public ParticleSparkSphere CreateSparkSphere(Vector3 pos, float force, float radius, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleSparkSphere s = new ParticleSparkSphere(pos, force, radius, zones);
-            return s;
+            return new ParticleSparkSphere(pos, force, radius, zones);
         }
 
         public ParticleGrassBurn CreateGrassBurn(Vector3 pos, float force, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleGrassBurn s = new ParticleGrassBurn(pos, force, zones);
-            return s;
+            return new ParticleGrassBurn(pos, force, zones);
         }
 
         public ParticleGrassSmoke CreateGrassSmoke(Vector3 pos, float force, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            var s = new ParticleGrassSmoke(pos, force, zones);
-            return s;
+            return new ParticleGrassSmoke(pos, force, zones);
         }
 
         public ParticleAcidSphere CreateAcidSphere(Vector3 pos, float force, float radius, uint zones)
         {
             emittersCreatedThisFrame++;
-            ParticleAcidSphere s = new ParticleAcidSphere(pos, force, radius, zones);
-            return s;
+            return new ParticleAcidSphere(pos, force, radius, zones);
         }
 
         public ParticleSparkLine CreateSparkLine(Vector3 pos, float force, Vector3 pt1, Vector3 pt2, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleSparkLine s = new ParticleSparkLine(pos, force, pt1, pt2, zones);
-            return s;
+            return new ParticleSparkLine(pos, force, pt1, pt2, zones);
         }
 
         public ParticleBuildBlockExplosion CreateBuildBlockExplosion(Vector3 color, MagicBuildBlockEntity parent, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleBuildBlockExplosion s = new ParticleBuildBlockExplosion(color, parent, zones);           
-            return s;
+            return new ParticleBuildBlockExplosion(color, parent, zones);
         }
 
         public ParticleBuildBlockImplosion CreateBuildBlockImplosion(Vector3 color, MagicBuildBlockEntity parent, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleBuildBlockImplosion s = new ParticleBuildBlockImplosion(color, parent, zones);
-            return s;
+            return new ParticleBuildBlockImplosion(color, parent, zones);
         }
 
         public ParticleBuildBlockEruption CreateBuildBlockEruption(Vector3 color, MagicBuildBlockEntity parent, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleBuildBlockEruption s = new ParticleBuildBlockEruption(color, parent, zones);
-            return s;
+            return new ParticleBuildBlockEruption(color, parent, zones);
         }
 
         public ParticleBuildBlockBonded CreateBuildBlockBonded(MagicBuildBlockEntity parent, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleBuildBlockBonded s = new ParticleBuildBlockBonded(parent, zones);
-            return s;
+            return new ParticleBuildBlockBonded(parent, zones);
         }
 
         public ParticleThrowPrepare CreateThrowPrepare(Vector3 color, Entity parent, uint zones, float lifeLength)
         {
             emittersCreatedThisFrame++;
 
-            ParticleThrowPrepare s = new ParticleThrowPrepare(color, parent, zones, lifeLength);
-            return s;
+            return new ParticleThrowPrepare(color, parent, zones, lifeLength);
         }
 
         public ParticleThrowAction CreateThrowAction(Vector3 color, Entity parent, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleThrowAction e = new ParticleThrowAction(color, parent, zones);
-            return e;
+            return new ParticleThrowAction(color, parent, zones);
         }
 
         public ParticleGraviTilt CreateGraviTilt(Vector3 position, float scale, GraviTiltEntity parent, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleGraviTilt s = new ParticleGraviTilt(position, scale, parent, zones);
-            return s;
+            return new ParticleGraviTilt(position, scale, parent, zones);
         }
 
         public ParticleBouncerBox CreateBouncerBox(Vector3 position, float force, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            ParticleBouncerBox s = new ParticleBouncerBox(position, force, zones);
-            return s;
+            return new ParticleBouncerBox(position, force, zones);
         }
 
         public ParticlePlayerSpot CreatePlayerEmitter(PlayerEntity parent, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            var ps = new ParticlePlayerSpot(parent, zones);
-            return ps;
+            return new ParticlePlayerSpot(parent, zones);
         }
 
         public ParticleDragItemRay CreateDragItemRay(Vector3 pos, Vector3 color, uint zones)
         {
             emittersCreatedThisFrame++;
 
-            var ps = new ParticleDragItemRay(pos, color, zones);
-            return ps;
+            return new ParticleDragItemRay(pos, color, zones);
         }
 
         public ParticleCurrentBreak CreateCurrentBreak(Vector3 pos, Vector3 dir, float force, uint zones, Vector3 color, bool enforceCreate = false)
@@ -191,8 +174,7 @@ namespace ProjectFluid.Particles
             if (emittersCreatedThisFrame >= 15 && !enforceCreate)
                 return null;
 
-            var ps = new ParticleCurrentBreak(pos, dir, force, zones, color);
-            return ps;
+            return new ParticleCurrentBreak(pos, dir, force, zones, color);
         }
 
         public ParticleGraviLaserImpact CreateGraviLaserImpact(Vector3 pos, float force, uint zones, Vector3 color, bool enforceCreate = false)
@@ -202,8 +184,7 @@ namespace ProjectFluid.Particles
             if (emittersCreatedThisFrame >= 15 && !enforceCreate)
                 return null;
 
-            var ps = new ParticleGraviLaserImpact(pos, force, zones, color);
-            return ps;
+            return new ParticleGraviLaserImpact(pos, force, zones, color);
         }
 
         public ParticleSimpleEmitter CreateSimpleEmitter(Vector3 position, Vector3 direction, float force, Vector4 color, uint zones, bool enforceCreate = false)
@@ -213,8 +194,7 @@ namespace ProjectFluid.Particles
             if (emittersCreatedThisFrame >= 15 && !enforceCreate)
                 return null;
 
-            var ps = new ParticleSimpleEmitter(position, direction, force, color, zones);
-            return ps;
+            return new ParticleSimpleEmitter(position, direction, force, color, zones);
         }
 
         public ParticleBlockExplosion CreateBlockExplosion(Vector3 pos, float force, uint zones)
@@ -226,8 +206,7 @@ namespace ProjectFluid.Particles
             if (emittersCreatedThisFrame >= 15)
                 return null;
 
-            var ps = new ParticleBlockExplosion(pos, force, zones);
-            return ps;
+            return new ParticleBlockExplosion(pos, force, zones);
         }
 
         public ParticleMiniExplosion CreateMiniExplosion(Vector3 pos, float force, uint zones, Vector3 pStartColor, Vector3 pEndColor)
@@ -237,8 +216,7 @@ namespace ProjectFluid.Particles
             if (emittersCreatedThisFrame >= 15)
                 return null;
 
-            var ps = new ParticleMiniExplosion(pos, force, zones, pStartColor, pEndColor);
-            return ps;
+            return new ParticleMiniExplosion(pos, force, zones, pStartColor, pEndColor);
         }
 
         #endregion
