@@ -40,12 +40,12 @@ namespace ProjectFluid
         public static readonly string ShaderContentPath;
 
         // game stopped
-        static bool og = false;
-        public static bool IsStopped { get => og; private set => og = value; }
+        static bool isStopped = false;
+        public static bool IsStopped { get => isStopped; private set => isStopped = value; }
 
         // the currently active scene
-        static FluidScene oh = null;
-        public static FluidScene Scene { get => oh; private set => oh = value; }
+        static FluidScene scene = null;
+        public static FluidScene Scene { get => scene; private set => scene = value; }
 
         /// <summary>
         /// If true, the currently active scene is marked as a developer scene
@@ -59,8 +59,8 @@ namespace ProjectFluid
         }
 
         // last scene statistics
-        static ProjectFluid.Statistics.LevelPlayStatistics oi = null;
-        public static ProjectFluid.Statistics.LevelPlayStatistics LastSceneStats { get => oi; private set => oi = value; }
+        static ProjectFluid.Statistics.LevelPlayStatistics lastSceneStats = null;
+        public static ProjectFluid.Statistics.LevelPlayStatistics LastSceneStats { get => lastSceneStats; private set => lastSceneStats = value; }
 
         public static void OnLevelFinished()
         {
@@ -86,65 +86,65 @@ namespace ProjectFluid
         }
 
         // Logger class
-        static ProjFluidLogger oj = null;
-        public static ProjFluidLogger Logger { get => oj; private set => oj = value; }
+        static ProjFluidLogger gameLogger = null;
+        public static ProjFluidLogger Logger { get => gameLogger; private set => gameLogger = value; }
 
         // Quality setting manager class, does automatic quality adjustment (or at least should do it)
-        static QualityManager ok = null;
-        public static QualityManager QualityManager { get => ok; private set => ok = value; }
+        static QualityManager qualityManager = null;
+        public static QualityManager QualityManager { get => qualityManager; private set => qualityManager = value; }
         static bool _windowed = false;
 
         // Settings reagarding graphics
-        static GraphicsSettings ol = null;
-        public static GraphicsSettings GameGraphics { get => ol; private set => ol = value; }
+        static GraphicsSettings gameGraphics = null;
+        public static GraphicsSettings GameGraphics { get => gameGraphics; private set => gameGraphics = value; }
 
         // Settings regardind other things
-        static SystemSettings om = null;
-        public static SystemSettings SystemSettings { get => om; private set => om = value; }
+        static SystemSettings systemSettings = null;
+        public static SystemSettings SystemSettings { get => systemSettings; private set => systemSettings = value; }
 
         // Music manager playing music
-        static MusicManager oo = null;
-        public static MusicManager MusicManager { get => oo; private set => oo = value; }
+        static MusicManager musicManager = null;
+        public static MusicManager MusicManager { get => musicManager; private set => musicManager = value; }
 
         // Text/graphics manager,  e.g. debug text, ...
-        static OverlayManager oq = null;
-        public static OverlayManager OverlayManager { get => oq; private set => oq = value; }
+        static OverlayManager overlayManager = null;
+        public static OverlayManager OverlayManager { get => overlayManager; private set => overlayManager = value; }
 
         // Sound manager, sigts, Sfx
-        static ProjectFluid.Sounds.SoundManager os = null;
-        public static ProjectFluid.Sounds.SoundManager SoundManager { get => os; private set => os = value; }
+        static ProjectFluid.Sounds.SoundManager soundManager = null;
+        public static ProjectFluid.Sounds.SoundManager SoundManager { get => soundManager; private set => soundManager = value; }
 
         // Particles Manager
-        static ProjectFluid.Particles.ParticleManager ot = null;
-        public static ProjectFluid.Particles.ParticleManager ParticleManager { get => ot; private set => ot = value; }
+        static ProjectFluid.Particles.ParticleManager particleManager = null;
+        public static ProjectFluid.Particles.ParticleManager ParticleManager { get => particleManager; private set => particleManager = value; }
 
         // Time machines
-        static TimeMachine ou;
+        static TimeMachine timeMachineLogicStates;
         public static TimeMachine TimeMachine_LogicStates
         {
             get
             {
-                return ou;
+                return timeMachineLogicStates;
             }
             private set
             {
-                ou = value;
+                timeMachineLogicStates = value;
             }
         }
-        static TimeMachine ov;
+        static TimeMachine timeMachinePhysicsStates;
         public static TimeMachine TimeMachine_PhysicsStates
         {
             get
             {
-                return ov;
+                return timeMachinePhysicsStates;
             }
             private set
             {
-                ov = value;
+                timeMachinePhysicsStates = value;
             }
         }
-        static GameSettingsTable ow = null;
-        public static GameSettingsTable GameSettingsTbl { get => ow; set => ow = value; }
+        static GameSettingsTable gameSettingsTbl = null;
+        public static GameSettingsTable GameSettingsTbl { get => gameSettingsTbl; set => gameSettingsTbl = value; }
 
         public static void SaveGameSettings()
         {
@@ -154,8 +154,8 @@ namespace ProjectFluid
             }
         }
 
-        static LevelPackManager ox = null;
-        public static LevelPackManager LevelPackMgr { get => ox; private set => ox = value; }
+        static LevelPackManager levelPackMgr = null;
+        public static LevelPackManager LevelPackMgr { get => levelPackMgr; private set => levelPackMgr = value; }
 
         // Renderer class (rendering utilities and pipeline, post fx processing)
         public static DebugRenderer Renderer;
@@ -189,15 +189,15 @@ namespace ProjectFluid
         public static DebugKeys debugKeys;
 
         // Global frame counter counting done frames
-        static int oy;
-        public static int FrameIndex { get => oy; private set => oy = value; }
+        static int frameIndex;
+        public static int FrameIndex { get => frameIndex; private set => frameIndex = value; }
 
         // Frustum cull rate
-        static float oz;
-        public static float CurrentFrustumCullRate { get => oz; private set => oz = value; }
+        static float currentFrustumCullRate;
+        public static float CurrentFrustumCullRate { get => currentFrustumCullRate; private set => currentFrustumCullRate = value; }
         // PVS cull rate (additional culling)
-        static float pa;
-        public static float CurrentPVSCullRate { get => pa; private set => pa = value; }
+        static float currentPVSCullRate;
+        public static float CurrentPVSCullRate { get => currentPVSCullRate; private set => currentPVSCullRate = value; }
 
         /// <summary>
         /// Pause switch to determine whether game is running (false) or paused (true)
@@ -214,12 +214,12 @@ namespace ProjectFluid
         public static bool[] UnlockedAchievments = new bool[12];
 
         // Warp factor: 1==normal, !=1 to warp game time
-        static float pe = 1f;
-        public static float TimeWarp { get => pe; set => pe = value; }
+        static float timeWarp = 1f;
+        public static float TimeWarp { get => timeWarp; set => timeWarp = value; }
 
         // Overall time elapsed (in update calls)
-        static float pf = 0f;
-        public static float AbsTime { get => pf; private set => pf = value; }
+        static float absTime = 0f;
+        public static float AbsTime { get => absTime; private set => absTime = value; }
 
         static bool isUpdatingScene;
         static bool isDrawingScene;
@@ -253,28 +253,28 @@ namespace ProjectFluid
 
         public static bool IsEditor = false;
 
-        public static BlockInstancer DefaultBlockInstancer { get => pb; private set => pb = value; }
-        static BlockInstancer pb = null;
-        public static FluidInstancer DefaultFluidInstancer { get => pc; private set => pc = value; }
-        static FluidInstancer pc = null;
+        public static BlockInstancer DefaultBlockInstancer { get => defaultBlockInstancer; private set => defaultBlockInstancer = value; }
+        static BlockInstancer defaultBlockInstancer = null;
+        public static FluidInstancer DefaultFluidInstancer { get => defaultFluidInstancer; private set => defaultFluidInstancer = value; }
+        static FluidInstancer defaultFluidInstancer = null;
 
-        public static InfoBlockTextManager InfoTextManager { get => pg; private set => pg = value; }
-        static InfoBlockTextManager pg = null;
+        public static InfoBlockTextManager InfoTextManager { get => infoTextManager; private set => infoTextManager = value; }
+        static InfoBlockTextManager infoTextManager = null;
 
         // Statistics manager handling defeat/win counters, play times and so on
-        public static ProjectFluid.Statistics.GameStatisticsManager GameStatsMgr { get => ph; private set => ph = value; }
-        static ProjectFluid.Statistics.GameStatisticsManager ph = null;
+        public static ProjectFluid.Statistics.GameStatisticsManager GameStatsMgr { get => gameStatsMgr; private set => gameStatsMgr = value; }
+        static ProjectFluid.Statistics.GameStatisticsManager gameStatsMgr = null;
 
-        public static DetailedStatisticsManager DetailedStatsMgr { get => pi; private set => pi = value; }
-        static DetailedStatisticsManager pi = null;
+        public static DetailedStatisticsManager DetailedStatsMgr { get => detailedStatsManager; private set => detailedStatsManager = value; }
+        static DetailedStatisticsManager detailedStatsManager = null;
 
         // File stream provider for data exchange
-        public static IFileStreamProvider FileStreamProvider { get => pj; private set => pj = value; }
-        static IFileStreamProvider pj = null;
+        public static IFileStreamProvider FileStreamProvider { get => fileStreamProvider; private set => fileStreamProvider = value; }
+        static IFileStreamProvider fileStreamProvider = null;
 
         // Input manager interface handling input for xbox and windows
-        public static IInputManager InputManager { get => pd; private set => pd = value; }
-        static IInputManager pd = null;
+        public static IInputManager InputManager { get => inputManager; private set => inputManager = value; }
+        static IInputManager inputManager = null;
 
         public static bool DebugKeysKeyboardDebugActive
         {
@@ -285,8 +285,8 @@ namespace ProjectFluid
 
 
         // managing logical game state
-        public static GameLogic GameLogic { get => pk; private set => pk = value; }
-        static GameLogic pk = null;
+        public static GameLogic GameLogic { get => gameLogic; private set => gameLogic = value; }
+        static GameLogic gameLogic = null;
 
         public static bool TargetsDraw
         {
@@ -316,20 +316,20 @@ namespace ProjectFluid
             // Active only while enabled and not paused.
             get { return TimepadEnabled && !TimepadPaused; }
         }
-        public static bool TimepadEnabled { get => pl; set => pl = value; }
-        static bool pl = false;
-        public static bool TimepadPaused { get => pm; set => pm = value; }
-        static bool pm = false;
+        public static bool TimepadEnabled { get => timepadEnabled; set => timepadEnabled = value; }
+        static bool timepadEnabled = false;
+        public static bool TimepadPaused { get => timepadPaused; set => timepadPaused = value; }
+        static bool timepadPaused = false;
 
         // game logic time
-        public static float LastUpdateTime { get => pn; private set => pn = value; }
-        static float pn = 0f;
-        public static float LastUpdateDur { get => po; private set => po = value; }
-        static float po = 0f;
+        public static float LastUpdateTime { get => lastUpdateTime; private set => lastUpdateTime = value; }
+        static float lastUpdateTime = 0f;
+        public static float LastUpdateDur { get => lastUpdateDur; private set => lastUpdateDur = value; }
+        static float lastUpdateDur = 0f;
 
         // game trial mode
-        public static bool IsTrialMode { get => pp; private set => pp = value; }
-        static bool pp = false;
+        public static bool IsTrialMode { get => isTrialMode; private set => isTrialMode = value; }
+        static bool isTrialMode = false;
 
         public static void SetTrialMode(bool isTrial)
         {
@@ -351,23 +351,23 @@ namespace ProjectFluid
         // accountId, which is a net id produced by the user, if on xbox it's the user id, 
         // if in windows later version the steam id or whatever
         // this is set by the openfluid function (context setting function by outer context)
-        public static string AccountId { get => pq; private set => pq = value; }
-        public static string AccountPersonaName { get => pr; private set => pr = value; }
-        static string pq = null;
-        static string pr = null;
+        public static string AccountId { get => currentAccountId; private set => currentAccountId = value; }
+        public static string AccountPersonaName { get => currentAccountPersonaName; private set => currentAccountPersonaName = value; }
+        static string currentAccountId = null;
+        static string currentAccountPersonaName = null;
 
         // name of the profile used to generate save games with this profile
         // (different profiles will access different save games; this way you can test or
         // use different profiles with same net identity which is still differentiated in
         // the loading process via profile name)
-        public static string ProfileName { get => ps; private set => ps = value; }
-        static string ps = null;
+        public static string ProfileName { get => currentProfileName; private set => currentProfileName = value; }
+        static string currentProfileName = null;
 
         /// <summary>
         /// View angle FOV in X and Y direction (as far as usual world positions are concerned)
         /// </summary>
-        public static int Fov { get => pt; set => pt = value; }
-        static int pt;
+        public static int Fov { get => fieldOfView; set => fieldOfView = value; }
+        static int fieldOfView;
 
         public static float AdditionalTimeFactor { get { return 1f; } }
         #endregion
@@ -422,12 +422,12 @@ namespace ProjectFluid
         }
 
         // has any level already been started (default -1)
-        public static long LastStartedLevel { get => pu; private set => pu = value; }
-        static long pu = -1;
+        public static long LastStartedLevel { get => lastStartedLevel; private set => lastStartedLevel = value; }
+        static long lastStartedLevel = -1;
 
-        static bool pv = false;
+        static bool isEditorMode = false;
         // is editor mode?
-        public static bool EditorMode { get => pv; private set => pv = value; }
+        public static bool EditorMode { get => isEditorMode; private set => isEditorMode = value; }
 
         #endregion
 
