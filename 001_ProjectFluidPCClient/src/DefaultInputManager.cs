@@ -41,7 +41,7 @@ namespace ProjectFluid_PCClient
         const float RotationSpeedMouse = 0.1f;
         const float RotationSpeedGamePad = 2.0f;
 
-        KeyboardState w;
+        KeyboardState keyboardState;
         public Microsoft.Xna.Framework.Vector2 PlayerMove
         {
             get { return playerMoveVec; }
@@ -122,8 +122,8 @@ namespace ProjectFluid_PCClient
         }
         public Microsoft.Xna.Framework.Input.KeyboardState KeyboardState
         {
-            get { return w; }
-            private set { w = value; }
+            get { return keyboardState; }
+            private set { keyboardState = value; }
         }
 
         public Microsoft.Xna.Framework.PlayerIndex PlayerIndex
