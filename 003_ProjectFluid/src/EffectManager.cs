@@ -11,12 +11,12 @@ namespace ProjectFluid
 
         private readonly ProjFluidLogger Logger;
 
-        private ContentManager sp;
+        private ContentManager content;
 
         public ContentManager Content
         {
-            get { return sp; }
-            set { sp = value; }
+            get { return content; }
+            set { content = value; }
         }
 
         public EffectManager(ContentManager _Content, ProjFluidLogger _Logger)
