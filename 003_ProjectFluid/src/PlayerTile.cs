@@ -13,7 +13,7 @@ namespace ProjectFluid
         /// <summary>
         /// Backing field for StartDir; Save and the stream constructor store it as an int.
         /// </summary>
-        private PlayerEntity.StartDir my;
+        private PlayerEntity.StartDir startDir;
 
         public override bool IsStaticSolid { get { return false; } }
         public override bool IsIntransparent { get { return false; } }
@@ -23,7 +23,7 @@ namespace ProjectFluid
         /// The direction to start with the player
         /// </summary>
         [Description("Start-Direction of the player"), Category("PlayerTile")]
-        public PlayerEntity.StartDir StartDir { get { return this.my; } set { this.my = value; } }
+        public PlayerEntity.StartDir StartDir { get { return this.startDir; } set { this.startDir = value; } }
 
         /// <summary>
         /// Returns a new player tile
