@@ -93,12 +93,12 @@ namespace ProjectFluidEditor.GUI
             // The flag is set while the layer limits are adjusted to match the new layer count, so
             // change handlers can tell that the update is programmatic.
             settingLevel = true;
-            nudChangeCurrentLayer.Maximum = (decimal)(this.lv.LayerCount - 1);
-            tbChangeCurrentLayer.Maximum = (int)this.lv.LayerCount - 1;
+            nudChangeCurrentLayer.Maximum = (decimal)(this.editedLevel.LayerCount - 1);
+            tbChangeCurrentLayer.Maximum = (int)this.editedLevel.LayerCount - 1;
             // If the level shrank below the current layer, the selection is clamped to the new top
             // layer.
-            if (this.Layer > (this.lv.LayerCount - 1)) {
-                this.Layer = (this.lv.LayerCount - 1);
+            if (this.Layer > (this.editedLevel.LayerCount - 1)) {
+                this.Layer = (this.editedLevel.LayerCount - 1);
             }
             settingLevel = false;
             this.levelEditorPanel.Refresh(true);
@@ -902,7 +902,7 @@ namespace ProjectFluidEditor.GUI
         }
 
         private void fillLayer(object sender, EventArgs e) {
-            EditorLevel level = this.lv;
+            EditorLevel level = this.editedLevel;
             if (level == null) {
                 // no level to fill
                 return;

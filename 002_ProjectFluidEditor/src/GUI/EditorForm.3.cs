@@ -173,9 +173,9 @@ namespace ProjectFluidEditor.GUI
 		private List<TileBitmapItem> CreateTileBitmapItems(uint l)
 		{
 			List<TileBitmapItem> l2 = new List<TileBitmapItem>();
-			for (uint x = 0; x < lv.Width; x++)
+			for (uint x = 0; x < editedLevel.Width; x++)
 			{
-				for (uint z = 0; z < lv.Depth; z++)
+				for (uint z = 0; z < editedLevel.Depth; z++)
 				{
 					l2.Add(new TileBitmapItem(x, l, z));
 				}
@@ -223,17 +223,17 @@ namespace ProjectFluidEditor.GUI
 		public void SetTitle()
 		{
 			string appName = $"{EditorManager.ApplicationName} v{EditorManager.VersionName}";
-			if (EditorManager.LevelpackMgr.LevelpackLoaded == false || lv == null)
+			if (EditorManager.LevelpackMgr.LevelpackLoaded == false || editedLevel == null)
 			{
 				Text = appName;
 			}
 			else
-				Text = $"[{EditorManager.LevelpackMgr.LevelpackName}/{lv.Index} - {lv.Name}] {appName}";
+				Text = $"[{EditorManager.LevelpackMgr.LevelpackName}/{editedLevel.Index} - {editedLevel.Name}] {appName}";
 		}
 
 		public void UpdateLevelDisplay(bool resetPos)
 		{
-			if (lv == null)
+			if (editedLevel == null)
 			{
 				// The cells of the level shown before are taken off the grid.
 				RepopulateLevelGrid_Reset();
@@ -242,14 +242,14 @@ namespace ProjectFluidEditor.GUI
 
 			settingLevel = true;
 
-			nudChangeCurrentLayer.Maximum = lv.LayerCount - 1;
-			tbChangeCurrentLayer.Maximum = (int) lv.LayerCount - 1;
+			nudChangeCurrentLayer.Maximum = editedLevel.LayerCount - 1;
+			tbChangeCurrentLayer.Maximum = (int) editedLevel.LayerCount - 1;
 
 			SetTitle();
 
-			if (Layer > lv.LayerCount - 1)
+			if (Layer > editedLevel.LayerCount - 1)
 			{
-				Layer = lv.LayerCount - 1;
+				Layer = editedLevel.LayerCount - 1;
 			}
 
 			// Flush Reference to prior Level Items

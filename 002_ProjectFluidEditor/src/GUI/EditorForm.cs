@@ -76,7 +76,7 @@ namespace ProjectFluidEditor.GUI
         Tile lastBrushTile = new EmptyTile(0, 0, 0);
         TileType lastSelectedTileType = TileType.SolidBlock;
 
-        EditorLevel lv = null; //the level to edit
+        EditorLevel editedLevel = null; //the level to edit
 
         /// <summary>
         /// settingLevel and the other "setting" flags mark programmatic control changes, so the
@@ -567,7 +567,7 @@ namespace ProjectFluidEditor.GUI
         /// </summary>
         public EditorLevel Level
         {
-            get { return lv; }
+            get { return editedLevel; }
             set
             {
                 // The toolbar and the level menu are usable only while a level is set. Assigning
@@ -581,8 +581,8 @@ namespace ProjectFluidEditor.GUI
                     levelPropertiesForm.Close();
                     levelPropertiesForm = null;
                 }
-                lv = value;
-                // LevelLoaded runs after lv is assigned, so it sees the new level.
+                editedLevel = value;
+                // LevelLoaded runs after editedLevel is assigned, so it sees the new level.
                 LevelLoaded();
             }
         }
