@@ -80,22 +80,22 @@ namespace ProjectFluid
         /// </summary>
         public void DrawSingleAssumeStateSet(Vector3 centerA, Vector3 centerB, float thickness)
         {
-            Vector3 C = GameManager.Camera.Position;
+            Vector3 cameraPos = GameManager.Camera.Position;
             // Link direction; the quad widens perpendicular to it and to the view ray.
-            Vector3 ZZZ = centerA - centerB;
+            Vector3 linkDir = centerA - centerB;
 
-            Vector3 e10 = centerA - C;
+            Vector3 camToA = centerA - cameraPos;
             // The cross of view ray and link direction faces the camera, so the strip reads as a
             // billboarded ribbon. If the camera sits on the link's line the cross is zero and
             // Normalize yields NaN.
-            Vector3 HalfHor = Vector3.Cross(e10, ZZZ);
+            Vector3 HalfHor = Vector3.Cross(camToA, linkDir);
             HalfHor.Normalize();
             HalfHor *= thickness;
 
             // Each end uses its own view ray, so the ribbon stays camera-facing at both ends under
             // perspective.
-            Vector3 e22 = centerB - C;
-            Vector3 HalfHorB = Vector3.Cross(e22, ZZZ);
+            Vector3 camToB = centerB - cameraPos;
+            Vector3 HalfHorB = Vector3.Cross(camToB, linkDir);
             HalfHorB.Normalize();
             HalfHorB *= thickness;
 
@@ -119,16 +119,16 @@ namespace ProjectFluid
         /// </summary>
         public void DrawSingleAssumeStateSet(Vector3 centerA, Vector3 centerB, float thicknessA, float thicknessB)
         {
-            Vector3 C = GameManager.Camera.Position;
-            Vector3 ZZZ = centerA - centerB;
+            Vector3 cameraPos = GameManager.Camera.Position;
+            Vector3 linkDir = centerA - centerB;
 
-            Vector3 e10 = centerA - C;
-            Vector3 HalfHor = Vector3.Cross(e10, ZZZ);
+            Vector3 camToA = centerA - cameraPos;
+            Vector3 HalfHor = Vector3.Cross(camToA, linkDir);
             HalfHor.Normalize();
             HalfHor *= thicknessA;
 
-            Vector3 e22 = centerB - C;
-            Vector3 HalfHorB = Vector3.Cross(e22, ZZZ);
+            Vector3 camToB = centerB - cameraPos;
+            Vector3 HalfHorB = Vector3.Cross(camToB, linkDir);
             HalfHorB.Normalize();
             HalfHorB *= thicknessB;
 
