@@ -263,24 +263,24 @@ namespace ProjectFluid
             EffectParameters.SetupStandardEffectParameters_NoWorld(this.effect_);
 
             var cam = GameManager.Camera.Position;
-            var a = centerA - centerB;
-            var dia = centerA - cam;
+            var beamDir = centerA - centerB;
+            var camToA = centerA - cam;
             // Each end's width vector is perpendicular to both the beam and the view ray at that
             // end, so the quad faces the camera. If the two are parallel, Normalize yields NaN.
-            var da = Vector3.Cross(dia, a);
-            da.Normalize();
-            da *= thickness;
-            var dib = centerB - cam;
-            var db = Vector3.Cross(dib, a);
-            db.Normalize();
-            db *= thickness;
+            var halfWidthA = Vector3.Cross(camToA, beamDir);
+            halfWidthA.Normalize();
+            halfWidthA *= thickness;
+            var camToB = centerB - cam;
+            var halfWidthB = Vector3.Cross(camToB, beamDir);
+            halfWidthB.Normalize();
+            halfWidthB *= thickness;
             
             // While the fade-in runs, the far end grows from the weapon anchor toward the shot.
             if (fadeinTTL >= 0)
                 centerB = Vector3.Lerp(centerA, centerB, 1.0f - fadeinTTL / START_TIME);
 
-            effect_.Parameters["A_DIAG"].SetValue(da);
-            effect_.Parameters["B_DIAG"].SetValue(db);
+            effect_.Parameters["A_DIAG"].SetValue(halfWidthA);
+            effect_.Parameters["B_DIAG"].SetValue(halfWidthB);
 
             effect_.Parameters["A_POS"].SetValue(centerA);
             effect_.Parameters["B_POS"].SetValue(centerB);
