@@ -66,14 +66,14 @@ namespace ProjectFluid
                 effect.Parameters["UV_OFFSET"].SetValue(UVOffset);
                 // Projects the owner's center to normalized device space, then maps X and Y from
                 // -1..1 to 0..1.
-                Vector4 vector4 = Vector4.Transform(this.OrientedOwner.Position, GameManager.Camera.ViewProjection);
-                vector4.X /= vector4.W;
-                vector4.Y /= vector4.W;
-                vector4.Z /= vector4.W;
+                Vector4 ndcCenter = Vector4.Transform(this.OrientedOwner.Position, GameManager.Camera.ViewProjection);
+                ndcCenter.X /= ndcCenter.W;
+                ndcCenter.Y /= ndcCenter.W;
+                ndcCenter.Z /= ndcCenter.W;
                 // The on-screen size shrinks with depth, and the third component passes the
                 // inverse half-size to the shader.
-                float width = this.OrientedOwner.Scale / vector4.Z;
-                effect.Parameters["CENTER_UV"].SetValue(new Vector3((vector4.X + 1f) * 0.5f, (vector4.Y + 1f) * 0.5f, 1f / (width * 0.5f)));
+                float width = this.OrientedOwner.Scale / ndcCenter.Z;
+                effect.Parameters["CENTER_UV"].SetValue(new Vector3((ndcCenter.X + 1f) * 0.5f, (ndcCenter.Y + 1f) * 0.5f, 1f / (width * 0.5f)));
                 DebugRenderer renderer = GameManager.Renderer;
                 // Depth clamping needs both HDR above level 1 and a shot quality above 0, and only
                 // then binds the depth target.
