@@ -27,9 +27,9 @@ namespace QUARAREN.GUI
             label1.Text = text;
             comboBox.Items.Clear();
             // A null sequence throws here.
-            foreach (object obj2 in Items)
+            foreach (object item in Items)
             {
-                comboBox.Items.Add(obj2);
+                comboBox.Items.Add(item);
             }
         }
 
