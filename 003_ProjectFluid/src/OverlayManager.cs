@@ -336,30 +336,30 @@ namespace ProjectFluid {
         /// A null overlay removes the key. Returns whether an overlay already existed under the
         /// key, and marks info boxes as replacements so they skip their fade-in.
         /// </summary>
-        public bool Set(string it, Overlay ob) {
-            if (ob == null) {
-                items.Remove(it);
+        public bool Set(string key, Overlay overlay) {
+            if (overlay == null) {
+                items.Remove(key);
                 return true;
             } else {
                 Overlay oldOverlay;
-                items.TryGetValue(it, out oldOverlay);
+                items.TryGetValue(key, out oldOverlay);
 
                 bool existsAlready = oldOverlay != null;
 
-                items[it] = ob;
+                items[key] = overlay;
 
-                if (ob is InfoTextOverlay) {
-                    (ob as InfoTextOverlay).setReplaced(existsAlready);
+                if (overlay is InfoTextOverlay) {
+                    (overlay as InfoTextOverlay).setReplaced(existsAlready);
                 }
 
                 return existsAlready;
             }
         }
 
-        public Overlay Get(string it) {
-            Overlay fnd;
-            if (items.TryGetValue(it, out fnd)) {
-                return fnd;
+        public Overlay Get(string key) {
+            Overlay found;
+            if (items.TryGetValue(key, out found)) {
+                return found;
             } else return null;
         }
 
