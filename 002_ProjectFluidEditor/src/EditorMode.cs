@@ -1,0 +1,12 @@
+namespace ProjectFluidEditor
+{
+    /// <summary>
+    /// The three editor modes.
+    /// </summary>
+    public enum EditorMode
+    {
+        TileType,
+        TileTexture,
+        ZoneDisplay,
+    }
+}
