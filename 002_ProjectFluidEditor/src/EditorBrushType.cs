@@ -15,14 +15,4 @@ namespace ProjectFluidEditor
         Brush15,
         Fill2D,
     }
-
-    /// <summary>
-    /// The three editor modes.
-    /// </summary>
-    public enum EditorMode
-    {
-        TileType,
-        TileTexture,
-        ZoneDisplay,
-    }
 }
