@@ -53,5 +53,22 @@ namespace ProjectFluid.Tests.Game
             Assert.Equal(ms.Length, ms.Position);
             Assert.Equal("target", ((MovableBlockTile)TileLibrary.CreateFromStream(new StreamOperator(new MemoryStream(Bytes(movable)), true, null), Tile.LevelSaveVersion, false)).TargetID);
         }
+
+        /// <summary>
+        /// An achievement trigger turns into the invisible trigger it loads as, still stopping the
+        /// music, and a point light with the default attenuation stores the distance where it
+        /// reaches 1/100.
+        /// </summary>
+        [Fact]
+        public void ATileLoadsWithTheSettingsItWasSavedWith()
+        {
+            GameRun.Start();
+            AchievementTriggerTile trigger = (AchievementTriggerTile)TileLibrary.Create(TileType.AchievementTrigger, 1, 2, 3, 1);
+            trigger.TAStopMusic = true;
+            Assert.True(new InvisibleTriggerTile(trigger).TAStopMusic);
+
+            Tile light = TileLibrary.CreateFromStream(new StreamOperator(new MemoryStream(Bytes(new PointLightTile(1, 2, 3))), true, null), Tile.LevelSaveVersion, false);
+            Assert.Equal(100f, ((PointLightTile)light).Range, 3);
+        }
     }
 }
