@@ -70,9 +70,9 @@ namespace ProjectFluid
                 ndcCenter.X /= ndcCenter.W;
                 ndcCenter.Y /= ndcCenter.W;
                 ndcCenter.Z /= ndcCenter.W;
-                // The on-screen size shrinks with depth, and the third component passes the
-                // inverse half-size to the shader.
-                float width = this.OrientedOwner.Scale / ndcCenter.Z;
+                // The on-screen size shrinks with the view depth W, and the third component passes
+                // the inverse half-size to the shader.
+                float width = this.OrientedOwner.Scale / ndcCenter.W;
                 effect.Parameters["CENTER_UV"].SetValue(new Vector3((ndcCenter.X + 1f) * 0.5f, (ndcCenter.Y + 1f) * 0.5f, 1f / (width * 0.5f)));
                 DebugRenderer renderer = GameManager.Renderer;
                 // Depth clamping needs both HDR above level 1 and a shot quality above 0, and only
