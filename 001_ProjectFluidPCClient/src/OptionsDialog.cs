@@ -179,10 +179,13 @@ namespace ProjectFluid_PCClient {
         }
 
         /// <summary>
-        /// Resolution is chosen first. A different adapter index at the end re-lists resolutions
-        /// and picks the largest, so the stored size only holds when the adapter stays the same.
+        /// The adapter is chosen first, since a different adapter index re-lists resolutions and
+        /// picks the largest; the stored resolution is then chosen from that adapter's list.
         /// </summary>
         private void SetProfileSettings(GameSettingsTable opts) {
+            opts.AdapterIndex = System.Math.Min(comboBoxScreenSelect.Items.Count - 1, opts.AdapterIndex);
+            comboBoxScreenSelect.SelectedIndex = opts.AdapterIndex;
+
             string resString = opts.Width + "x" + opts.Height;
             if (comboBoxScreenResolution.Items.Contains(resString)) {
                 comboBoxScreenResolution.SelectedIndex = comboBoxScreenResolution.Items.IndexOf(resString);
@@ -199,9 +202,6 @@ namespace ProjectFluid_PCClient {
 
             opts.WindowMode = (WindowMode)System.Math.Min(comboBoxWindowMode.Items.Count - 1, (int)opts.WindowMode);
             comboBoxWindowMode.SelectedIndex = (int)opts.WindowMode;
-
-            opts.AdapterIndex = System.Math.Min(comboBoxScreenSelect.Items.Count - 1, opts.AdapterIndex);
-            comboBoxScreenSelect.SelectedIndex = opts.AdapterIndex;
         }
 
         public GameSettingsTable Options {
