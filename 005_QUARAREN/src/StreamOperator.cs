@@ -152,6 +152,22 @@ namespace QUARAREN
 			{
 				throw new EndOfStreamException("The array length exceeds the remaining length of the stream.");
 			}
+			if (!stream.CanSeek)
+			{
+				// The remaining length is unknown, so the array only grows as bytes actually arrive.
+				MemoryStream received = new MemoryStream();
+				byte[] part = new byte[65536];
+				int read;
+				while (received.Length < length && (read = stream.Read(part, 0, (int)Math.Min(part.Length, length - received.Length))) > 0)
+				{
+					received.Write(part, 0, read);
+				}
+				if (received.Length != length)
+				{
+					throw new EndOfStreamException("The stream ended before the whole array was read.");
+				}
+				return encoder != null ? encoder.Encode(received.ToArray()) : received.ToArray();
+			}
 
 			return ReadFromStream(length, false);
 		}

@@ -146,6 +146,20 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void PlainOperatorOnASocketRefusesAnArrayLongerThanWhatArrives()
+        {
+            Socket a, b;
+            SocketPair(out a, out b);
+            var ms = new MemoryStream();
+            new StreamOperator(ms, true, null).Write(200000000); // a 200 MB array length, then only three bytes
+            a.Send(ms.ToArray()); a.Send(new byte[] { 1, 2, 3 });
+            a.Shutdown(SocketShutdown.Send);
+            var receiver = new StreamOperator(new NetworkStream(b), true, null);
+            Assert.Throws<EndOfStreamException>(() => receiver.ReadBytes());
+            a.Close(); b.Close();
+        }
+
+        [Fact]
         public void EncodedOperatorKeepsPlainTextOffTheWire()
         {
             Socket a, b;
