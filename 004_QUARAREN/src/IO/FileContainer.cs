@@ -22,9 +22,9 @@ namespace QUARAREN.IO
         /// </summary>
         public string ContainerMaskDir = @"C:\GES\GFileContainers";
         /// <summary>
-        /// Decoded working copy of a loaded container.
+        /// Decoded working copy of a loaded container, named uniquely for this instance.
         /// </summary>
-        private readonly string tempContainerPath = Path.Combine(Path.GetTempPath(), "GFCTMP");
+        private readonly string tempContainerPath = Path.Combine(Path.GetTempPath(), "GFCTMP" + Guid.NewGuid().ToString("N"));
         public List<string> Folders=new List<string>();
         public List<string> FoldersAndContent=new List<string>();
         public List<string> FoldersAndFiles=new List<string>();
@@ -55,12 +55,13 @@ namespace QUARAREN.IO
         }
 
         /// <summary>
-        /// Clears the selection and returns to disk mode. maskName, rootDir and containerDir are
-        /// kept.
+        /// Clears the selection, deletes the decoded working copy and returns to disk mode.
+        /// maskName, rootDir and containerDir are kept.
         /// </summary>
         public void Reset()
         {
             loadedFromContainer = false;
+            File.Delete(tempContainerPath);
             Folders = new List<string>();
             FoldersAndContent = new List<string>();
             FoldersAndFiles = new List<string>();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using QUARAREN;
 using QUARAREN.IO;
@@ -9,7 +10,7 @@ using Xunit;
 namespace ProjectFluid.Tests.Quararen
 {
     /// <summary>
-    /// FileContainer shares one decoded working copy in the temp folder, so these run in one class.
+    /// Each FileContainer decodes a loaded container into its own working copy in the temp folder.
     /// </summary>
     public class ContainerTests
     {
@@ -122,6 +123,24 @@ namespace ProjectFluid.Tests.Quararen
                     fc.RestoreContainer(dir.Sub(name), null);
                     AssertRestored(dir.Sub(name));
                 }
+            }
+        }
+
+        [Fact]
+        public void ResetDeletesTheDecodedWorkingCopy()
+        {
+            using (var dir = new TempDir())
+            {
+                MakeTree(dir);
+                byte[] key = Encoding.UTF8.GetBytes("container password");
+                Selection(dir).SaveContainerWithChainEncoding(dir.Sub("chain.gfc"), true, SecurityLevel.High, key);
+                string[] before = Directory.GetFiles(Path.GetTempPath(), "GFCTMP*");
+                var fc = new FileContainer(false, new Logger(), true);
+                fc.LoadContainer(dir.Sub("chain.gfc"), key);
+                string[] added = Directory.GetFiles(Path.GetTempPath(), "GFCTMP*").Except(before).ToArray();
+                Assert.NotEmpty(added);
+                fc.Reset();
+                Assert.DoesNotContain(added, File.Exists);
             }
         }
 
