@@ -41,7 +41,7 @@ namespace QUARAREN.Security
                 cBox[(Byte)(i + changeIndexByte)] = (Byte)i;
             }
 
-            sBox = baseSBox;
+            sBox = (Byte[])baseSBox.Clone();
             changeIndexByte = keyCode.GetNextByte();
             for (int i = 0; i < 256; i++)
             {

@@ -23,7 +23,7 @@ namespace QUARAREN.Security
             {
                 cBox[i] = (byte)(i + key);
             }
-            sBox = baseSBox;
+            sBox = (byte[])baseSBox.Clone();
             key = keyCode.GetNextByte();
             for (int i = 0; i < 256; i++)
             {

@@ -94,6 +94,19 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void RekeyedChainEncoderAndDecoderMatchFreshOnes()
+        {
+            byte[] password = Encoding.UTF8.GetBytes("secret"), salt = new byte[20];
+            byte[] plain = Encoding.UTF8.GetBytes("a level name");
+            var encoder = new ChainEncoder(password, salt, SecurityLevel.High);
+            encoder.SetKeyCode(new KeyCode(password, salt));
+            Assert.Equal(plain, new ChainDecoder(password, salt, SecurityLevel.High).Encode(encoder.Encode(plain)));
+            var decoder = new ChainDecoder(password, salt, SecurityLevel.High);
+            decoder.SetKeyCode(new KeyCode(password, salt));
+            Assert.Equal(plain, decoder.Encode(new ChainEncoder(password, salt, SecurityLevel.High).Encode(plain)));
+        }
+
+        [Fact]
         public void DamagedStreamWithTooLongArrayThrows()
         {
             var ms = new MemoryStream();
