@@ -233,9 +233,9 @@ namespace QUARAREN.IO
             // dictionary itself would throw.
             foreach (string file in virtualFiles.Keys.ToList())
             {
-                // Matching is a plain string prefix test, so "maps" also removes "maps2\\x.dat"; a
-                // key equal to the prefix itself is kept because it must be longer.
-                if (file.Length > virtualDirPath.Length && file.Substring(0, virtualDirPath.Length) == virtualDirPath)
+                // Only keys that start with the path and a "\\" match, so "maps" keeps "maps2\\x.dat"
+                // and a key equal to the path itself.
+                if (file.Length > virtualDirPath.Length && file.Substring(0, virtualDirPath.Length + 1) == virtualDirPath + "\\")
                 {
                     RemoveFileFromRAM(file);
                 }

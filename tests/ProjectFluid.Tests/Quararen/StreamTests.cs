@@ -150,5 +150,23 @@ namespace ProjectFluid.Tests.Quararen
                 Assert.Equal("first map", new StreamReader(provider.GetStream("maps\\m1.dat").UnderlyingStream).ReadToEnd());
             }
         }
+
+        [Fact]
+        public void DataProviderRemovesADirectoryButNotItsNamesake()
+        {
+            using (var dir = new TempDir())
+            {
+                dir.File("maps/m1.dat", "first map");
+                dir.File("maps2/m2.dat", "second map");
+                var provider = new DataProvider(dir.Path, true, new Logger());
+                provider.LoadDirectoryToRAM("maps");
+                provider.LoadDirectoryToRAM("maps2");
+                File.Delete(dir.Sub("maps/m1.dat"));
+                File.Delete(dir.Sub("maps2/m2.dat"));
+                provider.RemoveDirectoryFromRAM("maps");
+                Assert.Null(provider.GetStream("maps\\m1.dat"));
+                Assert.Equal("second map", new StreamReader(provider.GetStream("maps2\\m2.dat").UnderlyingStream).ReadToEnd());
+            }
+        }
     }
 }
