@@ -965,9 +965,9 @@ namespace QUARAREN.GUI
         {
             if (PopUpWhenDoubleClicked)
             {
-                // Compares panel-local mouse coordinates with this control's location in its
-                // parent.
-                if (this.Enabled && this.Visible && e.Button == MousePopUpButton && e.X > this.Location.X && e.X < this.Location.X + this.Size.Width && e.Y > this.Location.Y && e.Y < this.Location.Y + this.Size.Height)
+                // The mouse position is local to the draw area, so it is checked against this
+                // control's own size.
+                if (this.Enabled && this.Visible && e.Button == MousePopUpButton && e.X >= 0 && e.X < this.Size.Width && e.Y >= 0 && e.Y < this.Size.Height)
                 {
                     // The popup shares this panel's values by reference.
                     BitMapItemZoomForm newBitmapItemZoomForm = new BitMapItemZoomForm(privateValues.description, this);

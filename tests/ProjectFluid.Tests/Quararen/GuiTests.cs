@@ -85,6 +85,22 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void BitMapItemZoomPanelAwayFromItsParentsOriginPopsUpOnDoubleClick()
+        {
+            using (var form = new Form())
+            {
+                var panel = new BitMapItemZoomPanel("Level", 0.5f, 4f) { Location = new Point(200, 150) };
+                form.Controls.Add(panel);
+                form.Show();
+                Raise(panel.Controls.OfType<PictureBox>().Single(), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0));
+                BitMapItemZoomForm popup = Application.OpenForms.OfType<BitMapItemZoomForm>().SingleOrDefault();
+                Assert.NotNull(popup);
+                popup.Close();
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void BitMapManagerGroupsFolderImagesByItemAndState()
         {
             using (var dir = new TempDir())
