@@ -26,11 +26,12 @@ namespace QUARAREN.GUI
         private Keys pressedKeyY;
 
         /// <summary>
-        /// Last cursor position handled by OnMovedCursor; a repeat of it is ignored.
+        /// Last cursor position handled by OnMovedCursor or painted by Refresh; a repeat of it is
+        /// ignored.
         /// </summary>
         private Point lastMovedLocation;
         /// <summary>
-        /// Cursor position of the last full redraw; panning offsets are measured from here.
+        /// Cursor position of the last Refresh; panning offsets are measured from here.
         /// </summary>
         private Point lastPaintedLocation;
 
@@ -472,6 +473,7 @@ namespace QUARAREN.GUI
             // This runs even when the drawing was skipped, so drawnBitmap must already exist by
             // then.
             drawnBmpLowRes = new Bitmap(drawnBitmap, drawnBitmap.Width / 2, drawnBitmap.Height / 2);
+            lastMovedLocation = lastPaintedLocation = privateValues._cursorLocation;
             isRefreshing = false;
             // Restarting the timer postpones the periodic catch-up redraw until a full interval
             // after this paint.

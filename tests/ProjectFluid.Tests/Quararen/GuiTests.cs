@@ -101,6 +101,26 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void BitMapItemZoomPanelShowsTheFullFrameAfterAScroll()
+        {
+            using (var form = new Form())
+            {
+                var panel = new BitMapItemZoomPanel("Level", 0.5f, 4f);
+                form.Controls.Add(panel);
+                form.Show();
+                typeof(BitMapItemZoomPanel).GetProperty("DefaultMatrixSize").SetValue(panel, new Size(2000, 2000));
+                panel.UpdateZoomPanel();
+                HScrollBar scrollBar = panel.Controls.OfType<HScrollBar>().Single();
+                scrollBar.Value = 5; // a small pan, below the full redraw threshold
+                typeof(BitMapItemZoomPanel).GetMethod("hScrollBar_Scroll", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(panel, new object[] { scrollBar, new ScrollEventArgs(ScrollEventType.SmallIncrement, 5) });
+                object drawnBitmap = typeof(BitMapItemZoomPanel).GetField("drawnBitmap", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                Assert.Same(drawnBitmap, panel.Controls.OfType<PictureBox>().Single().Image);
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void BitMapManagerGroupsFolderImagesByItemAndState()
         {
             using (var dir = new TempDir())
