@@ -30,6 +30,7 @@ namespace QUARAREN.Net {
         }
         private byte[] asyncBuffer = null;
         private int asyncBufferIndex = 0;
+        private int asyncLength = 0;
         private bool readingAsync = false;
 
         #region SynchroniseOptions
@@ -484,12 +485,14 @@ namespace QUARAREN.Net {
             readMutex.WaitOne();
             try {
                 if (length > 0) {
-                    byte[] recievedBytes = new byte[length];
+                    byte[] recievedBytes = new byte[readCollectedBytes ? length : Math.Min(length, 65536)];
                     if (!readCollectedBytes) {
                         int received = 0;
                         while (received < length) {
-                            int count = baseSocket.Receive(recievedBytes, received, length - received, SocketFlags.None);
-                            if (count == 0) break;
+                            // the array grows only as bytes arrive, so a peer's length alone cannot exhaust memory
+                            if (received == recievedBytes.Length) Array.Resize(ref recievedBytes, (int)Math.Min(length, 2L * received));
+                            int count = baseSocket.Receive(recievedBytes, received, recievedBytes.Length - received, SocketFlags.None);
+                            if (count == 0) throw new EndOfStreamException("The socket closed before all " + length + " bytes arrived.");
                             received += count;
                         }
                         if (encoder != null) return encoder.Encode(recievedBytes);
@@ -514,7 +517,8 @@ namespace QUARAREN.Net {
                     if (length >= 0) return ReadFromStream(length, false);
                     length = ReadInt32();
                     asyncBufferIndex = 0;
-                    asyncBuffer = new byte[length];
+                    asyncLength = length;
+                    asyncBuffer = new byte[Math.Min(length, 65536)];
                     StateObject state = new StateObject();
                     state.workSocket = baseSocket;
                     readingAsync = true;
@@ -536,6 +540,7 @@ namespace QUARAREN.Net {
                 Socket socket = state.workSocket;
                 int bytesRead = socket.EndReceive(ar);
                 if (bytesRead > 0) {
+                    if (asyncBufferIndex + bytesRead > asyncBuffer.Length) Array.Resize(ref asyncBuffer, (int)Math.Min(asyncLength, 2L * asyncBuffer.Length));
                     if (bytesRead == state.buffer.Length)
                         state.buffer.CopyTo(asyncBuffer, asyncBufferIndex);
                     else {
@@ -543,7 +548,7 @@ namespace QUARAREN.Net {
                             asyncBuffer[asyncBufferIndex + i] = state.buffer[i];
                     }
                     asyncBufferIndex += bytesRead;
-                    if (asyncBufferIndex < asyncBuffer.Length)
+                    if (asyncBufferIndex < asyncLength)
                         socket.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None, ReadCallback, state);
                     else
                         readingAsync = false;

@@ -160,6 +160,20 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void NetworkOperatorRefusesAnArrayLongerThanWhatArrives()
+        {
+            Socket a, b;
+            SocketPair(out a, out b);
+            var ms = new MemoryStream();
+            new StreamOperator(ms, true, null).Write(200000000); // a 200 MB array length, then only three bytes
+            a.Send(ms.ToArray()); a.Send(new byte[] { 1, 2, 3 });
+            a.Shutdown(SocketShutdown.Send);
+            var receiver = new NetworkStreamOperator(b, true, new Logger());
+            Assert.Throws<EndOfStreamException>(() => receiver.ReadBytes());
+            a.Close(); b.Close();
+        }
+
+        [Fact]
         public void EncodedOperatorKeepsPlainTextOffTheWire()
         {
             Socket a, b;
