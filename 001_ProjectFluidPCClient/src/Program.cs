@@ -232,10 +232,10 @@ namespace ProjectFluid_PCClient
                                 defaultProfile = profileName;
                             }
 
-                            profileNames.Add(iD, profileName);
-                            // Two files with the same profile name make this Add throw after
-                            // profileNames already holds the ID, so the two maps no longer agree.
+                            // A null name (failed read) or a name already taken throws here,
+                            // before profileNames holds the ID, so the two maps still agree.
                             profileIDs.Add(profileName, iD);
+                            profileNames.Add(iD, profileName);
                         }
                         catch (Exception e)
                         {

@@ -46,6 +46,19 @@ namespace ProjectFluid.Tests.Launcher
         }
 
         [Fact]
+        public void AnUnreadableOnlyProfileIsReportedAndTheStartAsksForANewName()
+        {
+            Directory.CreateDirectory(DataDir + "/ProfileData");
+            // a name longer than the file
+            File.WriteAllBytes(DataDir + "/ProfileData/123.profile", new byte[] { 0, 1, 0, 0 });
+
+            var seen = Main(true);
+
+            // the read failure, then the file reported, then the first start's question
+            Assert.Equal(new[] { "Error", "Create Profile" }, seen.Skip(1));
+        }
+
+        [Fact]
         public void ProfileDialogCreatesRenamesResetsAndDeletes()
         {
             long idC = 0;
