@@ -1042,8 +1042,7 @@ namespace ProjectFluidEditor
                     File.Copy(constantsPath, exportDirectories[i] + "\\GameConstants.bin", true);
 
                     // copy materials file
-                    constantsPath = GetLevelDataPath() + "\\Materials.bin";
-                    File.Copy(constantsPath, exportDirectories[i] + "\\Materials.bin", true);
+                    File.Copy(GetLevelDataPath() + "\\Materials.bin", exportDirectories[i] + "\\Materials.bin", true);
                 }
 
                 // InfoTextManager is null until the game manager has created it, for example on

@@ -168,6 +168,28 @@ namespace ProjectFluid.Tests.Editor
         }
 
         [Fact]
+        public void AnExportCopiesTheGameConstantsIntoEveryExportFolder()
+        {
+            byte[] constants = null;
+            Run(f =>
+            {
+                // each constant as the editor reads it: two lines, the value, one line
+                File.WriteAllLines(EditorManager.GetLevelDataPath() + "/GameConstants.txt", Enumerable.Range(0, 46)
+                    .SelectMany(i => new[] { "", "", i < 7 ? "1" : i == 7 ? "font" : "0.5", "" }));
+                File.Copy(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Materials.bin"), EditorManager.GetLevelDataPath() + "/Materials.bin");
+                foreach (string build in new[] { "Debug", "Release" })
+                    Directory.CreateDirectory(ExportFolder(build));
+
+                // the first step of every export
+                FromExportFolder(EditorManager.CreateConfigFiles);
+                constants = File.ReadAllBytes(EditorManager.GetLevelDataPath() + "/GameConstants.bin");
+            });
+
+            foreach (string build in new[] { "Debug", "Release" })
+                Assert.Equal(constants, File.ReadAllBytes(Path.Combine(ExportFolder(build), "GameConstants.bin")));
+        }
+
+        [Fact]
         public void TitleMenuAndCreditsLevelsExportToTheSpecialLevels()
         {
             Run(f =>
