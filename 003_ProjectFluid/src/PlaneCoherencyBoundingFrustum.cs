@@ -47,9 +47,9 @@ namespace ProjectFluid
         }
 
         /// <summary>
-        /// Bits set in maskedPlanes are counted as passed without testing. A plane the box
-        /// straddles is added to maskedPlanesOut; on Disjoint the out mask is whatever was gathered
-        /// before the early return.
+        /// Bits set in maskedPlanes are counted as passed without testing. A plane the box lies
+        /// fully inside is added to maskedPlanesOut; on Disjoint the out mask is whatever was
+        /// gathered before the early return.
         /// </summary>
         public ContainmentType Contains(BoundingBox bb, UInt32 maskedPlanes, out UInt32 maskedPlanesOut)
         {
@@ -76,14 +76,14 @@ namespace ProjectFluid
                     case PlaneIntersectionType.Front:
                         return ContainmentType.Disjoint;
 
-                    case PlaneIntersectionType.Intersecting:
-                        // Intersecting is counted as "in" here, so a box straddling every plane
-                        // still reports Contains.
+                    case PlaneIntersectionType.Back:
+                        // Back is fully inside this plane, so the box is counted as "in" and later
+                        // calls need not test the plane again.
                         totalIn++;
                         maskedPlanesOut |= iBit;
                         break;
 
-                    case PlaneIntersectionType.Back:
+                    case PlaneIntersectionType.Intersecting:
                         break;
                     default:
                         System.Diagnostics.Debug.Assert(false);
@@ -92,8 +92,8 @@ namespace ProjectFluid
 
             }
 
-            // Contains needs all six planes masked or straddled; any plane the box lies fully
-            // behind gives Intersects.
+            // Contains needs all six planes masked or lying fully inside; any plane the box
+            // straddles gives Intersects.
             return ((totalIn == 6) ? ContainmentType.Contains : ContainmentType.Intersects);
 
         }
@@ -121,12 +121,12 @@ namespace ProjectFluid
                         failPlaneHintOut = failPlaneHint;
                         return ContainmentType.Disjoint;
 
-                    case PlaneIntersectionType.Intersecting:
+                    case PlaneIntersectionType.Back:
                         totalIn++;
                         maskedPlanesOut |= (uint)(1 << failPlaneHint);
                         break;
 
-                    case PlaneIntersectionType.Back:
+                    case PlaneIntersectionType.Intersecting:
                         failPlaneHintOut = failPlaneHint;
                         break;
                     default:
@@ -156,12 +156,12 @@ namespace ProjectFluid
                         failPlaneHintOut = i;
                         return ContainmentType.Disjoint;
 
-                    case PlaneIntersectionType.Intersecting:
+                    case PlaneIntersectionType.Back:
                         totalIn++;
                         maskedPlanesOut |= (uint)iBit;
                         break;
 
-                    case PlaneIntersectionType.Back:
+                    case PlaneIntersectionType.Intersecting:
                         failPlaneHintOut = i;
                         break;
                     default:

@@ -13,7 +13,8 @@ namespace ProjectFluid.Tests.Game
 {
     /// <summary>
     /// The rules the jobs rest on: which levels are open, how a level's best statistics are kept,
-    /// the statistics files, death with rewind, and a pool's pull on the fluid spheres.
+    /// the statistics files, death with rewind, a pool's pull on the fluid spheres, and which view
+    /// frustum planes a box passes.
     /// </summary>
     [Collection("Play")]
     public class ProgressRuleTests
@@ -112,6 +113,31 @@ namespace ProjectFluid.Tests.Game
                 new object[] { gameBack.AccountId, gameBack.Jumps, gameBack.Deaths, gameBack.DeathsFallDown, gameBack.LevelStarts, gameBack.LevelFinishs,
                     gameBack.PlayTime, string.Join(",", gameBack.UnlockedLevels.OrderBy(l => l)), string.Join(",", gameBack.FinishedLevels),
                     gameBack.HiddenPaintingsFound.Single() });
+        }
+
+        [Fact]
+        public void TheViewFrustumMasksThePlanesABoxLiesInsideOf()
+        {
+            BoundingFrustum view = new BoundingFrustum(Matrix.CreateLookAt(Vector3.Zero, Vector3.Forward, Vector3.Up)
+                * Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2, 1f, 0.1f, 100f));
+            PlaneCoherencyBoundingFrustum frustum = new PlaneCoherencyBoundingFrustum(view);
+            // ten ahead: one in the middle, one across the left side
+            BoundingBox inside = new BoundingBox(new Vector3(-1, -1, -11), new Vector3(1, 1, -9));
+            BoundingBox acrossLeft = new BoundingBox(new Vector3(-11, -1, -11), new Vector3(-9, 1, -9));
+            uint all = 0x3F, allButLeft = all & ~(uint)PlaneCoherencyBoundingFrustum.PlaneBits.LEFT, masked;
+            int hint;
+
+            Assert.Equal(ContainmentType.Contains, view.Contains(inside));
+            Assert.Equal(ContainmentType.Intersects, view.Contains(acrossLeft));
+            Assert.Equal(ContainmentType.Contains, frustum.Contains(inside, 0, out masked));
+            Assert.Equal(all, masked);
+            Assert.Equal(ContainmentType.Intersects, frustum.Contains(acrossLeft, 0, out masked));
+            Assert.Equal(allButLeft, masked);
+            // the left plane tried first
+            Assert.Equal(ContainmentType.Contains, frustum.Contains(inside, 0, out masked, 0, out hint));
+            Assert.Equal(all, masked);
+            Assert.Equal(ContainmentType.Intersects, frustum.Contains(acrossLeft, 0, out masked, 0, out hint));
+            Assert.Equal(allButLeft, masked);
         }
 
         [Fact]
