@@ -43,12 +43,12 @@ namespace ProjectFluid.Statistics
             this.distSinceUpdate += distanceWalked;
             this.RecordingStatistics.WalkedDistance += distanceWalked;
             // distSinceUpdate is never reset, so once it passes the threshold every later call is
-            // forwarded. The walked distance is sent through OnTimeElapsed.
+            // forwarded to the global walked distance.
             if (this.distSinceUpdate > WALKING_DIST_STATS_UPDATE)
             {
                 if (this.isDeveloperLevel && !this.isSpecialLevel)
                 {
-                    GameManager.GameStatsMgr.OnTimeElapsed(distanceWalked);
+                    GameManager.GameStatsMgr.OnDistanceWalked(distanceWalked);
                 }
             }
         }

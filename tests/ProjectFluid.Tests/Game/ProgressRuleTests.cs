@@ -116,6 +116,34 @@ namespace ProjectFluid.Tests.Game
         }
 
         [Fact]
+        public void WalkingAddsToTheProfilesWalkedDistanceAndNotToItsPlayTime()
+        {
+            float profileWalked = 0, levelWalked = 0, profileTime = 0, levelTime = 0;
+            IEnumerable<object> Script()
+            {
+                yield return run.ToMenu();
+                yield return run.ChooseLevel(0);
+                GameStatistics profile = GameManager.GameStatsMgr.ProfileStatistics;
+                LevelPlayStatistics level = GameManager.Scene.LevelStatsMgr.RecordingStatistics;
+                float[] before = { profile.WalkedDistance, level.WalkedDistance, profile.PlayTime, level.LevelPlayTime };
+                run.Down(Keys.W);
+                yield return Until(() => level.WalkedDistance - before[1] > 3f, "the player to walk three units", 30);
+                run.Up(Keys.W);
+                yield return Until(() => run.Player.PlayerBody.LinearVelocity.Length() < 0.05f, "the player to stand");
+                // the profile read first, as a step is counted for the level first
+                profileWalked = profile.WalkedDistance - before[0];
+                levelWalked = level.WalkedDistance - before[1];
+                profileTime = profile.PlayTime - before[2];
+                levelTime = level.LevelPlayTime - before[3];
+            }
+            run.Play(Script());
+
+            // all but the level's first unit reaches the profile
+            Assert.InRange(profileWalked, levelWalked - 1.01f, levelWalked + 0.01f);
+            Assert.InRange(profileTime, 0f, levelTime + 0.01f);
+        }
+
+        [Fact]
         public void TheViewFrustumMasksThePlanesABoxLiesInsideOf()
         {
             BoundingFrustum view = new BoundingFrustum(Matrix.CreateLookAt(Vector3.Zero, Vector3.Forward, Vector3.Up)
