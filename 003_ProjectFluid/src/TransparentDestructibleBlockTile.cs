@@ -7,7 +7,7 @@ namespace ProjectFluid
     public class TransparentDestructibleBlockTile : TransparentBlockTile
     {
         /// <summary>
-        /// Saved with the tile but not passed to the created entity.
+        /// Saved with the tile and passed to the created entity.
         /// </summary>
         [Description("Specifies the initial health of the block. 0.0 means destructed."), Category("TransparentDestructibleBlockTile")]
         public float InitialHealth { get; set; }
@@ -44,8 +44,8 @@ namespace ProjectFluid
 
         public override List<Entity> CreateEntity(FluidScene scene)
         {
-            // The created entity receives only position, scene and block ID.
-            return new List<Entity>() { new TransparentBlockEntity(Position, scene, blockID, null, null) };
+            // The created entity receives position, scene, block ID and the initial health.
+            return new List<Entity>() { new TransparentDestructibleBlockEntity(Position, scene, blockID, InitialHealth) };
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using QUARAREN;
 using Xunit;
 
@@ -69,6 +70,29 @@ namespace ProjectFluid.Tests.Game
 
             Tile light = TileLibrary.CreateFromStream(new StreamOperator(new MemoryStream(Bytes(new PointLightTile(1, 2, 3))), true, null), Tile.LevelSaveVersion, false);
             Assert.Equal(100f, ((PointLightTile)light).Range, 3);
+        }
+
+        [Fact]
+        public void ATransparentDestructibleBlockTileMakesADestructibleBlockInItsLevel()
+        {
+            GameRun.Start();
+            string file = Path.Combine(GameRun.PackFolder, "3.level");
+            GameRun.WriteLevel(file, 3, new[] { Vector3.Zero, new Vector3(16, 1, 16) },
+                new PlayerTile(2, 1, 2, PlayerEntity.StartDir.Forward), new TransparentDestructibleBlockTile(5, 1, 5, 0.5f));
+            try
+            {
+                GameStateManager game = new GameStateManager(GameRun.Input, GameManager.Logger, GameState.INGAME);
+                game.SetNextLevel(3);
+                for (int i = 0; i < 400 && game.LevelState.State != IngameState.LEVEL; i++) game.Update(0.1f);
+                game.Update(0.1f);
+
+                Assert.Equal(3u, GameManager.Scene.Index);
+                Assert.Single(GameManager.Scene.AllSceneEntities.OfType<TransparentDestructibleBlockEntity>());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }
