@@ -276,9 +276,9 @@ namespace ProjectFluid {
 
 		public static FluidSceneHeader LoadHeader(uint index) {
 			StreamOperator stream = GameManager.FileStreamProvider.GetLevelLoadStream(index);
-			// skip to version number
-			for (int i=0; i<6; i++) stream.ReadInt32();
+			// version number, then skip the min and max bounds
 			var len = stream.ReadInt32();
+			for (int i=0; i<6; i++) stream.ReadInt32();
 			FluidSceneHeader header = LoadHeader(index, stream, len);
 			stream.Close();
 			return header;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using ProjectFluid.Statistics;
 using QUARAREN;
 using Xunit;
 
@@ -88,6 +89,32 @@ namespace ProjectFluid.Tests.Game
 
                 Assert.Equal(3u, GameManager.Scene.Index);
                 Assert.Single(GameManager.Scene.AllSceneEntities.OfType<TransparentDestructibleBlockEntity>());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ALevelPacksHeaderTellsALevelThatIsNoDeveloperLevel()
+        {
+            GameRun.Start();
+            string file = Path.Combine(GameRun.PackFolder, "3.level");
+            GameRun.WriteLevel(file, 3, new[] { Vector3.Zero, new Vector3(16, 1, 16) }, new PlayerTile(2, 1, 2, PlayerEntity.StartDir.Forward));
+            // the developer flag follows version, bounds, name, following levels and best statistics
+            byte[] bytes = File.ReadAllBytes(file);
+            StreamOperator header = new StreamOperator(new MemoryStream(bytes), true, null);
+            for (int i = 0; i < 7; i++) header.ReadInt32();
+            header.ReadString();
+            header.ReadInt32();
+            new LevelBestPossibleStatistics(header);
+            bytes[header.StreamPosition] = 0;
+            File.WriteAllBytes(file, bytes);
+            try
+            {
+                LevelPackManager pack = new LevelPackManager("Default", GameRun.PackFolder, GameRun.SpecialFolder);
+                Assert.False(pack.GetLevelHeader(3).IsDeveloperLevel);
             }
             finally
             {
