@@ -415,8 +415,7 @@ namespace ProjectFluid_PCClient
                                 GameSettingsTable callOptions;
                                 if (profileName != null)
                                 {
-                                    // Since profileName was set above, it is null only if
-                                    // ReadProfile returned null for the chosen profile.
+                                    // profileName was set above to a loaded or a new profile.
                                     callOptions = LoadProfileOpts(GetProfileID(profileName));
                                 }
                                 else
