@@ -146,31 +146,22 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
-        public void PlainOperatorOnASocketRefusesAnArrayLongerThanWhatArrives()
+        public void OperatorsOnASocketRefuseAnArrayLongerThanWhatArrives()
         {
-            Socket a, b;
-            SocketPair(out a, out b);
-            var ms = new MemoryStream();
-            new StreamOperator(ms, true, null).Write(200000000); // a 200 MB array length, then only three bytes
-            a.Send(ms.ToArray()); a.Send(new byte[] { 1, 2, 3 });
-            a.Shutdown(SocketShutdown.Send);
-            var receiver = new StreamOperator(new NetworkStream(b), true, null);
-            Assert.Throws<EndOfStreamException>(() => receiver.ReadBytes());
-            a.Close(); b.Close();
-        }
-
-        [Fact]
-        public void NetworkOperatorRefusesAnArrayLongerThanWhatArrives()
-        {
-            Socket a, b;
-            SocketPair(out a, out b);
-            var ms = new MemoryStream();
-            new StreamOperator(ms, true, null).Write(200000000); // a 200 MB array length, then only three bytes
-            a.Send(ms.ToArray()); a.Send(new byte[] { 1, 2, 3 });
-            a.Shutdown(SocketShutdown.Send);
-            var receiver = new NetworkStreamOperator(b, true, new Logger());
-            Assert.Throws<EndOfStreamException>(() => receiver.ReadBytes());
-            a.Close(); b.Close();
+            // the plain operator on a network stream, and the network operator with its own socket reads
+            foreach (Func<Socket, StreamOperator> receiverOn in new Func<Socket, StreamOperator>[] {
+                s => new StreamOperator(new NetworkStream(s), true, null), s => new NetworkStreamOperator(s, true, new Logger()) })
+            {
+                Socket a, b;
+                SocketPair(out a, out b);
+                var ms = new MemoryStream();
+                new StreamOperator(ms, true, null).Write(200000000); // a 200 MB array length, then only three bytes
+                a.Send(ms.ToArray()); a.Send(new byte[] { 1, 2, 3 });
+                a.Shutdown(SocketShutdown.Send);
+                StreamOperator receiver = receiverOn(b);
+                Assert.Throws<EndOfStreamException>(() => receiver.ReadBytes());
+                a.Close(); b.Close();
+            }
         }
 
         [Fact]
