@@ -69,7 +69,6 @@ namespace ProjectFluid
                 Vector4 ndcCenter = Vector4.Transform(this.OrientedOwner.Position, GameManager.Camera.ViewProjection);
                 ndcCenter.X /= ndcCenter.W;
                 ndcCenter.Y /= ndcCenter.W;
-                ndcCenter.Z /= ndcCenter.W;
                 // The on-screen size shrinks with the view depth W, and the third component passes
                 // the inverse half-size to the shader.
                 float width = this.OrientedOwner.Scale / ndcCenter.W;
