@@ -516,10 +516,9 @@ namespace QUARAREN.GUI
                 hScrollBar.Visible = true;
                 hScrollBar.Location = new Point(0, this.Size.Height - 18);
                 hScrollBar.Size = new Size(this.Width - 19, 17);
-                // Runs before drawPanel is resized, so the ranges are based on the previous panel
-                // size.
-                UpdateScrollBars();
                 drawPanel.Size = new Size(this.Width - 19, this.Height - 19);
+                // Runs after drawPanel is resized, so the ranges are based on the new panel size.
+                UpdateScrollBars();
             }
             else
             {

@@ -120,6 +120,34 @@ namespace ProjectFluid.Tests.Quararen
             }
         }
 
+        /// <summary>
+        /// Shows a panel on a form and gives it a 2000 x 2000 extent, far larger than its view.
+        /// </summary>
+        private static BitMapItemZoomPanel ShowLargeContent(Form form, BitMapItemZoomPanel panel)
+        {
+            form.Controls.Add(panel);
+            form.Show();
+            typeof(BitMapItemZoomPanel).GetProperty("DefaultMatrixSize").SetValue(panel, new Size(2000, 2000));
+            panel.UpdateZoomPanel();
+            return panel;
+        }
+
+        [Fact]
+        public void BitMapItemZoomPanelPansToTheFarEdgeOfItsContent()
+        {
+            using (var form = new Form())
+            {
+                // Panned by the keys after the panel is made smaller.
+                BitMapItemZoomPanel panel = ShowLargeContent(form, new BitMapItemZoomPanel { Size = new Size(400, 400) });
+                PictureBox view = panel.Controls.OfType<PictureBox>().Single();
+                panel.Size = new Size(200, 200);
+                panel.MoveCursorOnPanel(panel.CurrentMatrixSize.Width - view.Width, 0);
+                Assert.InRange(panel.CursorLocationOnPanel.X + view.Width, panel.CurrentMatrixSize.Width - 1, panel.CurrentMatrixSize.Width);
+
+                form.Close();
+            }
+        }
+
         [Fact]
         public void BitMapManagerGroupsFolderImagesByItemAndState()
         {
