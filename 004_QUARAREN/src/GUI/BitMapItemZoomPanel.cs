@@ -673,9 +673,9 @@ namespace QUARAREN.GUI
 
         public void MoveCursorOnPanel(int deltaX, int deltaY)
         {
-            // Converts screen pixels into cursor-matrix units by the factor MaxZoomFactor/zoom.
-            // For example, 3 px at zoom 1 with max 10 moves the cursor 30 units.
-            Boolean movedCursor = MoveCursor((int)(deltaX * MaxZoomFactor / privateValues._zoomFactor), (int)(deltaY * MaxZoomFactor / privateValues._zoomFactor));
+            // Converts screen pixels into cursor-matrix units by the factor 1/(MinZoomFactor*zoom).
+            // For example, 3 px at zoom 1 with min 0.1 moves the cursor 30 units.
+            Boolean movedCursor = MoveCursor((int)(deltaX / MinZoomFactor / privateValues._zoomFactor), (int)(deltaY / MinZoomFactor / privateValues._zoomFactor));
             UpdateScrollBars();
             if (movedCursor)
             {
@@ -695,8 +695,8 @@ namespace QUARAREN.GUI
             int dragPosY = CursorLocation.Y - lastPaintedLocation.Y;
 
             // Converts cursor units back to screen pixels, the inverse of MoveCursorOnPanel.
-            dragPosX = (int)(dragPosX / MaxZoomFactor * privateValues._zoomFactor);
-            dragPosY = (int)(dragPosY / MaxZoomFactor * privateValues._zoomFactor);
+            dragPosX = (int)(dragPosX * MinZoomFactor * privateValues._zoomFactor);
+            dragPosY = (int)(dragPosY * MinZoomFactor * privateValues._zoomFactor);
 
             // Manhattan distance in pixels against the threshold. For example, a pan of 30 right
             // and 25 down is 55, which is more than the default 50, so a full redraw happens.
@@ -838,7 +838,7 @@ namespace QUARAREN.GUI
             whenPressedMouseLocation = e.Location;
             // Translates panel pixels into content coordinates at the current zoom by adding the
             // scroll origin.
-            MouseEventArgs matrixArgs = new MouseEventArgs(e.Button, e.Clicks, e.X + (int)(CursorLocation.X * ZoomFactor / MaxZoomFactor), e.Y + (int)(CursorLocation.Y * ZoomFactor / MaxZoomFactor), e.Delta);
+            MouseEventArgs matrixArgs = new MouseEventArgs(e.Button, e.Clicks, e.X + (int)(CursorLocation.X * ZoomFactor * MinZoomFactor), e.Y + (int)(CursorLocation.Y * ZoomFactor * MinZoomFactor), e.Delta);
             for (int i = 0; i < privateValues.items.Count; i++)
             {
                 privateValues.items[i].HandleMouseDown(ZoomFactor, matrixArgs, this);
@@ -868,7 +868,7 @@ namespace QUARAREN.GUI
             int distance = Math.Abs(e.Location.X - whenPressedMouseLocation.X) + Math.Abs(e.Location.Y - whenPressedMouseLocation.Y);
             if (!MouseScrollEnabled || distance <= PanClickThreshold)
             {
-                MouseEventArgs matrixArgs = new MouseEventArgs(e.Button, e.Clicks, e.X + (int)(CursorLocation.X * ZoomFactor / MaxZoomFactor), e.Y + (int)(CursorLocation.Y * ZoomFactor / MaxZoomFactor), e.Delta);
+                MouseEventArgs matrixArgs = new MouseEventArgs(e.Button, e.Clicks, e.X + (int)(CursorLocation.X * ZoomFactor * MinZoomFactor), e.Y + (int)(CursorLocation.Y * ZoomFactor * MinZoomFactor), e.Delta);
                 for (int i = 0; i < privateValues.items.Count; i++)
                 {
                     privateValues.items[i].HandleMouseClick(ZoomFactor, matrixArgs, this);
@@ -941,7 +941,7 @@ namespace QUARAREN.GUI
                 }
                 else if (MouseDragEnabled && e.Button == MouseDragButton)
                 {
-                    MouseEventArgs matrixArgs = new MouseEventArgs(e.Button, e.Clicks, e.X + (int)(CursorLocation.X * ZoomFactor / MaxZoomFactor), e.Y + (int)(CursorLocation.Y * ZoomFactor / MaxZoomFactor), e.Delta);
+                    MouseEventArgs matrixArgs = new MouseEventArgs(e.Button, e.Clicks, e.X + (int)(CursorLocation.X * ZoomFactor * MinZoomFactor), e.Y + (int)(CursorLocation.Y * ZoomFactor * MinZoomFactor), e.Delta);
                     OnMouseDragging(matrixArgs);
                     _wasMouseDragged = true;
                 }
@@ -978,7 +978,7 @@ namespace QUARAREN.GUI
             else
             {
                 // Items only receive double-clicks when the popup is disabled.
-                MouseEventArgs matrixArgs = new MouseEventArgs(e.Button, e.Clicks, e.X + (int)(CursorLocation.X * ZoomFactor / MaxZoomFactor), e.Y + (int)(CursorLocation.Y * ZoomFactor / MaxZoomFactor), e.Delta);
+                MouseEventArgs matrixArgs = new MouseEventArgs(e.Button, e.Clicks, e.X + (int)(CursorLocation.X * ZoomFactor * MinZoomFactor), e.Y + (int)(CursorLocation.Y * ZoomFactor * MinZoomFactor), e.Delta);
                 for (int i = 0; i < privateValues.items.Count; i++)
                 {
                     privateValues.items[i].HandleMouseDoubleClick(ZoomFactor, matrixArgs, this);
@@ -1321,9 +1321,9 @@ namespace QUARAREN.GUI
 
         public Point CursorLocationOnPanel
         {
-            // Cursor-matrix units to screen pixels. For example, 300 at zoom 2 with max 10 gives
+            // Cursor-matrix units to screen pixels. For example, 300 at zoom 2 with min 0.1 gives
             // 60.
-            get { return new Point((int)(CursorLocation.X / MaxZoomFactor * privateValues._zoomFactor), (int)(CursorLocation.Y / MaxZoomFactor * privateValues._zoomFactor)); }
+            get { return new Point((int)(CursorLocation.X * MinZoomFactor * privateValues._zoomFactor), (int)(CursorLocation.Y * MinZoomFactor * privateValues._zoomFactor)); }
             private set
             {
                 Point currentLocationOnPanel = CursorLocationOnPanel;

@@ -144,6 +144,14 @@ namespace ProjectFluid.Tests.Quararen
                 panel.MoveCursorOnPanel(panel.CurrentMatrixSize.Width - view.Width, 0);
                 Assert.InRange(panel.CursorLocationOnPanel.X + view.Width, panel.CurrentMatrixSize.Width - 1, panel.CurrentMatrixSize.Width);
 
+                // Scrolled to the end on a panel whose zoom limits are not each other's inverse.
+                panel = ShowLargeContent(form, new BitMapItemZoomPanel("Level", 0.5f, 4f));
+                view = panel.Controls.OfType<PictureBox>().Single();
+                HScrollBar scrollBar = panel.Controls.OfType<HScrollBar>().Single();
+                scrollBar.Value = scrollBar.Maximum;
+                typeof(BitMapItemZoomPanel).GetMethod("hScrollBar_Scroll", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(panel, new object[] { scrollBar, new ScrollEventArgs(ScrollEventType.Last, scrollBar.Maximum) });
+                Assert.InRange(panel.CursorLocationOnPanel.X + view.Width, panel.CurrentMatrixSize.Width - 1, panel.CurrentMatrixSize.Width);
                 form.Close();
             }
         }
