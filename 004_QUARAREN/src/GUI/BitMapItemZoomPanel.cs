@@ -662,9 +662,13 @@ namespace QUARAREN.GUI
                 updatingValues = true;
                 privateValues._cursorLocation = newLocation;
                 // Scrollbar values are set directly here, and updatingValues stops the handlers
-                // from reacting.
-                hScrollBar.Value = privateValues._cursorLocation.X;
-                vScrollBar.Value = privateValues._cursorLocation.Y;
+                // from reacting. Hidden scrollbars keep no range; UpdateScrollBars sets them when
+                // they are shown.
+                if (ShowScrollBars)
+                {
+                    hScrollBar.Value = privateValues._cursorLocation.X;
+                    vScrollBar.Value = privateValues._cursorLocation.Y;
+                }
                 updatingValues = false;
                 return true;
             }
@@ -1307,8 +1311,11 @@ namespace QUARAREN.GUI
                 privateValues._cursorLocation = value;
                 // Assigned before clamping; an out-of-range value outside the scrollbar range can
                 // throw here.
-                hScrollBar.Value = privateValues._cursorLocation.X;
-                vScrollBar.Value = privateValues._cursorLocation.Y;
+                if (ShowScrollBars)
+                {
+                    hScrollBar.Value = privateValues._cursorLocation.X;
+                    vScrollBar.Value = privateValues._cursorLocation.Y;
+                }
                 updatingValues = false;
                 // A redraw happens here only when the value was already in range; clamping
                 // triggers its own redraw.

@@ -133,6 +133,18 @@ namespace ProjectFluid.Tests.Quararen
         }
 
         [Fact]
+        public void BitMapItemZoomPanelWithHiddenScrollBarsPansWithTheKeys()
+        {
+            using (var form = new Form())
+            {
+                BitMapItemZoomPanel panel = ShowLargeContent(form, new BitMapItemZoomPanel { ShowScrollBars = false });
+                panel.MoveCursorOnPanel(30, 0); // what a held arrow key does
+                Assert.Equal(new Point(30, 0), panel.CursorLocationOnPanel);
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void BitMapItemZoomPanelPansToTheFarEdgeOfItsContent()
         {
             using (var form = new Form())
