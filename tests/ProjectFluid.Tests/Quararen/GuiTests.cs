@@ -105,11 +105,7 @@ namespace ProjectFluid.Tests.Quararen
         {
             using (var form = new Form())
             {
-                var panel = new BitMapItemZoomPanel("Level", 0.5f, 4f);
-                form.Controls.Add(panel);
-                form.Show();
-                typeof(BitMapItemZoomPanel).GetProperty("DefaultMatrixSize").SetValue(panel, new Size(2000, 2000));
-                panel.UpdateZoomPanel();
+                BitMapItemZoomPanel panel = ShowLargeContent(form, new BitMapItemZoomPanel("Level", 0.5f, 4f));
                 HScrollBar scrollBar = panel.Controls.OfType<HScrollBar>().Single();
                 scrollBar.Value = 5; // a small pan, below the full redraw threshold
                 typeof(BitMapItemZoomPanel).GetMethod("hScrollBar_Scroll", BindingFlags.Instance | BindingFlags.NonPublic)
